@@ -1,0 +1,40 @@
+using UnityEngine;
+
+using GameScene.Data.Board.Interface;
+using GameScene.Data.GameObject.Cubes;
+using GameScene.Data.GameObject.Obstacle;
+
+namespace GameScene.Data.Board
+{
+    public class EmpthyBoardTile : GenericBoardTileData
+    {
+        public EmpthyBoardTile()
+        {
+            TypeName = "EmpthyBoardTile";
+        }
+
+        public Vector2 Position { get; set; }
+
+        public string TypeName { get; protected set; }
+
+        public GenericCube CubeData { get; set; }
+
+        public GenericObstacle ObstacleData { get; set; }
+
+
+
+
+        #region GenericBoardTileData Members
+
+        public override void Update()
+        {
+        }
+
+        public override void Destroy()
+        {
+        }
+
+        #endregion
+
+    }
+}

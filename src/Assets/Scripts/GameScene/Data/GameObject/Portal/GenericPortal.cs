@@ -1,0 +1,91 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+using GameScene.Data.Board;
+using GameScene.Data.GameObject.Interface;
+
+
+namespace GameScene.Data.GameObject.Portal
+{
+    public class GenericPortal : IGameObject
+    {
+        public enum PortalEventType
+        {
+            WarpOut,
+            WarpIn
+        }
+
+        private Vector2 _boardPosition;
+        public float TILE_WIDTH = 80.0f;
+        public float TILE_HEIGHT = 80.0f;
+        public int STARTLOCATION_X = 43;
+        public int STARTLOCATION_Y = 672;
+
+        public GenericPortal()
+        {
+            OutputMessageList = new List<MessageData>();
+        }
+
+        public GenericPortal(String portalName, int pairId)
+        {
+            this.PortalName = portalName;
+            this.PortalPairId = pairId;
+        }
+
+
+        #region IGameObject members
+
+        public Transform SceneObject { get; set; }
+
+        public Vector2 PositionInBoard
+        {
+            get { return _boardPosition; }
+            set
+            {
+                _boardPosition = value;
+               
+                float posX = _boardPosition.x * GenericBoardTileData.TILE_WIDTH + STARTLOCATION_X;
+                float posY = STARTLOCATION_Y - _boardPosition.y * GenericBoardTileData.TILE_HEIGHT;
+                PositionInScene = new Vector3(posX, posY, 0);
+                PositionInScene = PositionInScene + new Vector3(0, 0, 5);
+            }
+        }
+
+        public String PortalName { get; protected set; }
+
+        public String TypeName { get; protected set; }
+
+        public int PortalPairId { get; protected set; }
+
+        public List<MessageData> OutputMessageList { get; protected set; }
+
+        public Vector3 PositionInScene { get; set; }
+        #endregion
+
+        #region GenericPortalData members
+
+        public virtual void Update()
+        {
+        }
+
+        public virtual void Destroy()
+        {
+        }
+
+        public virtual void InDirectDestroy()
+        {
+        }
+
+        public virtual void ExecutePortal(Vector2 position, CubeType cubeType)
+        {
+        }
+
+        #endregion
+
+        public void ClearOutputMessageList()
+        {
+            OutputMessageList = new List<MessageData>();
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using UnityEngine;
+
+public class ButtonBuyItem : Button
+{
+
+	PurchaseItemData itemData;
+
+	public void SetPurchaseItemData(PurchaseItemData item)
+	{
+		itemData = item;
+	}
+
+	public PurchaseItemData GetPurchaseItemData()
+	{
+		return itemData;
+	}
+}

@@ -1,0 +1,14 @@
+namespace GameScene
+{
+	public enum GAMESCENEMANAGER_EVENT_TYPE{
+		QUIT,
+		RESUME,
+		PAUSE,
+		RESET,
+		WIN,
+		LOSE,
+		START,
+		NOMOREMOVE,
+		PLAYTIMEBOMBSEQUENCE,
+	};
+}
