@@ -34,9 +34,9 @@ namespace GameScene.Utils.Board
                         {
                             NormalBoardTile tile = (NormalBoardTile)(this.boardData.TileList[y][x]);
                             GenericCube midLayerCube = tile.LayerCubeData[(int)ETile_GL.MID];
-                            if (midLayerCube != null && midLayerCube.Type <= CubeType.Bomb3x3H)
+                            if (midLayerCube != null && midLayerCube.Type <= CubeType.MangoSurroundBomb)
                             {
-                                if (midLayerCube.Type >= CubeType.BombTime && midLayerCube.Type <= CubeType.BombCross3x3)
+                                if (midLayerCube.Type >= CubeType.AppleTimeBomb && midLayerCube.Type <= CubeType.MangoTimeBomb)
                                 {
                                     timeBombList.Add(new Vector2((float)midLayerCube.Type, CubeManager.inst.GetTimeBombCountDown(midLayerCube)));
                                 }
@@ -75,11 +75,11 @@ namespace GameScene.Utils.Board
                         {
                             groupOfCubes.Add(midLayerCube.Type, 1);
                         }
-                        if (midLayerCube.Type > CubeType.BombCross3x3 && midLayerCube.Type <= CubeType.Bomb3x3H)
+                        if (midLayerCube.Type > CubeType.MangoTimeBomb && midLayerCube.Type <= CubeType.MangoSurroundBomb)
                         {
                             bombList.Add(midLayerCube.Type);
                         }
-                        else if (midLayerCube.Type < CubeType.BombTime || midLayerCube.Type > CubeType.BombCross3x3)
+                        else if (midLayerCube.Type < CubeType.AppleTimeBomb || midLayerCube.Type > CubeType.MangoTimeBomb)
                         {
                             tempCubes.Add(midLayerCube.Type);
                         }
@@ -286,7 +286,7 @@ namespace GameScene.Utils.Board
                                         foreach (Vector2 pos in replaceList)
                                         {
                                             NormalBoardTile tile = (NormalBoardTile)(this.boardData.TileList[(int)pos.y][(int)pos.x]);
-                                            if (reShuffleList[pos] < CubeType.BombTime || reShuffleList[pos] > CubeType.Bomb3x3H)
+                                            if (reShuffleList[pos] < CubeType.AppleTimeBomb || reShuffleList[pos] > CubeType.MangoSurroundBomb)
                                             {
                                                 if (tile.LayerCubeData[(int)ETile_GL.HIGH] == null && bombList.Count > 1)
                                                 {
@@ -412,7 +412,7 @@ namespace GameScene.Utils.Board
                             {
                                 NormalBoardTile tile = (NormalBoardTile)(this.boardData.TileList[y][x]);
                                 GenericCube midLayerCube = tile.LayerCubeData[(int)ETile_GL.MID];
-                                if (midLayerCube != null && midLayerCube.Type <= CubeType.Bomb3x3H)
+                                if (midLayerCube != null && midLayerCube.Type <= CubeType.MangoSurroundBomb)
                                 {
                                     reShuffleList[new Vector2(x, y)] = midLayerCube.Type;
                                 }
@@ -574,7 +574,7 @@ namespace GameScene.Utils.Board
                 while (!(this.boardData.TileList[y][x] is NormalBoardTile) 
                     || ((NormalBoardTile)(this.boardData.TileList[y][x])).LayerCubeData[(int)ETile_GL.MID] == null
                     || ((NormalBoardTile)(this.boardData.TileList[y][x])).LayerCubeData[(int)ETile_GL.HIGH] != null
-                    || ((NormalBoardTile)(this.boardData.TileList[y][x])).LayerCubeData[(int)ETile_GL.MID].Type > CubeType.Cupcake)
+                    || ((NormalBoardTile)(this.boardData.TileList[y][x])).LayerCubeData[(int)ETile_GL.MID].Type > CubeType.Mango)
                 {
                     x = UnityEngine.Random.Range(0, 9);
                     y = UnityEngine.Random.Range(0, 9);

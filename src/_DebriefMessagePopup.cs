@@ -47,7 +47,7 @@ public class DebriefMessagePopup : BasePopup
 		if(canSkip)
 		{
 			canSkip = false;
-			PopupManager.inst.DespawnPopup(this, toHide: false);
+			PopupManager.inst.DespawnPopup(this, false);
 			if(endType.Equals("Win"))
 			{
 				PopupManager.inst.SpawnPopup(POPUP_TYPE.SUMMARY_WIN);
@@ -81,7 +81,7 @@ public class DebriefMessagePopup : BasePopup
 		{
 			canSkip = false;
 			StopCoroutine("TerminateMeSelf");
-			PopupManager.inst.DespawnPopup(this, toHide: false);
+			PopupManager.inst.DespawnPopup(this, false);
 			if(endType.Equals("Win"))
 			{
 				PopupManager.inst.SpawnPopup(POPUP_TYPE.SUMMARY_WIN);

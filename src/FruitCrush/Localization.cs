@@ -36,7 +36,7 @@ public class Localization {
 			#endregion
 		}else{
 			res = new LocalizationResources();
-			Localization.code = "ko";
+			Localization.code = "en-us";
 		}
         if (!Application.isWebPlayer)
         {

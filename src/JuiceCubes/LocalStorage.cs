@@ -10,6 +10,7 @@ public class LocalStorage : ILocalStorage
 	{
 		this.accountId = accountId;
 	}
+	public string AccountId { get { return accountId; } }
 	#region ILocalStorage Members
 	public T LoadUserData<T>(string filename = "") where T : IUserData, new()
 	{

@@ -99,7 +99,7 @@ public class BackendHandler : IBackendHandler
 				{
 					Debug.LogError("Token Error Code:" + www.XErrorCode + " Relogin");
 					
-					ServerUserManager.inst.Login();
+					ServerUserManager.inst.Login(null);
 				}
 
 				result.Success = false;

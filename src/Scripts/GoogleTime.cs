@@ -11,6 +11,10 @@ public class GoogleTime : MonoBehaviour {
     public static DateTime LocalGoogleTime;
     private DateTime lastCheckTime;
 
+	// the addresses asked for the time (its DATE header) and the country: settings the host may point elsewhere
+	public static string TimeUrl = "http://www.google.com";
+	public static string CountryUrl = "http://api.wipmania.com/json";
+
 	public static string CountryCode;
 	private bool isCountryChecking = false;
 	public static bool IsCountryPass = false;
@@ -72,7 +76,7 @@ public class GoogleTime : MonoBehaviour {
 	{
 		StartCoroutine(CheckingLocation());
 		Debug.Log("Checking Google Time");
-        var www = new WWW("http://www.google.com");
+        var www = new WWW(TimeUrl);
         float timeout = GameConfig.inst.Timeout;
         while (!www.isDone)
         {
@@ -119,7 +123,7 @@ public class GoogleTime : MonoBehaviour {
     	isCountryChecking = true;
     	if(NetworkChecker.inst.IsInternetReachable() && numOfFailConnect > 0)
     	{
-	        var www = new WWW("http://api.wipmania.com/json");
+	        var www = new WWW(CountryUrl);
 	        float timeout = 10;
 	        if (GameConfig.inst != null)
 	        {

@@ -56,7 +56,7 @@ public class CubeManager : MonoBehaviour {
 	{
 		
 		string xmlString = XML.LoadAppBundleXML("CubeConfig/CubeConfig.xml");
-		if (xmlString != null)
+		if (!string.IsNullOrEmpty(xmlString))
 		{
 			try
 			{
@@ -101,7 +101,7 @@ public class CubeManager : MonoBehaviour {
 		}
 
 		//determine if it's time bomb cube, if it was , we add it into bomb list
-		if((int)cubeType>= (int)CubeType.TIMEBOMB_FISH && (int)cubeType <= (int)CubeType.TIMEBOMB_STAR){
+		if((int)cubeType>= (int)CubeType.AppleTimeBomb && (int)cubeType <= (int)CubeType.MangoTimeBomb){
 			timeBombList.Add(cube, TimeBombCountDown);
 			if(cube.cubeSprite.transform.FindChild("Text") != null)
 			{
@@ -116,9 +116,9 @@ public class CubeManager : MonoBehaviour {
 				}
 			}
 			
-			if (cube.SceneObject != null)
+			if (objectTransform != null)
 			{
-				CubeAnim cubeAnim = (CubeAnim)cube.SceneObject.gameObject.GetComponent("CubeAnim");
+				CubeAnim cubeAnim = (CubeAnim)objectTransform.gameObject.GetComponent("CubeAnim");
 				if (cubeAnim != null)
 				{
 
@@ -158,7 +158,7 @@ public class CubeManager : MonoBehaviour {
 			cube.cubeSprite 		= objectTransform.FindChild("Sprite").GetComponent<tk2dSprite>();
 		}
 		//determine if it's time bomb cube, if it was , we add it into bomb list
-		if((int)cubeType>= (int)CubeType.TIMEBOMB_FISH && (int)cubeType <= (int)CubeType.TIMEBOMB_STAR){
+		if((int)cubeType>= (int)CubeType.AppleTimeBomb && (int)cubeType <= (int)CubeType.MangoTimeBomb){
 			timeBombList.Add(cube, TimeBombCountDown);
 			if(cube.cubeSprite.transform.FindChild("Text") != null)
 			{
@@ -172,9 +172,9 @@ public class CubeManager : MonoBehaviour {
 					cubeAnimation.Play("TimeBombTextReset");
 				}
 			}
-			if (cube.SceneObject != null)
+			if (objectTransform != null)
 			{
-				CubeAnim cubeAnim = (CubeAnim)cube.SceneObject.gameObject.GetComponent("CubeAnim");
+				CubeAnim cubeAnim = (CubeAnim)objectTransform.gameObject.GetComponent("CubeAnim");
 				if (cubeAnim != null)
 				{
 					
@@ -221,7 +221,7 @@ public class CubeManager : MonoBehaviour {
 		}
 		
 		//determine if it's time bomb cube, if it was , we add it into bomb list
-		if((int)cubeType>= (int)CubeType.TIMEBOMB_FISH && (int)cubeType <= (int)CubeType.TIMEBOMB_STAR){
+		if((int)cubeType>= (int)CubeType.AppleTimeBomb && (int)cubeType <= (int)CubeType.MangoTimeBomb){
 			timeBombList.Add(cube, TimeBombCountDown);
 			if(cube.cubeSprite.transform.FindChild("Text") != null)
 			{
@@ -236,9 +236,9 @@ public class CubeManager : MonoBehaviour {
 				}
 			}
 			
-			if (cube.SceneObject != null)
+			if (objectTransform != null)
 			{
-				CubeAnim cubeAnim = (CubeAnim)cube.SceneObject.gameObject.GetComponent("CubeAnim");
+				CubeAnim cubeAnim = (CubeAnim)objectTransform.gameObject.GetComponent("CubeAnim");
 				if (cubeAnim != null)
 				{
 					
@@ -278,7 +278,7 @@ public class CubeManager : MonoBehaviour {
 		}
 		
 		//determine if it's time bomb cube, if it was , we add it into bomb list
-		if((int)cubeType>= (int)CubeType.TIMEBOMB_FISH && (int)cubeType <= (int)CubeType.TIMEBOMB_STAR){
+		if((int)cubeType>= (int)CubeType.AppleTimeBomb && (int)cubeType <= (int)CubeType.MangoTimeBomb){
 			timeBombList.Add(cube, TimeBombCountDown);
 			if(cube.cubeSprite.transform.FindChild("Text") != null)
 			{
@@ -293,9 +293,9 @@ public class CubeManager : MonoBehaviour {
 				}
 			}
 			
-			if (cube.SceneObject != null)
+			if (objectTransform != null)
 			{
-				CubeAnim cubeAnim = (CubeAnim)cube.SceneObject.gameObject.GetComponent("CubeAnim");
+				CubeAnim cubeAnim = (CubeAnim)objectTransform.gameObject.GetComponent("CubeAnim");
 				if (cubeAnim != null)
 				{
 					
@@ -431,7 +431,7 @@ public class CubeManager : MonoBehaviour {
 	
 	public static bool IsTimeBomb(CubeType cubeType)
 	{
-		return 	((int)cubeType >= (int)CubeType.TIMEBOMB_FISH &  (int)cubeType <= (int)CubeType.TIMEBOMB_STAR);
+		return 	((int)cubeType >= (int)CubeType.AppleTimeBomb &  (int)cubeType <= (int)CubeType.MangoTimeBomb);
 	}
 	
 	
@@ -506,7 +506,7 @@ public class CubeManager : MonoBehaviour {
 			return false;
 		}
 		//不處於正在開/關的狀態下,timebomb將維持其動畫狀態
-		if ( ((int)cube.Type >= (int)CubeType.TIMEBOMB_FISH & (int)cube.Type <= (int)CubeType.TIMEBOMB_STAR) &
+		if ( ((int)cube.Type >= (int)CubeType.AppleTimeBomb & (int)cube.Type <= (int)CubeType.MangoTimeBomb) &
 		    animState != ANIM_STATE.SWITCH_IN &
 		    animState != ANIM_STATE.SWITCH_OUT &
 		    animState != ANIM_STATE.TRANSFROM_CUBE_EXPLODE &
@@ -552,7 +552,7 @@ public class CubeManager : MonoBehaviour {
 
 		char[] clamShows = symbolList[1].ToCharArray();
 
-		Transform clamSprite = tile.LayerCubeData[(int)TileLayer.Object].cubeSprite.transform;
+		Transform clamSprite = tile.LayerCubeData[(int)TileLayer.Mid].cubeSprite.transform;
 
 		for(int i=0;i<clamShows.Length;i++)
 		{
@@ -607,7 +607,7 @@ public class CubeManager : MonoBehaviour {
 		}
 
 
-		crusherClamList.Add(tile.LayerCubeData[(int)TileLayer.Object],clamList );
+		crusherClamList.Add(tile.LayerCubeData[(int)TileLayer.Mid],clamList );
 	}
 
 	public List<Vector2> GetCrasherClam(GenericCube cube)

@@ -12,6 +12,28 @@ public class MessageData
     public int EventType { get; set; }
 
     public List<object> Data { get; set; }
+
+    // Where SceneManager.PushMessageData delivers a message (MessageDefinition's numbers; the game scene checks its own SceneStateType number)
+    public enum DestinationEnum
+    {
+        LEVEL_SELECT = MessageDefinition.LEVELSELECT_MANAGER,
+        GAME_SCENE = (int)SceneStateManager.SceneStateType.GamePlayScene,
+        SPLASH_SCREEN = MessageDefinition.WELCOME_SCENE,
+        POPUP_MANAGER = MessageDefinition.POPUP_MANAGER,
+        SCENE_STATE_MANAGER = MessageDefinition.SCENESTATE_MANAGER,
+    }
+
+    public static class EventsType
+    {
+        public const int CLOSING_SCREEN = (int)SceneStateManager.SceneEvent.Close;
+        public const int UPDATE_LOCK_TOP_PANEL = SceneEvent.Open;
+        public const int CHANGE_LANGUAGE = SceneEvent.GetLatestLanguageFromServer;
+    }
+
+    public enum EEventType
+    {
+        AFTER = SceneEvent.InternalExchangePassport,
+    }
 }
 
 public class MessageDefinition
@@ -54,4 +76,145 @@ public class MessageDefinition
     public const int GOOGLE_PLAY_SERVICE_MANAGER = 37;
     public const int ACHIEVEMENT_MANAGER = 38;
     public const int COMINGSOON_POPUP = 39;
+}
+
+/// <summary>
+/// The events of the scenes' messages: the Back and Menu keys' events (SceneStateManager.SceneEvent) and the level map's and PopupManager's events.
+/// </summary>
+public static class SceneEvent
+{
+    public const int Open = (int)SceneStateManager.SceneEvent.Open;
+    public const int Close = (int)SceneStateManager.SceneEvent.Close;
+    public const int GotoScene = (int)SceneStateManager.SceneEvent.GotoScene;
+    public const int CloseApp = (int)SceneStateManager.SceneEvent.CloseApp;
+    public const int Cancel = (int)SceneStateManager.SceneEvent.Cancel;
+    public const int CLOSE = Close;
+
+    // LevelSelect.MessageReciever
+    public const int Ready = 5;
+    public const int BuyPassFromLevelNode = 6;
+    public const int ReceiveSceneEvent = 7;
+    public const int ReInitialize = 8;
+    public const int ReceiveGiftData = 9;
+    public const int InternalExchangePassport = 10;
+    public const int GetLatestLanguageFromServer = 11;
+
+    // PopupManager.MessageReciever: Data[0] is the POPUP_TYPE to open
+    public const int TRANSITION = GotoScene;
+    public const int READY = (int)BaseScene.MessageEventType.OPTION;
+    public const int PLAY = 13;
+
+    // GameSceeneManager.MessageReciever
+    public const int LevelEndActionGame = (int)BaseScene.MessageEventType.WIN;
+    public const int LevelFailActionGame = (int)BaseScene.MessageEventType.LOSE;
+}
+
+public enum ControllerName
+{
+    MAIN = (int)MessageData.DestinationEnum.LEVEL_SELECT,
+    POPUP = (int)MessageData.DestinationEnum.POPUP_MANAGER,
+    GAME = (int)MessageData.DestinationEnum.GAME_SCENE,
+    SERVER_DOWN_POPUP = (int)PageDestination.LoginFailScene,
+    PASSPORT_ROLL_POPUP = 36,
+}
+
+public enum PopupManagerEvent
+{
+    CLOSE_ALL_POPUP = SceneEvent.Open,
+}
+
+public enum PopupButtonEvent
+{
+    OK = SceneEvent.InternalExchangePassport,
+    RETRY = 101,
+    QUIT = 102,
+}
+
+public static class SceneEnum
+{
+    public const int LevelSelect = (int)MessageData.DestinationEnum.LEVEL_SELECT;
+    public const int GameScene = (int)MessageData.DestinationEnum.GAME_SCENE;
+    public const int WelcomeScreen = (int)MessageData.DestinationEnum.SPLASH_SCREEN;
+}
+
+/// <summary>
+/// Where SceneStateManager sends the Back and Menu keys' messages: the numbers on which each page listens.
+/// </summary>
+public enum PageDestination
+{
+    SceneManager = (int)SceneStateManager.SceneStateType.SceneManager,
+    WelcomeScene = (int)SceneStateManager.SceneStateType.WelcomePopup,
+    OptionScene = MessageDefinition.OPTION_POPUP,
+    LanguageScene = MessageDefinition.LANGUAGE_POPUP,
+    HowToPlayScene = (int)SceneStateManager.SceneStateType.HowToPlayScene,
+    LoginFailScene = MessageDefinition.SERVERDOWN_POPUP,
+    AdventureScene = (int)MessageData.DestinationEnum.LEVEL_SELECT,
+    BriefingScene = (int)SceneStateManager.SceneStateType.BriefDialogScene,
+    InstructionScene = (int)SceneStateManager.SceneStateType.InstructionScene,
+    BeachShopScene = (int)SceneStateManager.SceneStateType.BeachShopScene,
+    BoosterExplanationScene = (int)SceneStateManager.SceneStateType.BoosterExplanationScene,
+    MessageCenterScene = (int)SceneStateManager.SceneStateType.MessageCenterScene,
+    GamePlayScene = (int)SceneStateManager.SceneStateType.GamePlayScene,
+    NoTicketScene = MessageDefinition.NOTICKET_POPUP,
+    GetGoldScene = (int)SceneStateManager.SceneStateType.GetGoldScene,
+    BoosterActive = (int)SceneStateManager.SceneStateType.BoosterActive,
+    AdvertisementScene = (int)MessageData.DestinationEnum.SCENE_STATE_MANAGER,
+    CreditScene = (int)SceneStateManager.SceneStateType.CreditScene,
+    BoosterUnlock = (int)SceneStateManager.SceneStateType.BoosterUnlock,
+    ComingSoon = (int)SceneStateManager.SceneStateType.ComingSoon,
+}
+
+public static class MessageDestination
+{
+    public const int SceneManager = (int)MessageData.DestinationEnum.GAME_SCENE;
+    public const int PopupManager = (int)MessageData.DestinationEnum.POPUP_MANAGER;
+    public const int ErrorPopup = (int)PageDestination.LoginFailScene;
+    public const int OptionPopup = (int)PageDestination.OptionScene;
+}
+
+public static class MsgDestination
+{
+    public const int SceneMsg = (int)MessageData.DestinationEnum.GAME_SCENE;
+    public const int PopupMsg = (int)MessageData.DestinationEnum.POPUP_MANAGER;
+}
+
+public static class SceneType
+{
+    public const int MessageCenterScene = (int)PageDestination.MessageCenterScene;
+    public const int ParkScene = (int)MessageData.DestinationEnum.LEVEL_SELECT;
+}
+
+public static class SceneEventType
+{
+    public const int Open = SceneEvent.Open;
+    public const int OnPopupClosed = SceneEvent.Open;
+    public const int Close = SceneEvent.Close;
+    public const int Back = 101;
+    public const int TriggerShuffle = (int)BaseScene.MessageEventType.RESUME;
+    public const int GameOverTimeBomb = 102;
+    public const int GameOverLose = 103;
+}
+
+public enum POPUP_EVENT
+{
+    ON_CLOSED_POPUP = SceneEvent.Open,
+}
+
+public enum GAME_EVENT
+{
+    ON_PURCHASE_PASSPORT = SceneEvent.BuyPassFromLevelNode,
+}
+
+public static class EVENT_GROUP
+{
+    public const int GAMEPLAY = (int)MessageData.DestinationEnum.GAME_SCENE;
+}
+
+public static class MSG_EVENT
+{
+    public const int PAUSE = (int)BaseScene.MessageEventType.OPTION;
+    public const int RESET_BOARD = (int)BaseScene.MessageEventType.RESUME;
+    public const int REACH_MAX_MOVE = (int)BaseScene.MessageEventType.NO_MOVE;
+    public const int CONSTRAINT_OUT = (int)BaseScene.MessageEventType.LOSE;
+    public const int GOAL = (int)BaseScene.MessageEventType.WIN;
 }

@@ -32,7 +32,7 @@ public class RewardManager : MonoBehaviour
         var reward = rewardData.RewardList.Find(m => m.ActionType == actionType && m.Level == level);
         if (reward == null)
             return null;
-        if (reward.RewardType == RewardTypeSet.RewardType.Gold && Main.inst.userInfo.gold < 8)
+        if (reward.RewardType == RewardTypeSet.RewardType.GOLD && Main.inst.userInfo.gold < 8)
         {
             Main.inst.userInfo.gold += reward.Value;
             redeemedRewardDict.Add(level, reward);

@@ -5,6 +5,7 @@ using UnityEngine;
 using System.Linq;
 using FBJson = FB;
 using JsonFx.Json;
+using FBRequestResult = SocialManager.RequestResult;
 
 public class ServerUserManager : MonoBehaviour
 {
@@ -446,6 +447,11 @@ public class ServerUserManager : MonoBehaviour
 					failedEventCallBack("Facebook data error");
 				}
 			}
+		}
+		else if (failedEventCallBack != null)
+		{
+			RemoveSyncStatus();
+			failedEventCallBack("Facebook friends error");
 		}
 	}
 
@@ -1110,6 +1116,8 @@ public class ServerUserManager : MonoBehaviour
 										 }
 									 }
 								 } else {
+									 isSending = false;
+									 isRequestDone = true;
 									 if (failCallback != null)
 									 {
 										 failCallback(string.Empty);
@@ -1218,7 +1226,9 @@ public class ServerUserManager : MonoBehaviour
 											 successCallback(string.Empty);
 										 }
 									 }
-								 } else {									 
+								 } else {
+									 isSending = false;
+									 isRequestDone = true;									 
 									 if (failCallback != null)
 									 {
 										 failCallback(string.Empty);
@@ -1832,6 +1842,7 @@ public class ServerUserManager : MonoBehaviour
 		localAlreadySentPassportList.sentList = new List<AlreadySentPassportFriendList>();
 		localAlreadySentPassportList.sentHeartList = new List<AlreadySentHeartList>();
 		localAlreadySentPassportList.sentGiftList = new List<AlreadySentGiftList>();
+		localAlreadySentPassportList.requestHeartList = new List<AlreadyRequestHeartList>();
 
 		string data = XML.SerializeObject(localAlreadySentPassportList, "AlreadySentPassportList");
 		XML.CreateUserXML("SocialData/" + fbId + "LocalAlreadySentPassport.xml", data);

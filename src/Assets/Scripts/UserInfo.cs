@@ -101,7 +101,7 @@ public class UserInfo : IUserData
     {
         get { return _gold; }
         set { 
-            if (_gold > value)
+            if (_gold > value && FacebookEventLoggerManager.logger != null)
             {
                 FacebookEventLoggerManager.logger.SpendCredit("hardCurrency", "goldBar", _gold - value);
             }

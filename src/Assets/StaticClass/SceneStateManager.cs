@@ -34,9 +34,20 @@ public static class SceneStateManager
 		FailPopupSummary = 21,
 		CreditScene = 22,
 		BoosterUnlock = 23,
-		ComingSoon = 24
+		ComingSoon = 24,
+		// other names of the states above, as their listeners and senders use them
+		WelcomePopup = WelcomeScene,
+		BriefDialogScene = BriefingScene,
+		GetBoosterPopupScene = BoosterExplanationScene,
+		GameScene = GamePlayScene,
+		CommonSprite = GamePlayScene,
+		PopupManager = MessageDefinition.POPUP_MANAGER
 	}
 	
+	// where and what the Back and Menu keys' messages are, as BoosterManager reads them
+	public enum MessageDestinationType { Booster = (int)SceneStateType.BoosterActive }
+	public enum MessageEventType { Scene = (int)SceneEvent.Cancel }
+
 	public enum SceneEvent
 	{
 		Open 	 = 0x00,

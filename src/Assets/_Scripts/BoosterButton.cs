@@ -3,7 +3,6 @@ using System;
 using System.Security.Cryptography;
 
 using JsonFx.Json;
-using Pathfinding;
 
 public class BoosterButton : Button
 {
@@ -38,7 +37,7 @@ public class BoosterButton : Button
         booster = BoosterManager.inst.GetBooster(bt);
         tk2dTextMesh txt = priceNode.FindChild("Text").GetComponent<tk2dTextMesh>();
         tk2dAnimatedSprite sprite = transform.FindChild("Anim").FindChild("Icon").GetComponent<tk2dAnimatedSprite>();
-        unlocked = booster.AvailableAfterLevel < Main.inst.userInfo.GetLastUnlockedLevel();
+        unlocked = booster != null && booster.AvailableAfterLevel < Main.inst.userInfo.GetLastUnlockedLevel();
         sprite.Play(bt.ToString());
 
         disabled = false;

@@ -29,7 +29,7 @@ public class BoosterInGameButton : Button
         border = transform.FindChild("Anim").FindChild("Border").FindChild("Sparkles");
         sparkles = border.GetComponentsInChildren<AnimatedSpriteController>();
 
-        unlocked = booster.AvailableAfterLevel < Main.inst.userInfo.GetLastUnlockedLevel();
+        unlocked = booster != null && booster.AvailableAfterLevel < Main.inst.userInfo.GetLastUnlockedLevel();
         sprite.Play(bt.ToString());
 
         disabled = false;

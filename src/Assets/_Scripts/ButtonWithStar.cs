@@ -40,7 +40,7 @@ public class ButtonWithStar : Button
     public void SetStar(int id, bool updateNode = false)
     {
         int star = 0;
-        var levelData = id < 10000 && updateNode ? LevelDataManager.LoadLevel(id) : null;
+        var levelData = id < 10000 ? LevelDataManager.LoadLevel(id) : null;
         if (id < 10000) star = Main.inst.userInfo.GetLevelStar(levelData);
         else
         {

@@ -10,8 +10,9 @@ public class InGameLoaderScreen : BaseScene
 	{
 	}
 	
-	private void Start()
+	public override void Start()
 	{
+		base.Start();
 		this.buttonContinue = base.transform.FindChild("ButtonContinue").GetComponent<Button>();
 		this.loadingText = base.transform.FindChild("LoadingText");
 	}

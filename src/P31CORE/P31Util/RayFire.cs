@@ -1,6 +1,5 @@
 using System.Security;
 using System;
-using Equi;
 
 // Add new text tags here e.g. Name -> [NAME], Output -> [OUT]
 public static class XmlTaglocalization

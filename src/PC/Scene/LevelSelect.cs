@@ -886,7 +886,7 @@ public class LevelSelect : BaseScene
 			SetShowGUI(false);
 		} else {
 		    MessageData msgData = new MessageData();
-		    msgData.To = SceneEnum.GameScene;
+		    msgData.To = (int)ControllerName.POPUP;
 		    msgData.From = SceneEnum.WelcomeScreen;
 		    msgData.EventType = SceneEvent.GotoScene;
 		    msgData.Data.Add(POPUP_TYPE.BRIEF);
@@ -1328,7 +1328,7 @@ public class LevelSelect : BaseScene
 							
 							Main.inst.userInfo.userLevelData.Find (m => m.levelId == borderData.level + 1).unlocked = true;
 							
-							ServerUserManager.inst.AddServerActivity(ActivityType.unlockedLevel, (borderData.level + 1).ToString());
+							ServerUserManager.inst.AddServerActivity(ActivityType.unlockedLevel, new string[] { (borderData.level + 1).ToString() });
 							
 							stageScene = STAGE_UNLOCKING_CHAPTER;
 							prevLevel = System.Array.Find(levelButtons, delegate(Button element) { return element.name == ("Level" + (10000 + currentChapter)); }) as ButtonWithStar;
@@ -1343,7 +1343,7 @@ public class LevelSelect : BaseScene
 							
 							Main.inst.userInfo.userLevelData.Find (m => m.levelId == borderData.level + 1).unlocked = true;
 						
-						  ServerUserManager.inst.AddServerActivity(ActivityType.unlockedLevel, (borderData.level + 1).ToString());
+						  ServerUserManager.inst.AddServerActivity(ActivityType.unlockedLevel, new string[] { (borderData.level + 1).ToString() });
 							
 							Transform unlockingChapter = map.FindChild("Chapter" + (lastUnlockedLevel + 1));
 							prevLevel = System.Array.Find(levelButtons, delegate(Button element) { return element.name == ("Level" + (10000 + currentChapter)); }) as ButtonWithStar;
@@ -1584,10 +1584,10 @@ public class LevelSelect : BaseScene
 			Utils.LogWarning("LevelSelect.CheckPlayServiceMessage() MSG.Count: " + msgs.Count);
 		    if (this.stageScene == STAGE_NORMAL && SceneManager.inst.state == SceneManager.ScenceState.Normal) {
 				foreach(MessageData msg in msgs) {
-			        if (msg.EventType == PlayServiceEventType.LOGIN_SUCCESS) {
+			        if (msg.EventType == (int)GooglePlayServiceManager.PlayServiceEventType.LOGIN_SUCCESS) {
 						Utils.LogWarning("LevelSelect.CheckPlayServiceMessage() msg.EventType: PlayServiceEventType.LOGIN_SUCCESS");
 	            		achButton.transform.FindChild("Anim").FindChild("icon").GetComponent<tk2dAnimatedSprite>().Play("trophy");
-			        } else if (msg.EventType == PlayServiceEventType.SIGN_OUT) {
+			        } else if (msg.EventType == (int)GooglePlayServiceManager.PlayServiceEventType.SIGN_OUT) {
 						Utils.LogWarning("LevelSelect.CheckPlayServiceMessage() msg.EventType: PlayServiceEventType.SIGN_OUT");		        
 		            	achButton.transform.FindChild("Anim").FindChild("icon").GetComponent<tk2dAnimatedSprite>().Play("google");
 			        }

@@ -158,6 +158,11 @@ public class AdsLoaderManager : MonoBehaviour {
 				bodyTextMesh.text=bodyText.ToUpper();
 				bodyTextMesh.Commit();
 			}
+			// the next page's own ButtonMore is the next button
+			Transform nextButtonTrans=adsLoaderInstance.FindChild("ButtonMore");
+			if(nextButtonTrans!=null){
+				return nextButtonTrans.GetComponent<Button>();
+			}
 		}
 		return null;
 	}

@@ -264,7 +264,7 @@ using MilenorUtility = NestCode.Utility;
                 Utils.LogWarning("NoTicketPopup.CheckSceneStateMessage() MSG.Count: " + msgList.Count);
                 foreach (MessageData msg in msgList)
                 {
-                    if (msg.EventType == (int)SceneManager.SceneEvent.Close)
+                    if (msg.EventType == (int)SceneStateManager.SceneEvent.Close)
                     {
                         Utils.LogWarning("NoTicketPopup.CheckSceneStateMessage() msg.EventType: SceneEvent.Close");
                         PopupManager.inst.DespawnPopup(this);

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Joe.Tween;
 using MilenorUtility = NestCode.Utility;
 
     public class OptionPopup : BasePopup
@@ -129,9 +128,9 @@ using MilenorUtility = NestCode.Utility;
                 PopupManager.inst.DespawnPopup(this);
                 MessageData closeOption = new MessageData
                 {
-                    To = 4,
+                    To = (int)MessageData.DestinationEnum.GAME_SCENE,
                     From = 6,
-                    EventType = (int)SceneManager.SceneEvent.Close
+                    EventType = (int)BaseScene.MessageEventType.RESUME
                 };
                 SceneManager.inst.PushMessageData(closeOption);
                 SceneStateManager.SwitchToPreviousScene();
@@ -144,9 +143,9 @@ using MilenorUtility = NestCode.Utility;
                 PopupManager.inst.DespawnPopup(this);
                 MessageData closeOption = new MessageData
                 {
-                    To = 4,
+                    To = (int)MessageData.DestinationEnum.GAME_SCENE,
                     From = 6,
-                    EventType = (int)SceneManager.SceneEvent.Close
+                    EventType = (int)BaseScene.MessageEventType.RESUME
                 };
                 SceneManager.inst.PushMessageData(closeOption);
                 SceneStateManager.SwitchToPreviousScene();
@@ -430,7 +429,7 @@ using MilenorUtility = NestCode.Utility;
                 Utils.LogWarning("OptionPopup.CheckSceneStateMessage() MSG.Count: " + msgList.Count);
                 foreach (MessageData msg in msgList)
                 {
-                    if (msg.EventType == (int)SceneManager.SceneEvent.Close)
+                    if (msg.EventType == (int)SceneStateManager.SceneEvent.Close)
                     {
                         Utils.LogWarning("OptionPopup.CheckSceneStateMessage() msg.EventType: SceneEvent.Close");
                         // Received Message

@@ -2,30 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using GameScene.Controller;
 using GameScene.Data.Board;
 using GameScene.Data.GameObject.Cubes;
-using GameScene.Manager;
 using GameScene.Utils.Board;
-using GameScene.Controller.Board;
-using GameScene.View.Animator;
-using GameScene.Event;
 using GameScene.Data.Board.Interface;
-using GameScene.Data.Board.Objective;
-using GameScene.Data.Board.Objective.Interface;
-using GameScene.Data.Control;
-using com.galbeLix.FDLib;
 using GameScene.Utils;
-using GameScene.View.Template;
-using GameScene.Manager.Sound;
-using GameScene.View.DragAndMove;
-using com.galbeLix.P31.SRSocial;
-using GameScene.View.Extend;
-using GameScene.View.GameObject;
 using Facebook.MiniJSON;
-using GameScene.View.GUI;
-using com.galbeLix.FDLib.ExceptionHandling;
-using GameScene.View.GameObject.Particle;
 
 namespace GameScene.Utils
 {
@@ -67,7 +49,7 @@ namespace GameScene.Utils
 																				} else {
 																						CubeConfig nextConfig = CubeManager.inst.cubeConfigList [((NormalBoardTile)nextTile).LayerCubeData [1].Type];
 																						if (nextConfig.IsDesBlast && !AllBlastListForCheck.Contains (nextTile)) {
-																								if (((NormalBoardTile)nextTile).LayerCubeData [1].Type < CubeType.CBLUE) {
+																								if (((NormalBoardTile)nextTile).LayerCubeData [1].Type < CubeType.AppleTimeBomb) {
 																										TileNoneScoreList.Add (nextTile);
 																								}
 																								AllBlastListForCheck.Add (nextTile);
@@ -380,7 +362,7 @@ namespace GameScene.Utils
 																		} else {
 																				CubeConfig nextConfig = CubeManager.inst.cubeConfigList [((NormalBoardTile)nextTile).LayerCubeData [1].Type];
 																				if (nextConfig.IsDesBlast && !AllBlastListForCheck.Contains (nextTile)) {
-																						if (((NormalBoardTile)nextTile).LayerCubeData [1].Type < CubeType.CBLUE) {
+																						if (((NormalBoardTile)nextTile).LayerCubeData [1].Type < CubeType.AppleTimeBomb) {
 																								TileNoneScoreList.Add (nextTile);
 																						}
 																						expendIncaseNullCount.Add (nextTile);
@@ -455,7 +437,7 @@ namespace GameScene.Utils
 				
 								// find color in
 								currentType = CheckCubeTypeInPathList ();
-								if (currentType >= (int)CubeType.ColorBomb && currentType <= (int)CubeType.Ye) {
+								if (currentType >= (int)CubeType.ColorBomb && currentType <= (int)CubeType.ColorBomb) {
 										currentType = (int)CubeManager.ChangeBombTypeToNormal ((CubeType)currentType);
 								}
 				
@@ -478,12 +460,12 @@ namespace GameScene.Utils
 																NormalBoardTile nextTile = (NormalBoardTile)boardData.TileList [i] [j];
 																if (nextTile.LayerCubeData [1] != null) {
 																		int nextType = (int)nextTile.LayerCubeData [1].Type;
-																		if (nextType >= (int)CubeType.ColorBomb && nextType <= (int)CubeType.Ye) {
+																		if (nextType >= (int)CubeType.ColorBomb && nextType <= (int)CubeType.ColorBomb) {
 																				nextType = (int)CubeManager.ChangeBombTypeToNormal ((CubeType)nextType);
 																		}
 																		if (nextType == currentType && !PathList.Contains (nextTile) && !AllBlastListForCheck.Contains (nextTile)) {
 																				AllBlastListForCheck.Add (nextTile);
-																				if (nextTile.LayerCubeData [1].Type <= CubeType.C) {
+																				if (nextTile.LayerCubeData [1].Type <= CubeType.MangoTimeBomb) {
 																						int rdTypeCrossColor = 0;
 																						if (randomCrossColorBomb.Count > randomCount) {
 																								rdTypeCrossColor = randomCrossColorBomb [randomCount];
@@ -492,7 +474,7 @@ namespace GameScene.Utils
 																								randomCrossColorBomb.Add (rdTypeCrossColor);
 																						}
 																						int rdType = (int)nextTile.LayerCubeData [1].Type + 7 + rdTypeCrossColor * 7 + 7;
-																						if (nextTile.LayerCubeData [1].Type >= CubeType.CBLUE && nextTile.LayerCubeData [1].Type <= CubeType.C) {
+																						if (nextTile.LayerCubeData [1].Type >= CubeType.AppleTimeBomb && nextTile.LayerCubeData [1].Type <= CubeType.MangoTimeBomb) {
 																								rdType = (int)nextTile.LayerCubeData [1].Type + 21;
 																						}
 

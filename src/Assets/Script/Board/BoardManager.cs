@@ -5,13 +5,7 @@ using GameScene.Utils.Board;
 using GameScene.Data.Board.Interface;
 using System;
 using GameScene.Data.GameObject.Cubes;
-using GameScene.Data.GameObject.Cubes.Interface;
-using GameScene.Data.Board.GameObject;
 using GameScene.Utils.GameObject;
-using Holoville.HOTween;
-using Holoville.HOTween.Plugins;
-using GameScene.Data.Board.Generic;
-using CALRIREN.Lib;
 
 namespace GameScene.Utils.Board
 {
@@ -592,8 +586,8 @@ namespace GameScene.Utils.Board
 										var layer1CubeData = tileData.LayerCubeData[0];
 										if (layerCubeData != null || layer1CubeData != null)
 										{
-											if ((layerCubeData != null && ((layerCubeData.Type >= CubeType.CylinderVertical) && (layerCubeData.Type <= CubeType.CylinderFrame)
-												|| layerCubeData.Type == CubeType.FallCubeL || layerCubeData.Type == CubeType.FallCubeR)) || layer1CubeData != null)
+											if ((layerCubeData != null && ((layerCubeData.Type >= CubeType.Block) && (layerCubeData.Type <= CubeType.Chocolate)
+												|| layerCubeData.Type == CubeType.BeachBall || layerCubeData.Type == CubeType.BeachBall)) || layer1CubeData != null)
 											{
 												PathList.Add(tileData);
 												ProcessDraw();
@@ -862,8 +856,8 @@ namespace GameScene.Utils.Board
 						{
 							if (((NormalBoardTile)boardData.TileList[row][col]).LayerCubeData[1] != null)
 							{
-								if (((NormalBoardTile)boardData.TileList[row][col]).LayerCubeData[1].Type >= CubeType.VerticalBomb
-									&& ((NormalBoardTile)boardData.TileList[row][col]).LayerCubeData[1].Type <= CubeType.SquareSingleBomb)
+								if (((NormalBoardTile)boardData.TileList[row][col]).LayerCubeData[1].Type >= CubeType.AppleHBomb
+									&& ((NormalBoardTile)boardData.TileList[row][col]).LayerCubeData[1].Type <= CubeType.ColorBomb)
 								{
 									TempBombSequencePool = null;
 									int bombType = -1;
@@ -900,8 +894,8 @@ namespace GameScene.Utils.Board
 						{
 							if (((NormalBoardTile)boardData.TileList[row][col]).LayerCubeData[1] != null)
 							{
-								if (((NormalBoardTile)boardData.TileList[row][col]).LayerCubeData[1].Type >= CubeType.VerticalBomb
-									&& ((NormalBoardTile)boardData.TileList[row][col]).LayerCubeData[1].Type <= CubeType.SquareSingleBomb)
+								if (((NormalBoardTile)boardData.TileList[row][col]).LayerCubeData[1].Type >= CubeType.AppleHBomb
+									&& ((NormalBoardTile)boardData.TileList[row][col]).LayerCubeData[1].Type <= CubeType.ColorBomb)
 								{
 									//Destroy the selected booster when there are still bomb cube inside
 									GUIManager.inst.UnSelectAllBooster();

@@ -1,9 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using GameStat;
-using EventDataStruct;
-using Holoville.HOTween;
 using UnityEngine;
 
 public class CubeAnim : MonoBehaviour {
@@ -44,7 +41,7 @@ public class CubeAnim : MonoBehaviour {
 
 	        case ANIM_STATE.ACTIVE_DRAW:
 	        case ANIM_STATE.WIGGLE_MORE:
-                    if (cubeType < CubeType.STAR_HORIZONTAL || cubeType > CubeType.STAR_MAX) {
+                    if (cubeType < CubeType.AppleHBomb || cubeType > CubeType.ColorBomb) {
                         float difX = Input.mousePosition.x - transform.position.x;
                         if (difX > 30f) {
                             if (transform.localScale.x < 0f) {
@@ -79,7 +76,7 @@ public class CubeAnim : MonoBehaviour {
                             if (UnityEngine.Random.Range(0, 101) <= ANIM_PLAY_PERCENT) {
                                 character.animation.wrapMode = WrapMode.Once;
                                 if (UnityEngine.Random.Range(0, 2) == 0) {
-                                    if (cubeType < CubeType.STAR_HORIZONTAL || cubeType > CubeType.STAR_MAX) {
+                                    if (cubeType < CubeType.AppleHBomb || cubeType > CubeType.ColorBomb) {
                                         if (character.animation.GetClip("leftright")) {
                                             character.animation.Play("leftright");
                                         }

@@ -3,6 +3,13 @@ using System.Collections.Generic;
 
 public class BaseScene : MessageHandler
 {
+    // the game scene's events (GameSceeneManager.MessageReciever); CHANGE_SCENE is SceneStateManager's Open, whose Data[0] is the next state
+    public enum MessageEventType
+    {
+        OPTION = 0, RESUME = 1, NO_MOVE = 2, READY = 3, HIGHLIGHTBOMB = 4, WIN = 5, LOSE = 6, SHUFFLE = 7,
+        CHANGE_SCENE = SceneStateManager.SceneEvent.Open,
+    }
+
     #region Variables
 
     #endregion

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using P31RestKit;
 
 public class PassportRollPopup : BasePopup {
     private Button buttonOK;

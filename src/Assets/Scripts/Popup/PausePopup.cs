@@ -10,6 +10,7 @@ public class PausePopup : BasePopup
 	
 	private void Start ()
     {
+        node = transform;
         buttonRetry = transform.FindChild("ButtonRetry").gameObject.GetComponent<Button>();
         buttonQuit = transform.FindChild("ButtonQuit").gameObject.GetComponent<Button>();
         buttonResume = transform.FindChild("ButtonResume").gameObject.GetComponent<Button>();
@@ -62,7 +63,7 @@ public class PausePopup : BasePopup
 			MessageData msg = new MessageData();
             msg.To = (int)ControllerName.GAME;
             msg.From = (int)ControllerName.POPUP;
-            msg.EventType = (int)PopupButtonEvent.RETRY;
+            msg.EventType = (int)BaseScene.MessageEventType.RESUME;
 			
             SceneManager.inst.PushMessageData(msg);
 			PopupManager.inst.DespawnPopup(this, false);

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using P31RestKit;
 using JsonFx.Json;
 
 public class ShareEventPopup : BasePopup
@@ -131,7 +130,7 @@ public class ShareEventPopup : BasePopup
     
     private void CheckSceneStateMessage()
     {
-        List<MessageData> msgs = SceneStateManager.GetMessageDataListFromDestination((int)ControllerName.SERVER_DOWN_POPUP);
+        List<MessageData> msgs = SceneStateManager.GetMessageDataListFromDestination((int)PageDestination.LoginFailScene);
         if ((msgs != null) && (msgs.Count > 0))
         {
             Utils.LogWarning("ShareEventPopup.CheckSceneStateMessage() MSG.Count: " + msgs.Count);
@@ -144,7 +143,7 @@ public class ShareEventPopup : BasePopup
                     SceneStateManager.SwitchToPreviousScene();
                 }
             }
-            SceneStateManager.ClearMessageDataFromDestination((int)ControllerName.SERVER_DOWN_POPUP);
+            SceneStateManager.ClearMessageDataFromDestination((int)PageDestination.LoginFailScene);
         }
     }
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using GarleRel;
 
 public class ShopPopup : BasePopup
 {
@@ -143,7 +142,7 @@ public class ShopPopup : BasePopup
 			this.ShowChildren(this.earnNode1);
 
 			// Server Log Activities
-			ServerUserManager.inst.AddServerActivity(ActivityType.buyCharm, "moreHeart");
+			ServerUserManager.inst.AddServerActivity(ActivityType.buyCharm, new string[] { "moreHeart" });
 			
 			PopupManager.inst.SpawnPopup(POPUP_TYPE.CONGRATS_CHARM, this.heartBooster.BoosterType.ToString(), null);
 
@@ -164,7 +163,7 @@ public class ShopPopup : BasePopup
 			ShowChildren(earnNode2);
 			
 			// Server Log Activities
-			ServerUserManager.inst.AddServerActivity(ActivityType.buyCharm, "freezeTime");
+			ServerUserManager.inst.AddServerActivity(ActivityType.buyCharm, new string[] { "freezeTime" });
 
 			PopupManager.inst.SpawnPopup(POPUP_TYPE.CONGRATS_CHARM, this.freezeBooster.BoosterType.ToString(), null);
 			
@@ -281,7 +280,7 @@ public class ShopPopup : BasePopup
 			
 			foreach(MessageData msg in msgList)
 			{
-				if((SceneStateManager.SceneEventType)msg.EventType == SceneStateManager.SceneEventType.Close)
+				if((SceneStateManager.SceneEvent)msg.EventType == SceneStateManager.SceneEvent.Close)
 				{
 					Utils.LogWarning("ShopPopup.CheckSceneStateMessage() msg.EventType: SceneEvent.Close");
 					

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using GarleRel;
 
 public class SummaryWinPopup : BasePopup 
 {

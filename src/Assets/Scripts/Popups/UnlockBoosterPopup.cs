@@ -108,7 +108,7 @@ public class UnlockBoosterPopup : BasePopup
             {
                 switch (msg.EventType)
                 {
-                    case (int)SceneStateManager.SceneEvents.Close:
+                    case (int)SceneStateManager.SceneEvent.Close:
                         Utils.LogWarning("BoosterUnlockedPopup.CheckSceneStateMessage() msg.EventType: SceneEvent.Close");
                         //for now just resume game like clicking the closebutton
                         if (GameScene.GameSceeneManager.inst != null)

@@ -271,14 +271,14 @@ public class WelcomePopup : BasePopup
             {
                 switch (msg.EventType)
                 {
-                    case (int)SceneStateManager.SceneEvents.CloseApp:
+                    case (int)SceneStateManager.SceneEvent.CloseApp:
                         isEnableInput = false;
                         Utils.LogWarning("WelcomeScene.CheckSceneStateMessage() msg.EventType: SceneEvent.CloseApp");
                         EtceteraAndroidManager.alertButtonClickedEvent += onEtceteraExitOkCancelPressed;
                         EtceteraAndroid.showAlert(Localization.res.ExitWarningTitle, Localization.res.ExitWarningBody, Localization.res.OK, Localization.res.Cancel);
                         break;
 
-                    case (int)SceneStateManager.SceneEvents.Open:
+                    case (int)SceneStateManager.SceneEvent.Open:
                         Utils.LogWarning("WelcomeScene.CheckSceneStateMessage() msg.EventType: SceneEvent.Open");
                         PopupManager.inst.SpawnPopup(POPUP_TYPE.OPTION2, string.Empty, LogoutCallback);
                         break;

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Facebook;
+using AnalyticsEventUtility = FlurryUtility;
 
 public class FlurryCustomEventManager : MonoBehaviour
 {

@@ -1,4 +1,3 @@
-using Equi;
 using System.Xml.Serialization;
 using UnityEngine;
 

@@ -188,6 +188,9 @@ public class UserInfoManager   // Data that store in secured place in device.
         }
 
 
+        // LocalStorage keeps the safe copy in the account's folder
+        LocalStorage store = persistentStore as LocalStorage;
+        if (store != null && !string.IsNullOrEmpty(store.AccountId)) filePath += store.AccountId + "/";
         if (System.IO.File.Exists(filePath + "SafeUserInfo.xml"))
         {
             System.IO.File.Delete(filePath + "SafeUserInfo.xml");

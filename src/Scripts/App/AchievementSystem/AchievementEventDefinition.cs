@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using Utility;
 
 /// <summary>
 /// AchievementEventDefinition define what type of achievement we are going to monitoring.

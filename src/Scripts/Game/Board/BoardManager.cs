@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using GameScene.Data.Board;
 using GameScene.Data.GameObject.Cubes;
-using GameScene.Utils.Data;
 using GameScene.Utils.GameObject;
-using GameScene.Utils.Tutorials;
 using UnityEngine;
 using System.Collections;
 
@@ -412,9 +410,9 @@ namespace GameScene.Utils.Board
             Debug.Log("GenerateAllCubeTranformInScene");
 
             UnityEngine.Random.seed = DateTime.Now.Second;
-            var cubeTransform = GameObject.Find("3_Cubes").transform;
-            var bombTransform = GameObject.Find("4_Bombs").transform;
-            var consequenceTransform = GameObject.Find("6_Consequence").transform;
+            var cubeTransform = UnityEngine.GameObject.Find("3_Cubes").transform;
+            var bombTransform = UnityEngine.GameObject.Find("4_Bombs").transform;
+            var consequenceTransform = UnityEngine.GameObject.Find("6_Consequence").transform;
 
             isInitCube = true;
 
@@ -459,7 +457,7 @@ namespace GameScene.Utils.Board
         /// <param name="type">The cube type that need to be update</param>
         private void ProcessTargetCube(CubeType type)
         {
-            if (type >= CubeType.Green_1 && type <= CubeType.Yellow_S)
+            if (type >= CubeType.Apple && type <= CubeType.MangoSurroundBomb)
             {
                 CubeType normalType = CubeManager.ChangeBombTypeToNormal(type);
                 var target = (LevelData.TARGET_TYPE)Enum.Parse(typeof(LevelData.TARGET_TYPE), normalType.ToString());
@@ -469,13 +467,13 @@ namespace GameScene.Utils.Board
             {
                 ProcessTargetCube(LevelData.TARGET_TYPE.ColorBomb);
             }
-            if (type >= CubeType.Green_1_H && type <= CubeType.Yellow_7_H ||
-                type >= CubeType.Green_1_V && type <= CubeType.Yellow_7_V
+            if (type >= CubeType.AppleHBomb && type <= CubeType.MangoHBomb ||
+                type >= CubeType.AppleVBomb && type <= CubeType.MangoVBomb
                 )
             {
                 ProcessTargetCube(LevelData.TARGET_TYPE.VHBomb);
             }
-            else if (type >= CubeType.Green_S && type <= CubeType.Yellow_S
+            else if (type >= CubeType.AppleSurroundBomb && type <= CubeType.MangoSurroundBomb
                 )
             {
                 ProcessTargetCube(LevelData.TARGET_TYPE.SurroundBomb);
@@ -572,7 +570,7 @@ namespace GameScene.Utils.Board
                                     {
                                         CubeManager.inst.SetTimeBomb(currTile.LayerCubeData[1], remainCountDown);
                                     }
-                                    if (cubeAnimList.Contains(currTile.LayerCubeData[1]))
+                                    if (!cubeAnimList.Contains(currTile.LayerCubeData[1]))
                                     {
                                         cubeAnimList.Add(currTile.LayerCubeData[1]);
                                     }
@@ -601,11 +599,11 @@ namespace GameScene.Utils.Board
                 {
                     if (row.TileSceneObject != null)
                     {
-                        if (PathList.Count > 0 && !isRemoveingCubeBooster && !isSwapingCubeBooster && row.LayerCubeData[1] != null && waringCubeType != CubeType.Empthy)
+                        if (PathList.Count > 0 && !isRemoveingCubeBooster && !isSwapingCubeBooster && row.LayerCubeData[1] != null && waringCubeType != -1)
                         {
-                            if (row.LayerCubeData[1].Type < CubeType.Green_1_H || row.LayerCubeData[1].Type > CubeType.SurroundBomb)
+                            if (row.LayerCubeData[1].Type < CubeType.AppleHBomb || row.LayerCubeData[1].Type > CubeType.AppleSurroundBomb)
                             {
-                                if (row.LayerCubeData[1].Type != waringCubeType && !isDestroyObstacleBooster)
+                                if ((int)row.LayerCubeData[1].Type != waringCubeType && !isDestroyObstacleBooster)
                                     row.disableCollision();
                             }
                         }

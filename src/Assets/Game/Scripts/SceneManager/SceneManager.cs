@@ -3,6 +3,7 @@ using System.Collections;
 using System;
 using System.Collections.Generic;
 using GameScene;
+using MilenorUtility = NestCode.Utility;
 
 /**
  * For loading another scene
@@ -21,6 +22,18 @@ public class SceneManager : MonoBehaviour
         Destroying,
     }
     public ScenceState state = ScenceState.Normal;
+
+    // the pages by name: where PushMessageData delivers (MessageData.DestinationEnum) or where a page hears the Back key (PageDestination)
+    public enum SceneName {
+        MAP_SCENE = (int)MessageData.DestinationEnum.LEVEL_SELECT,
+        GAME_SCENE = (int)MessageData.DestinationEnum.LEVEL_SELECT,
+        LANGUAGE_POPUP = (int)PageDestination.LanguageScene,
+        INVITE_POPUP = (int)PageDestination.MessageCenterScene,
+    }
+
+    public enum EScene {
+        Popup_UnlockLevel = (int)MessageData.DestinationEnum.LEVEL_SELECT,
+    }
 
     public string currentSceneName;
     public string previousSceneName;
@@ -405,6 +418,7 @@ public class SceneManager : MonoBehaviour
             {
                 loadSceneName += LevelDataManager.GetCurrentLevelMap(Main.inst.userInfo.GetLastUnlockedLevel());
             }
+            currentSceneName = loadSceneName;   // the map's number too (FriendPanel reads it)
         }
 
         if (toShowAds == false && miniLoader == null)

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using Utility;
 using System.Xml;
 using System.Linq;
 
@@ -137,6 +136,8 @@ public class AchievementManager
 	/// </summary>
 	public static void SaveAchievementStatus()
 	{
+		if(!_isInit)
+			return;
 		foreach(AbstractAchievement achievement in AchievementList)
 		{
 			// Update progression status.

@@ -78,12 +78,12 @@ namespace GameScene.Utils.Board {
             for (int PathPointer = 0; PathPointer < PathList.Count; PathPointer++) {
                 if (PathList[PathPointer].LayerCubeData[(int)GameScene.Data.Board.LayerType.Layer1] != null) {
                     GameScene.Data.GameObject.Cubes.GenericCube cube = PathList[PathPointer].LayerCubeData[(int)GameScene.Data.Board.LayerType.Layer1];
-                    if ((int)cube.Type >= (int)CubeType.Fish && (int)cube.Type <= (int)CubeType.Banana) {
+                    if ((int)cube.Type >= (int)CubeType.Apple && (int)cube.Type <= (int)CubeType.Mango) {
                         return (int)cube.Type;
                     } else {
                         CubeType selectedType = CubeManager.ChangeBombTypeToNormal(cube.Type);
 
-                        if ((int)selectedType >= (int)CubeType.Fish && (int)selectedType <= (int)CubeType.Banana) {
+                        if ((int)selectedType >= (int)CubeType.Apple && (int)selectedType <= (int)CubeType.Mango) {
                             return (int)selectedType;
                         } else {
                             continue;
@@ -143,12 +143,12 @@ namespace GameScene.Utils.Board {
             string cubeTypeStr = tmpCube.Type.ToString();
 
             if (
-                 ((int)tmpCube.Type < (int)CubeType.SurroundBomb) ||
+                 ((int)tmpCube.Type < (int)CubeType.AppleSurroundBomb) ||
                  ((int)tmpCube.Type > (int)CubeType.ColorBomb)
                 )
             {
                 if (
-                    (currentCubeType >= (int)CubeType.SurroundBomb && currentCubeType <= (int)CubeType.Star) &&
+                    (currentCubeType >= (int)CubeType.AppleSurroundBomb && currentCubeType <= (int)CubeType.MangoSurroundBomb) &&
                     cubeTypeStr.ToLowerInvariant().Contains("colorbomb") == false
                 )
                 {
@@ -186,7 +186,7 @@ namespace GameScene.Utils.Board {
                                     } else {
                                         tmpConfig = CubeManager.inst.cubeConfigList[tmpTile.LayerCubeData[(int)GameScene.Data.Board.LayerType.Layer1].Type];
                                         if (tmpConfig.IsDesBlast && !AllBlastListForCheck.Contains(tmpTile)) {
-                                            if ((int)tmpTile.LayerCubeData[(int)GameScene.Data.Board.LayerType.Layer1].Type <= (int)CubeType.Banana) {
+                                            if ((int)tmpTile.LayerCubeData[(int)GameScene.Data.Board.LayerType.Layer1].Type <= (int)CubeType.Mango) {
                                                 //---------------------------------
                                                 // Add tile that have cube union to NoneScoreList
                                                 //---------------------------------
@@ -455,7 +455,7 @@ namespace GameScene.Utils.Board {
                     cubeType = GetSurroundCubeType(tile.PositionInBoard);
                 }
 
-                if (cubeType >= (int)CubeType.ElectricEel && cubeType <= (int)CubeType.ColorBomb) {
+                if (cubeType >= (int)CubeType.AppleTimeBomb && cubeType <= (int)CubeType.ColorBomb) {
                     cubeType = (int)CubeManager.ChangeBombTypeToNormal((CubeType)cubeType);
                 }
 
@@ -476,7 +476,7 @@ namespace GameScene.Utils.Board {
                                 
                                 if (normalTile.LayerCubeData[(int)GameScene.Data.Board.LayerType.Layer1] != null) {
                                     int _type = (int)normalTile.LayerCubeData[(int)GameScene.Data.Board.LayerType.Layer1].Type;
-                                    if (_type >= (int)CubeType.ElectricEel && _type <= (int)CubeType.ColorBomb) {
+                                    if (_type >= (int)CubeType.AppleTimeBomb && _type <= (int)CubeType.ColorBomb) {
                                         _type = (int)CubeManager.ChangeBombTypeToNormal((CubeType)_type);
                                     }
                                     if (_type == cubeType && !AllBlastListForCheck.Contains(normalTile)) {

@@ -3,13 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using GameScene.Data.GameObject.Cubes;
-using GameScene.GUIs;
 using UnityEngine;
 using GameScene.Data.Board;
-using GameScene.DialogueData;
-using GameScene.GUIs.Board.Dialogue.Dialog;
-using GameScene.XML;
-using GameScene.XML.UserSetting;
 using GameScene.Utils.Board;
 using GameScene.Data.Board.Interface;
 
@@ -42,7 +37,7 @@ namespace GameScene.Utils.Board
 					StartCoroutine(InitializeObstacleDestroyer());
 				else
 				{
-					SFXManager.inst.RemoveAimingFx();
+					SFXManager.inst.RemoveAimingFx(null);
 					ResetPathTileList();
 				}
 				isDestroyObstacleBooster = active;
@@ -422,7 +417,7 @@ namespace GameScene.Utils.Board
 					}
 					GameSceeneManager.inst.Pause();
 				}
-				SFXManager.inst.PlaySwitchCubeFx(tileSecond);
+				SFXManager.inst.PlaySwitchCubeFx(tileSecond, false);
 				AudioManager.inst.PlayBoardSfx(BOARD_SFX.PORTAL_EXECUTE);
 				yield return new WaitForSeconds(0.5f);
 				
@@ -437,13 +432,13 @@ namespace GameScene.Utils.Board
 				if(tileFirst.LayerCubeData[1] != null)
 				{
 					CubeManager.inst.SetAnimState(ANIM_STATE.SWITCH_IN, tileFirst.LayerCubeData[1]);
-					if((int)tileFirst.LayerCubeData[1].Type >= 7 || (int)tileFirst.LayerCubeData[1].Type <= 13)
+					if((int)tileFirst.LayerCubeData[1].Type >= 7 && (int)tileFirst.LayerCubeData[1].Type <= 13)
 						countTimeBombFirst = CubeManager.inst.GetTimeBombCountDown(tileFirst.LayerCubeData[1]);
 				}
 				if(tileSecond.LayerCubeData[1] != null)
 				{
 					CubeManager.inst.SetAnimState(ANIM_STATE.SWITCH_IN, tileSecond.LayerCubeData[1]);
-					if((int)tileSecond.LayerCubeData[1].Type >= 7 || (int)tileSecond.LayerCubeData[1].Type <= 13)
+					if((int)tileSecond.LayerCubeData[1].Type >= 7 && (int)tileSecond.LayerCubeData[1].Type <= 13)
 						countTimeBombSecond = CubeManager.inst.GetTimeBombCountDown(tileSecond.LayerCubeData[1]);
 				}
 

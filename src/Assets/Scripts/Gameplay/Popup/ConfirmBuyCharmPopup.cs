@@ -308,13 +308,13 @@ public class ConfirmBuyCharmPopup : BasePopup
 
     private void CheckSceneStateMessage()
     {
-        List<MessageData> msgDataList = SceneStateManager.GetMessageDataListFromDestination(SceneStateManager.SceneStateType.BoosterExplanationScene);
+        List<MessageData> msgDataList = SceneStateManager.GetMessageDataListFromDestination((int)SceneStateManager.SceneStateType.BoosterExplanationScene);
         if (msgDataList != null && msgDataList.Count > 0)
         {
             Utils.LogWarning("ConfirmBuyCharmPopup.CheckSceneStateMessage() MSG.Count: " + msgDataList.Count);
             foreach (MessageData msg in msgDataList)
             {
-                if (msg.EventType == SceneStateManager.SceneEvent.Close)
+                if (msg.EventType == (int)SceneStateManager.SceneEvent.Close)
                 {
                     Utils.LogWarning("ConfirmBuyCharmPopup.CheckSceneStateMessage() msg.EventType: SceneEvent.Close");
                     PopupManager.inst.DespawnPopup(this, false, false);
@@ -325,7 +325,7 @@ public class ConfirmBuyCharmPopup : BasePopup
                     }
                 }
             }
-            SceneStateManager.ClearMessageDataFromDestination(SceneStateManager.SceneStateType.BoosterExplanationScene);
+            SceneStateManager.ClearMessageDataFromDestination((int)SceneStateManager.SceneStateType.BoosterExplanationScene);
         }
     }
 

@@ -315,13 +315,13 @@ public class CreditPopup : BasePopup
 
     private void CheckSceneStateMessage()
     {
-        List<MessageData> msgDataList = SceneStateManager.GetMessageDataListFromDestination(SceneStateManager.SceneStateType.CreditScene);
+        List<MessageData> msgDataList = SceneStateManager.GetMessageDataListFromDestination((int)SceneStateManager.SceneStateType.CreditScene);
         if (msgDataList != null && msgDataList.Count > 0)
         {
             Utils.LogWarning("CreditPopup.CheckSceneStateMessage() MSG.Count: " + msgDataList.Count);
             foreach (MessageData msg in msgDataList)
             {
-                if (msg.EventType == SceneStateManager.SceneEvent.GotoScene)
+                if (msg.EventType == (int)SceneStateManager.SceneEvent.GotoScene)
                 {
                     
                     if (buttonBack != null)
@@ -346,7 +346,7 @@ public class CreditPopup : BasePopup
                     }
                 }
             }
-            SceneStateManager.ClearMessageDataFromDestination(SceneStateManager.SceneStateType.CreditScene);
+            SceneStateManager.ClearMessageDataFromDestination((int)SceneStateManager.SceneStateType.CreditScene);
         }
     }
 

@@ -89,20 +89,20 @@ public class CongratsBuyCharmPopup : BasePopup
 
     private void CheckSceneStateMessage()
     {
-        List<MessageData> msgDataList = SceneStateManager.GetMessageDataListFromDestination(SceneStateManager.SceneStateType.GetBoosterPopupScene);
+        List<MessageData> msgDataList = SceneStateManager.GetMessageDataListFromDestination((int)SceneStateManager.SceneStateType.GetBoosterPopupScene);
         if (msgDataList != null && msgDataList.Count > 0)
         {
             Utils.LogWarning("CongratsBuyCharmPopup.CheckSceneStateMessage() MSG.Count: " + msgDataList.Count);
             foreach (MessageData msg in msgDataList)
             {
-                if (msg.EventType == SceneStateManager.SceneEvent.Close)
+                if (msg.EventType == (int)SceneStateManager.SceneEvent.Close)
                 {
                     Utils.LogWarning("CongratsBuyCharmPopup.CheckSceneStateMessage() msg.EventType: SceneEvent.Close");
                     PopupManager.inst.DespawnPopup(this, false, false);
                     SceneStateManager.SwitchToPreviousScene();
                 }
             }
-            SceneStateManager.ClearMessageDataFromDestination(SceneStateManager.SceneStateType.BoosterExplanationScene);
+            SceneStateManager.ClearMessageDataFromDestination((int)SceneStateManager.SceneStateType.BoosterExplanationScene);
         }
     }
 

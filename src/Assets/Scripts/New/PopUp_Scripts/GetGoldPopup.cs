@@ -314,7 +314,7 @@ public class GetGoldPopup : BasePopup
 			if ((int)msg.From == (int)MessageManager.MessageDestination.PurchaseUtility)
 			{
 				
-				if (msg.EventType == (int)MessageManager.PurchaseEventType.PurchaseSuccess)
+				if (msg.EventType == (int)PurchaseUtility.PurchaseEventType.PurchaseSuccess)
 				{
 					Debug.LogWarning("GetGoldPopup.Update GetBuyItem: " + msg.Data[0]);
 					PurchaseItemData pid = (PurchaseItemData)msg.Data[1];				
@@ -349,7 +349,7 @@ public class GetGoldPopup : BasePopup
 					Main.inst.StartCoroutine(UpdateGold());	
 					SceneStateManager.SwitchToPreviousScene();	
 				}
-				else if (msg.EventType == (int)MessageManager.PurchaseEventType.PurchaseSuccessGold)
+				else if (msg.EventType == (int)PurchaseUtility.PurchaseEventType.PurchaseSuccessGold)
 				{
 					Debug.LogWarning("GetGoldPopup.Update OrderFulfillmentSuccess: gold=" + msg.Data[0]);
 					int gold = int.Parse(msg.Data[0].ToString());
@@ -358,32 +358,32 @@ public class GetGoldPopup : BasePopup
 					Main.inst.StartCoroutine(UpdateGold());	
 					SceneStateManager.SwitchToPreviousScene();
 				}
-				else if (msg.EventType == (int)MessageManager.PurchaseEventType.OrderFulfillmentFailure)
+				else if (msg.EventType == (int)PurchaseUtility.PurchaseEventType.OrderFulfillmentFailure)
 				{
 					Main.inst.StartCoroutine(UpdateGoldForError(0f));
 					SceneStateManager.SwitchToPreviousScene();					
 				}
-				else if (msg.EventType == (int)MessageManager.PurchaseEventType.PurchaseError)
+				else if (msg.EventType == (int)PurchaseUtility.PurchaseEventType.PurchaseError)
 				{
 					Debug.LogWarning("GetGoldPopup.Update Message PurchaseEventType.PurchaseFail Error " + msg.Data[0].ToString());
 					Main.inst.StartCoroutine(UpdateGoldForError(0f));
 					SceneStateManager.SwitchToPreviousScene();
 				}
-				else if (msg.EventType == (int)MessageManager.PurchaseEventType.PurchaseNotSupport)
+				else if (msg.EventType == (int)PurchaseUtility.PurchaseEventType.PurchaseNotSupport)
 				{
 					Debug.LogWarning("GetGoldPopup.Update Message PurchaseEventType.PurchaseNotSupport Error " + msg.Data[0].ToString());
 
 					Main.inst.StartCoroutine(UpdateGold());	
 					SceneStateManager.SwitchToPreviousScene();
 				}
-				else if (msg.EventType == (int) MessageManager.PurchaseEventType.QueryInventoryFailed)
+				else if (msg.EventType == (int) PurchaseUtility.PurchaseEventType.QueryInventoryFailed)
 				{
 					Debug.LogWarning("GetGoldPopup.Update Message PurchaseEventType.QueryInventoryFailed Error " + msg.Data[0].ToString());
 					
 					Main.inst.StartCoroutine(UpdateGoldForError(0f));
 					SceneStateManager.SwitchToPreviousScene();					
 				}
-				else if (msg.EventType == (int) MessageManager.PurchaseEventType.ConsumeItemFail)
+				else if (msg.EventType == (int) PurchaseUtility.PurchaseEventType.ConsumeItemFail)
 				{
 					Debug.LogWarning("GetGoldPopup.Update Message PurchaseEventType.ConsumeItemFail Error " + msg.Data[0].ToString());
 					
@@ -391,7 +391,7 @@ public class GetGoldPopup : BasePopup
 					SceneStateManager.SwitchToPreviousScene();	
 					goldRunning = false;				
 				}
-				else if (msg.EventType == (int)MessageManager.PurchaseEventType.ReclaimIncompletePurchase)
+				else if (msg.EventType == (int)PurchaseUtility.PurchaseEventType.ReclaimIncompletePurchase)
 				{
 					Debug.LogWarning("GetGoldPopup.Update Message PurchaseEventType.ReclaimIncompletePurchase ");	
 					
@@ -430,12 +430,12 @@ public class GetGoldPopup : BasePopup
 					Main.inst.StartCoroutine(UpdateGold());	
 					SceneStateManager.SwitchToPreviousScene();
 				}
-				else if(msg.EventType == (int)MessageManager.PurchaseEventType.PurchaseCancelled)
+				else if(msg.EventType == (int)PurchaseUtility.PurchaseEventType.PurchaseCancelled)
 				{
 					Debug.LogWarning("GetGoldPopup.Update Message PurchaseEventType.PurchaseCancelled");
 					goldRunning = false;
 				}
-				else if (msg.EventType == (int)MessageManager.PurchaseEventType.NoInternetConnection)
+				else if (msg.EventType == (int)PurchaseUtility.PurchaseEventType.NoInternetConnection)
 				{
 					Debug.LogWarning("GetGoldPopup.Update Message PurchaseEventType.NoInternetConnection");
 

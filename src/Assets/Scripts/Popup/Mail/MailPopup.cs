@@ -90,7 +90,7 @@ public class MailPopup : BasePopup
 				invalidPassports.ForEach( msg => ServerUserManager.inst.serverMessages.messages.Remove(msg) );
 				
 				ServerUserManager.inst.DoPushActivity();
-				ServerUserManager.inst.DoPushRequest(SuccessPushRequestToServer);
+				ServerUserManager.inst.DoPushRequest(SuccessPushRequestToServer, null);
 			}
 
 			loader.transform.localScale = Vector3.zero;
@@ -683,7 +683,7 @@ public class MailPopup : BasePopup
 			
 			ServerUserManager.inst.DeleteFacebookRequest( messageToDestroyList );
 			ServerUserManager.inst.DoPushActivity();
-			ServerUserManager.inst.DoPushRequest(SuccessPushRequestToServer);
+			ServerUserManager.inst.DoPushRequest(SuccessPushRequestToServer, null);
 			
 			if(facebookRequestList.Count > 0)
 			{
@@ -736,7 +736,7 @@ public class MailPopup : BasePopup
 	
 	void CheckSceneStateMessage()
 	{
-		var list = SceneStateManager.GetMessageDataListFromDestination (SceneStateManager.SceneStateType.MessageCenterScene);
+		var list = SceneStateManager.GetMessageDataListFromDestination ((int)SceneStateManager.SceneStateType.MessageCenterScene);
 		
 		if (list != null && list.Count > 0)
 		{
@@ -753,7 +753,7 @@ public class MailPopup : BasePopup
 					SceneStateManager.SwitchToPreviousScene ();
 				}
 			}
-			SceneStateManager.ClearMessageDataFromDestination (SceneStateManager.SceneStateType.MessageCenterScene);
+			SceneStateManager.ClearMessageDataFromDestination ((int)SceneStateManager.SceneStateType.MessageCenterScene);
 		}
 		
 	}

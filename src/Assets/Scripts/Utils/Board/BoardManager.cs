@@ -3,12 +3,9 @@ using System.Linq;
 using GameScene.Data;
 using GameScene.Data.Board;
 using GameScene.Data.Board.Interface;
-using GameScene.Data.Cube;
 using GameScene.Data.GameObject.Cubes;
-using GameScene.Data.LevelData;
 using JsonFx.Json;
 using UnityEngine;
-using LevelData = GameScene.Data.LevelData.LevelData;
 using Random = UnityEngine.Random;
 
 namespace GameScene.Utils.Board
@@ -70,7 +67,7 @@ namespace GameScene.Utils.Board
                                     (NormalBoardTile)boardData.TileList[(int)ctData.Key.y][(int)ctData.Key.x];
 
                                 splitedTile.LayerCubeData[1].Type = ctData.Value;
-                                CheckBombCubeSequence(splitedTile);
+                                CheckBombCubeSequence(splitedTile, -1);
 
                                 CubeManager.inst.DeSpawnCube(splitedTile.LayerCubeData[1]);
                                 CubeManager.inst.SpawnCubeInTile(ctData.Value, splitedTile);
@@ -133,7 +130,7 @@ namespace GameScene.Utils.Board
                                         (NormalBoardTile)boardData.TileList[(int)ctData.Key.y][(int)ctData.Key.x];
 
                                     splitedTile.LayerCubeData[1].Type = ctData.Value;
-                                    CheckBombCubeSequence(splitedTile);
+                                    CheckBombCubeSequence(splitedTile, -1);
 
                                     CubeManager.inst.DeSpawnCube(splitedTile.LayerCubeData[1]);
                                     CubeManager.inst.SpawnCubeInTile(ctData.Value, splitedTile);
@@ -224,7 +221,7 @@ namespace GameScene.Utils.Board
                             continue;
                         if (tileLayerType == TileLayer.Mid)
                         {
-                            if (path.LayerCubeData[(int)TileLayer.Front] == null)
+                            if (path.LayerCubeData[(int)TileLayer.Top] == null)
                             {
                                 CubeConfig cubeProperView =
                                 CubeManager.inst.cubeConfigList[path.LayerCubeData[(int) tileLayerType].Type];
@@ -304,7 +301,7 @@ namespace GameScene.Utils.Board
                         }
                         else
                         {
-                            if (tileLayerType == TileLayer.Front)
+                            if (tileLayerType == TileLayer.Top)
                             {
                                 if (path.LayerCubeData[(int) tileLayerType].Type == CubeType.Cage)
                                 {
@@ -388,7 +385,7 @@ namespace GameScene.Utils.Board
                         Score += totalScore;
                     }
                 }
-                if (Main.inst.currentLevelData.constraint == CONSTRAINT.MOVE)
+                if (Main.inst.currentLevelData.constraint == LevelData.CONSTRAINT.MOVE)
                 {
                     GameConstraint--;
                     MoveUsed++;
@@ -490,7 +487,7 @@ namespace GameScene.Utils.Board
                     continue;
                 if (tileLayerType == TileLayer.Mid)
                 {
-                    if (tile.LayerCubeData[(int)TileLayer.Front] == null)
+                    if (tile.LayerCubeData[(int)TileLayer.Top] == null)
                     {
                         CubeConfig cubeProperView =
                         CubeManager.inst.cubeConfigList[tile.LayerCubeData[(int) tileLayerType].Type];
@@ -561,7 +558,7 @@ namespace GameScene.Utils.Board
                 }
                 else
                 {
-                    if (tileLayerType == TileLayer.Front)
+                    if (tileLayerType == TileLayer.Top)
                     {
                         if (tile.LayerCubeData[(int) tileLayerType].Type == CubeType.Cage)
                         {

@@ -2,8 +2,8 @@ using System;
 using System.Linq;
 using GameScene.Data.GameObject;
 using GameScene.Utils;
-using GameScene.Utils.Log;
 using UnityEngine;
+using MilenorUtility = NestCode.Utility;
 
 public class AskPassportPopup : BasePopup
 {
@@ -239,7 +239,7 @@ public class AskPassportPopup : BasePopup
             {
                 SceneStateManager.SwitchToPreviousScene();
 
-                SceneManager.inst.PushMessageData(new MessageData() { From = (int)GAME_OBJECT_TYPE.POPUP, To = (int)GAME_OBJECT_TYPE.MAP, EventType = (int)POPUP_EVENT.ON_CLOSED_POPUP });
+                SceneManager.inst.PushMessageData(new MessageData() { From = (int)GAME_OBJECT_TYPE.POPUP, To = SceneEnum.LevelSelect, EventType = (int)POPUP_EVENT.ON_CLOSED_POPUP });
                 PopupManager.inst.DespawnPopup(this);
 
                 return true;
@@ -394,7 +394,7 @@ public class AskPassportPopup : BasePopup
                 Main.inst.userInfo.passport = 3 - passport;
                 FlurryCustomEventManager.inst.LogEventWithFurthestLevelNumber("PurchasePassport");
                 AdXUtillity.logEvent("Buy_gate");
-                MessageData msg = new MessageData() { EventType = (int)GAME_EVENT.ON_PURCHASE_PASSPORT, From = (int)GAME_OBJECT_TYPE.UIManager, To = (int) GAME_OBJECT_TYPE.MAP };
+                MessageData msg = new MessageData() { EventType = (int)GAME_EVENT.ON_PURCHASE_PASSPORT, From = (int)GAME_OBJECT_TYPE.UIManager, To = SceneEnum.LevelSelect };
                 SceneManager.inst.PushMessageData(msg);
                 PopupManager.inst.DespawnPopup(this);
 
@@ -405,7 +405,7 @@ public class AskPassportPopup : BasePopup
     }
     private void CheckSceneStateMessage()
     {
-        var msgList = SceneStateManager.GetMessageDataListFromDestination((int)SceneStateManager.SceneStateType.NoTicketScene);
+        var msgList = SceneStateManager.GetMessageDataListFromDestination((int)PageDestination.NoTicketScene);
         if (msgList != null && msgList.Count > 0)
         {
             Utils.LogWarning("NoTicketPopup.CheckSceneStateMessage() MSG.Count: " + msgList.Count);
@@ -418,7 +418,7 @@ public class AskPassportPopup : BasePopup
                     SceneStateManager.SwitchToPreviousScene();
                 }                
             }
-            SceneStateManager.ClearMessageDataFromDestination((int)SceneStateManager.SceneStateType.NoTicketScene);
+            SceneStateManager.ClearMessageDataFromDestination((int)PageDestination.NoTicketScene);
         }
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using GameScene.Utils;
-using GameScene.Utils.Log;
 using UnityEngine;
 //---------------------------------------
 // Base popup class

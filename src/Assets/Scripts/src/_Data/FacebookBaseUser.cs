@@ -97,7 +97,7 @@ public class FacebookBaseUser
             }
 			else if(Pic != null)
 			{
-				GameObject go = tk2dSprite.CreateFromTexture(Pic, tk2dSpriteCollectionSize.ForTk2dCamera(), new Rect(0.0f, 0.0f, Pic.height, Pic.width), new Vector2(0.0f, 0.0f));
+				GameObject go = tk2dSprite.CreateFromTexture(Pic, tk2dSpriteCollectionSize.ForTk2dCamera(), new Rect(0.0f, 0.0f, Pic.width, Pic.height), new Vector2(0.0f, 0.0f));
 				CollectionData = go.GetComponent<tk2dSprite>().Collection;
 				CollectionData.transform.parent = ServerUserManager.inst.transform;
 				CollectionData.name = "fb" + Id;
@@ -115,7 +115,7 @@ public class FacebookBaseUser
 		Pic = texture;
 		Pic.anisoLevel = 0;
 		AttachPicture();
-		UserProfilePicManager.SavePicture("ProfilePic/" + Id + ".jpg", Pic);
+		Main.inst.StartCoroutine(UserProfilePicManager.SavePicture("ProfilePic/" + Id + ".jpg", Pic));
 	}
 
     private IEnumerator LoadImageUrl()
@@ -143,7 +143,7 @@ public class FacebookBaseUser
 				Pic.anisoLevel = 0;
 				AttachPicture();
 				isDone = true;
-				UserProfilePicManager.SavePicture("ProfilePic/" + Id + ".jpg", Pic);
+				Main.inst.StartCoroutine(UserProfilePicManager.SavePicture("ProfilePic/" + Id + ".jpg", Pic));
        		}
         	else
         	{
@@ -179,7 +179,7 @@ public class FacebookBaseUser
 				Pic.anisoLevel = 0;
 				AttachPicture();
 				isDone = true;
-				UserProfilePicManager.SavePicture("ProfilePic/" + Id + ".jpg", Pic);
+				Main.inst.StartCoroutine(UserProfilePicManager.SavePicture("ProfilePic/" + Id + ".jpg", Pic));
        		}
         	else
         	{

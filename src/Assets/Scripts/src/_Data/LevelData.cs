@@ -40,11 +40,18 @@ public class LevelData
 	
 	public enum CONSTRAINT
 	{
-		MoveCount, TimeAttack
+		MoveCount, TimeAttack,
+		Move = MoveCount, MOVE = MoveCount, Moves = MoveCount, HighestMoves = MoveCount
 	};
+	// another name of CONSTRAINT's values (InfoPopup)
+	public static class LEVEL_CONSTRAINT
+	{
+		public const CONSTRAINT Move = CONSTRAINT.MoveCount;
+	}
 	public enum OBJECTIVE
 	{
-		DestroyGel, DropToBottom, ReachScore, DestroyCube
+		DestroyGel, DropToBottom, ReachScore, DestroyCube,
+		TargetJelly = DestroyGel, CollectJelly = DestroyGel, DestroyGelato = DestroyGel, LetItSand = DestroyGel
 	};
 	public enum TARGET_TYPE
 	{
@@ -66,4 +73,28 @@ public class LevelData
 		CrossColor,
 		DoubleColor
 	};
+}
+
+// other names of LevelData's objective and constraint values, as the popups use them
+public static class LevelObjectiveDef
+{
+	public const LevelData.OBJECTIVE JELLY = LevelData.OBJECTIVE.DestroyGel;
+}
+
+public static class LevelConstraintDef
+{
+	public const LevelData.CONSTRAINT NUM_OF_MOVES = LevelData.CONSTRAINT.MoveCount;
+}
+
+public static class LevelConstraint
+{
+	public const LevelData.CONSTRAINT Move = LevelData.CONSTRAINT.MoveCount;
+}
+
+public static class GameConstants
+{
+	public static class ConstraintType
+	{
+		public const LevelData.CONSTRAINT NUM_MOVES = LevelData.CONSTRAINT.MoveCount;
+	}
 }

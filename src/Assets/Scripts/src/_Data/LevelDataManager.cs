@@ -25,7 +25,7 @@ public class LevelDataManager {
 		else
 		{
 			string xmlAppBundle = XML.LoadAppBundleXML("LevelData/ChapterData.xml");
-			if (xmlAppBundle != null)
+			if (!string.IsNullOrEmpty(xmlAppBundle))
 			{
                 chapterData = XML.DeserializeObject(xmlAppBundle, "ChapterData") as ChapterData;
 			}
@@ -52,7 +52,7 @@ public class LevelDataManager {
 	{
 		string xml = XML.SerializeObject(levelDatas[id], "LevelData");
 		
-		XML.CreateUserXML("LevelData/Level" + (id + 1) + ".xml", xml);
+		XML.CreateUserXML("LevelData/Level" + id + ".xml", xml);
 	}
 	
 	public static LevelData LoadLevel(int id)
@@ -98,9 +98,9 @@ public class LevelDataManager {
 	{
 		for(int i = 1; i <= levelCount; ++i)
 		{
-			if (levelDatas[i - 1] == null)
+			if (!levelDatas.ContainsKey(i) || levelDatas[i] == null)
 			{
-				levelDatas[i - 1] = new LevelData();
+				levelDatas[i] = new LevelData();
 			}
 			levelDatas[i].DebugGenerateDefault(i);
 		}
@@ -108,7 +108,7 @@ public class LevelDataManager {
 	
 	public static LevelData ResetLevelToDefault(int id)
 	{
-		string xmlAppBundle = XML.LoadAppBundleXML("LevelData/Level" + (id + 1) + ".xml");
+		string xmlAppBundle = XML.LoadAppBundleXML("LevelData/Level" + id + ".xml");
 		
 		if (xmlAppBundle != string.Empty)
 		{

@@ -2,6 +2,7 @@ public enum ActivityType
 {
 	finishLevel = 0,
 	unlockLevel = 1,
+	unlockedLevel = unlockLevel,
 	unlockChapter = 2,
 	unlockGate = 3,
 	buyCharm = 4,
@@ -25,6 +26,7 @@ public enum BoosterTypeDef
 	FreezeTime = 11,
 	MoreHeartSlots = 12,
 	PaintOneFruit = 13,
+	None = NoBooster,
 }
 
 public enum CLICK_STATE
@@ -49,6 +51,10 @@ public enum ICE_FX_TYPE
 {
 	ICE_CAGE = 0,
 	ICE_MAKER = 1,
+	BREAK_CAGE = ICE_CAGE,
+	CAGE_BLAST = ICE_CAGE,
+	COVERED_CAGE = ICE_CAGE,
+	BREAK_ICE = ICE_MAKER,
 }
 
 public enum PARTICLE_FX_TYPE
@@ -63,6 +69,12 @@ public enum SPRITE_FX_TYPE
 	BOOMWHITE = 1,
 	BOOMPARTICLE = 2,
 	BOOMTIMEBOMB = 3,
+	FX_FLAKE = BOOMWHITE,
+	FX_POP = BOOM,
+	FX_EXPLOISON = BOOMPARTICLE,
+	DIRT_HIT = BOOM,
+	BOOM_FX_MASK = BOOMWHITE,
+	SWORD_HIT = BOOM,
 }
 
 public enum STREAK_FX_TYPE
@@ -74,11 +86,22 @@ public enum STREAK_FX_TYPE
 	GRANDCROSS = 4,
 	LARGESURROUNDBOMB = 5,
 	TIMESURROUNDBOMB = 6,
+	HORIZONTAL = HORISONTAL,
+	HORIZON = HORISONTAL,
+	COLOR_BOMB = COLOR,
+	COLORBOMB = COLOR,
+	CROSS_ALL = SURROUND,
+	ROUND = SURROUND,
+	STREAK_2 = SURROUND,
+	GRAND_CROSS_ALL = GRANDCROSS,
+	GRAND_CROSS_COL_ROW = LARGESURROUNDBOMB,
 }
 
 public enum TEXT_FX_TYPE
 {
 	WHAT = 0,
+	SCORE = WHAT,
+	STAR_POP_OUT = WHAT,
 }
 
 public enum TRANS_TYPE
@@ -177,6 +200,7 @@ public enum TutorialAnimPositionType
 	BottomLeft = 0,
 	Center = 1,
 	TopLeft = 2,
+	Others = BottomLeft,
 }
 
 public enum TutorialAnimSpriteType
@@ -209,12 +233,14 @@ public enum TutorialAnimType
 	Popup = 0,
 	Sprite = 1,
 	Hint = 2,
+	Info = Popup,
 }
 
 public enum TutorialPhaseType
 {
 	Instruction = 0,
 	Quest = 1,
+	Info = Instruction,
 }
 
 namespace RewardTypeSet
@@ -227,5 +253,6 @@ namespace RewardTypeSet
 	public enum RewardType
 	{
 		GOLD = 0,
+		Gold = GOLD,
 	}
 }

@@ -3,12 +3,7 @@ using UnityEngine;
 using GameScene.Data.Board;
 using GameScene.Data.GameObject.Cubes;
 using GameScene.Data.Board.Interface;
-using GameScene.Data.Board.BoardControl;
-using GameScene.GameObject.Cube;
-using GameScene.Manager;
 using GameScene.Data;
-using GameScene.Utils.Factory;
-using GameScene.Data.GameObject.Manager;
 
 namespace GameScene.Utils.Board
 {
@@ -166,13 +161,13 @@ namespace GameScene.Utils.Board
 
             CubeType cube1 = PathList[0].LayerCubeData[1].Type;
             CubeType cube2 = PathList[1].LayerCubeData[1].Type;
-            if (cube1 >= CubeType.NormalBomb && cube1 <= CubeType.LargeRectBomb1x3)
+            if (cube1 >= CubeType.AppleHBomb && cube1 <= CubeType.MangoSurroundBomb)
             {
-                if (cube2 >= CubeType.NormalBomb && cube2 <= CubeType.LargeRectBomb1x3)
+                if (cube2 >= CubeType.AppleHBomb && cube2 <= CubeType.MangoSurroundBomb)
                 {
                     CheckBombCubeCombineSequence((NormalBoardTile)PathList[1], CubeType.CrossBomb);
                 }
-                else if (cube2 >= CubeType.CrossBomb && cube2 <= CubeType.GrandCross1_3)
+                else if (cube2 >= CubeType.CrossBomb && cube2 <= CubeType.GrandCross)
                 {
                     CheckBombCubeCombineSequence((NormalBoardTile)PathList[1], CubeType.GrandCross);
                 }
@@ -181,9 +176,9 @@ namespace GameScene.Utils.Board
                     CheckBombCubeCombineSequence((NormalBoardTile)PathList[1], CubeType.CrossColor);
                 }
             }
-            else if (cube1 >= CubeType.CrossBomb && cube1 <= CubeType.GrandCross1_3)
+            else if (cube1 >= CubeType.CrossBomb && cube1 <= CubeType.GrandCross)
             {
-                if (cube2 >= CubeType.CrossBomb && cube2 <= CubeType.GrandCross1_3)
+                if (cube2 >= CubeType.CrossBomb && cube2 <= CubeType.GrandCross)
                 {
                     CheckBombCubeCombineSequence((NormalBoardTile)PathList[1], CubeType.LargeSurroundBomb);
                 }
@@ -191,14 +186,14 @@ namespace GameScene.Utils.Board
                 {
                     CheckBombCubeCombineSequence((NormalBoardTile)PathList[1], CubeType.DoubleColor);
                 }
-                else if (cube2 >= CubeType.NormalBomb && cube2 <= CubeType.LargeRectBomb1x3)
+                else if (cube2 >= CubeType.AppleHBomb && cube2 <= CubeType.MangoSurroundBomb)
                 {
                     CheckBombCubeCombineSequence((NormalBoardTile)PathList[1], CubeType.GrandCross);
                 }
             }
             else if (cube1 == CubeType.ColorBomb)
             {
-                if (cube2 >= CubeType.CrossBomb && cube2 <= CubeType.GrandCross1_3)
+                if (cube2 >= CubeType.CrossBomb && cube2 <= CubeType.GrandCross)
                 {
                     CheckBombCubeCombineSequence((NormalBoardTile)PathList[1], CubeType.DoubleColor);
                 }
@@ -206,7 +201,7 @@ namespace GameScene.Utils.Board
                 {
                     CheckBombCubeCombineSequence((NormalBoardTile)PathList[1], CubeType.ScreenBomb);
                 }
-                else if (cube2 >= CubeType.NormalBomb && cube2 <= CubeType.LargeRectBomb1x3)
+                else if (cube2 >= CubeType.AppleHBomb && cube2 <= CubeType.MangoSurroundBomb)
                 {
                     CheckBombCubeCombineSequence((NormalBoardTile)PathList[1], CubeType.CrossColor);
                 }
@@ -228,8 +223,8 @@ namespace GameScene.Utils.Board
             {
                 CubeType cube1 = PathList[0].LayerCubeData[1].Type;
                 CubeType cube2 = PathList[1].LayerCubeData[1].Type;
-                if (cube1 >= CubeType.NormalBomb && cube1 <= CubeType.LargeRectBomb1x3Rotation &&
-                cube2 >= CubeType.NormalBomb && cube2 <= CubeType.LargeRectBomb1x3Rotation)
+                if (cube1 >= CubeType.AppleHBomb && cube1 <= CubeType.GrandCross &&
+                cube2 >= CubeType.AppleHBomb && cube2 <= CubeType.GrandCross)
                 {
                     return true;
                 }
@@ -263,7 +258,7 @@ namespace GameScene.Utils.Board
 
                             if (cube != null && cube.SceneObject != null)
                             {
-                                Transition tans = ((GameScene.GameObject.BaseObject)cube.SceneObject).GetComponent<Transition>();
+                                Transition tans = cube.SceneObject.GetComponent<Transition>();
 
                                 if (AnimationDriver.IsMoving(tans))
                                 {

@@ -1,10 +1,8 @@
 using UnityEngine;
 using System.Linq;
 using System;
-using GameScene.Utils.Managers;
 using GameScene;
 using GameScene.Utils.Board;
-using GameScene.Utils.Events;
 
 public class FailConfirmPopup : BasePopup {
 

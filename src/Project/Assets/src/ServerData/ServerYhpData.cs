@@ -144,3 +144,13 @@ public class ServerRegistrationID : IJsonSerializable {
 		return tmp;
 	}
 }
+
+public class GooglePurchaseChecking : IJsonSerializable {
+	public int userItemId;
+	public string productId;
+	public string purchaseToken;
+
+	public string ToJson() {
+		return JsonFx.Json.JsonWriter.Serialize(this);
+	}
+}

@@ -445,9 +445,9 @@ namespace GameScene.Utils.Board
                     tmpTile.disableCollision();
                     if (tmpTile.LayerCubeData[1] != null)
                     {
-                        var cubeType = CubeType.Empty;
+                        var cubeType = (CubeType)(-1);
                         cubeType = tmpTile.LayerCubeData[1].Type;
-                        if (cubeType >= CubeType.BombH && cubeType <= CubeType.TimeBomb3x3)
+                        if (cubeType >= CubeType.AppleTimeBomb && cubeType <= CubeType.MangoTimeBomb)
                         {
                             countTimeBomb[tmpTile.PositionInBoard] =
                                 CubeManager.inst.GetTimeBombCountDown(tmpTile.LayerCubeData[1]);

@@ -83,6 +83,12 @@ public class FacebookHelper : ISocialHelper
 			
 			bool isSuccess = !string.IsNullOrEmpty(result.Text) && string.IsNullOrEmpty(result.Error);
 			
+			if (!isSuccess)
+			{
+				callback(false, null);
+				return;
+			}
+			
 			object obj = Json.Deserialize(result.Text);
 			var dictionaryResult = obj as Dictionary<string, object>;
 			FriendDataList friends = new FriendDataList();

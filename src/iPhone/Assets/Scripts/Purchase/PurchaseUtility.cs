@@ -95,7 +95,7 @@ public class PurchaseUtility
     /// <value>
     /// The android distribution channel.
     /// </value>
-    public static DistributionChanel AndroidDistributionChannel { get; set; }
+    public static DistributionChanel AndroidDistributionChannel { get; set; } = DistributionChanel.GooglePlay; // the game ships on Google Play
 
     /// <summary>
     /// The message dictionary.
@@ -182,7 +182,7 @@ public class PurchaseUtility
         OrderFulfillmentSuccess = 12,
 
         /// Purchase initiated
-        PurchaseInitiated = 13
+        PurchaseInitiated = 13, PurchaseSuccessGold = OrderFulfillmentSuccess, OrderFulfillmentFailure = 14, PurchaseError = PurchaseFail
     }
 
     /// <summary>
@@ -562,12 +562,6 @@ public class PurchaseUtility
                 EtceteraAndroidManager.alertButtonClickedEvent += onEtceteraInAppNotSupportOkPressed;
                 EtceteraAndroid.showAlert(Localization.res.PurchaseNoGoogleAccountText, Localization.res.PurchaseNoGoogleAccountDetail, Localization.res.OK);
             }
-        }
-
-        if (_isDebug)
-        {
-            Utils.LogWarning("PurchaseUtility.PurchaseItem() Debug Purchase");
-            SendDebugResult(item);
         }
     }
 

@@ -61,7 +61,7 @@ public class BriefMessagePopup : BasePopup {
             {
                 To = (int)SceneStateManager.SceneStateType.CommonSprite,
                 From = (int)SceneStateManager.SceneStateType.GameScene,
-                EventType = (int)GameScene.GameSceeneStateMessageEventType.BeginWin
+                EventType = (int)BaseScene.MessageEventType.READY
             };
 
             SceneManager.inst.PushMessageData(msg);
@@ -105,7 +105,7 @@ public class BriefMessagePopup : BasePopup {
             {
                 To = (int)SceneStateManager.SceneStateType.CommonSprite,
                 From = (int)SceneStateManager.SceneStateType.GameScene,
-                EventType = (int)GameScene.GameSceeneStateMessageEventType.BeginWin
+                EventType = (int)BaseScene.MessageEventType.READY
             };
 
             SceneManager.inst.PushMessageData(msg);

@@ -197,7 +197,7 @@ public class SFXManager : MonoBehaviour {
 				continue;
 			if (!streak.FindChild ("Boom").GetComponent<tk2dAnimatedSprite>().IsPlaying("run")) {
 				if ((streak.FindChild("Streak1") != null) && (streak.FindChild("Streak1").FindChild("Sprite").animation.isPlaying)) {
-					break;
+					continue;
 				}
 				desStreaks.Add(streak);
 				streakFxPool.Despawn(streak);
@@ -414,7 +414,7 @@ public class SFXManager : MonoBehaviour {
 		Transform t = streakFxPrefabs[(int)type];
 		int index = (int)type;
 		if (type == STREAK_FX_TYPE.COLOR) {
-			index = 2;
+			index = (int)STREAK_FX_TYPE.COLOR;
 		}
 		if (!streakCheck.Contains((int)index)) {
 			streakCheck.Add((int)index);
@@ -572,8 +572,8 @@ public class SFXManager : MonoBehaviour {
 		}
 		int type = startPortal ? 0 : 1;
 		Transform t = switchCubeFxPrefabs[type];
-		if (!switchCheck.Contains(0)) {
-			switchCheck.Add(0);
+		if (!switchCheck.Contains(type)) {
+			switchCheck.Add(type);
 			PrefabPool prefabPool = new PrefabPool(t);
 			switchFxPool.CreatePrefabPool(prefabPool);
 		}

@@ -7,8 +7,6 @@ using GameScene.Data.GameObject.Cubes;
 using GameScene.Data.GameObject.Portal;
 using System.Collections;
 using GameScene.Data.Board.Interface;
-using GameScene.UI.Menu.Domain;
-using DG.Tweening;
 
 namespace GameScene.Utils.Board
 {
@@ -30,7 +28,7 @@ namespace GameScene.Utils.Board
 			int filledCount = 0;
 			bool isAllYellowIce = false;
 
-			if ((firstType >= CubeType.DiscoBomb) || (firstNode.LayerCubeData[0] != null))
+			if ((firstType >= CubeType.ColorBomb) || (firstNode.LayerCubeData[0] != null))
 			{
 				return null;
 			}
@@ -54,11 +52,11 @@ namespace GameScene.Utils.Board
 									tmpCubeType = tmpNode.LayerCubeData[1].Type;
 
 									//User Behaviour matching type with bomb
-									if (firstType >= CubeType.StripedV && firstType <= CubeType.ColorBomb)
+									if (firstType >= CubeType.AppleHBomb && firstType <= CubeType.ColorBomb)
 									{
 										if (outHintList.Count == 1)
 										{
-											if (tmpCubeType >= CubeType.StripedV && tmpCubeType <= CubeType.ColorBomb)
+											if (tmpCubeType >= CubeType.AppleHBomb && tmpCubeType <= CubeType.ColorBomb)
 											{
 												outHintCompareList.Add(tmpNode);
 												outHintList.Add(tmpNode);
@@ -84,7 +82,7 @@ namespace GameScene.Utils.Board
 													outHintList.Add(tmpNode);
 													continue;
 												}
-												else if (tmpCubeType >= CubeType.StripedH && tmpCubeType <= CubeType.DiscoBomb)
+												else if (tmpCubeType >= CubeType.AppleHBomb && tmpCubeType <= CubeType.ColorBomb)
 												{
 													if (CubeManager.CheckBombSameType(tmpCubeType, firstType))
 													{
@@ -105,7 +103,7 @@ namespace GameScene.Utils.Board
 											outHintList.Add(tmpNode);
 											continue;
 										}
-										else if (tmpCubeType >= CubeType.StripedH && tmpCubeType <= CubeType.DiscoBomb)
+										else if (tmpCubeType >= CubeType.AppleHBomb && tmpCubeType <= CubeType.ColorBomb)
 										{
 											if (CubeManager.CheckBombSameType(tmpCubeType, firstType))
 											{
@@ -169,7 +167,7 @@ namespace GameScene.Utils.Board
 												outHintList.Add(tmpNode);
 											}
 										}
-										else if (tmpCubeType >= CubeType.StripedH && tmpCubeType <= CubeType.DiscoBomb)
+										else if (tmpCubeType >= CubeType.AppleHBomb && tmpCubeType <= CubeType.ColorBomb)
 										{
 											if (outHintList.Contains(tmpNode) == false && CubeManager.CheckBombSameType(tmpCubeType, firstType))
 											{
@@ -447,7 +445,7 @@ namespace GameScene.Utils.Board
 		void GenerateBoardTranformInScene()
 		{
 
-			Transform parentTransform = GameObject.Find("1_BoardTile").transform;
+			Transform parentTransform = UnityEngine.GameObject.Find("1_BoardTile").transform;
 			if (tilePool == null)
 			{
 				tilePool = PoolManager.Pools["TilePool"];
@@ -683,7 +681,7 @@ namespace GameScene.Utils.Board
 											currentHintCount = 0;
 
 											AddMoveMentRangeStatus(boardData.TileList[boardPosY][boardPosX].LayerCubeData[1], currentNormalTile.PositionInBoard.x,
-												((NormalBoardTile)upTile).PositionInBoard.x, currentNormalTile.PositionInBoard.y, ((NormalBoardTile)upTile).PositionInBoard.y);
+												((NormalBoardTile)upTile).PositionInBoard.x, currentNormalTile.PositionInBoard.y, ((NormalBoardTile)upTile).PositionInBoard.y, false);
 										}
 									}
 								}

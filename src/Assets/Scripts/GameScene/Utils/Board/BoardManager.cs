@@ -2,27 +2,7 @@ using System;
 using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
-using GameScene.Sound;
-using GameScene.Model;
-using GameScene.Events;
-using GameScene.Obstables;
-using DG.Tweening;
-using GameScene.Constants;
-using GameScene.Heplers;
 using GameScene.Data.Board;
-using GameScene.Data.User;
-using GameScene.Resource;
-using GameScene.Data.Event;
-using GameScene.Data.Model;
-using GameScene.Data.Mission;
-using GameScene.Utils.Mission;
-using GameScene.Utils.UI;
-using GameScene.Utils.Social;
-using GameScene.Data.LocalNotification;
-using GameScene.Model.Manager;
-using GameScene.Utils.User;
-using GameScene.Data.Ranking;
-using GameScene.Data.Board.Commands;
 using GameScene.Data.Board.Interface;
 
 namespace GameScene.Utils.Board
@@ -48,7 +28,7 @@ namespace GameScene.Utils.Board
                         var CubeData = (int)BombSequence.Type;
                         if (BombSequence.IsPlayOriginTileEffectDone == false)
                         {
-                            if (CubeData >= (int)CubeType.HBomb)
+                            if (CubeData >= (int)CubeType.AppleHBomb)
                             {
                                 var _tile = (NormalBoardTile)BombSequence.OriginateTile;
                                 var _tileObject = _tile.TileSceneObject;
@@ -154,7 +134,7 @@ namespace GameScene.Utils.Board
                                         if (tile.LayerCubeData[(int)TileLayer.Mid] != null)
                                         {
                                             var _type = (int)tile.LayerCubeData[(int)TileLayer.Mid].Type;
-                                            if (_type == (int)CubeType.CrackedIceCube || _type == (int)CubeType.CrackedIceMaker)
+                                            if (_type == (int)CubeType.IceMaker || _type == (int)CubeType.CrackedIceMaker)
                                             {
                                                 SFXManager.inst.PlaySpriteFX(SPRITE_FX_TYPE.FX_FLAKE, t.position.x, t.position.y);
                                                 if (tile.LayerCubeData[(int)TileLayer.Mid].Type == CubeType.CrackedIceMaker)
@@ -163,7 +143,7 @@ namespace GameScene.Utils.Board
                                                     AudioManager.inst.PlayBoardSfx(BOARD_SFX.FLAKE_CRACK);
                                                 }
                                             }
-                                            else if (_type >= (int)CubeType.Cracker)
+                                            else if (_type >= (int)CubeType.AppleTimeBomb)
                                             {
                                                 SFXManager.inst.PlaySpriteFX(SPRITE_FX_TYPE.FX_POP, t.position.x, t.position.y);
                                             }
@@ -193,14 +173,14 @@ namespace GameScene.Utils.Board
                                             if (!_destroyTileList.Contains(tile))
                                             {
                                                 var cubesType = (int)tile.LayerCubeData[(int)TileLayer.Mid].Type;
-                                                if (tile.LayerCubeData[(int)TileLayer.Down] == null || CubeData == (int)CubeType.CrossColor)
+                                                if (tile.LayerCubeData[(int)TileLayer.Top] == null || CubeData == (int)CubeType.CrossColor)
                                                 {
                                                     if (tile.LayerCubeData[(int)layer].Type == CubeType.Chocolate)
                                                     {
                                                         this.isSpawnChocolateNextTurn = false;
                                                         this.chocolateMakerCount = 1;
                                                     }
-                                                    if (cubesType >= (int)CubeType.Cracker)
+                                                    if (cubesType >= (int)CubeType.AppleTimeBomb)
                                                     {
                                                         if (isNotNull)
                                                         {
@@ -261,7 +241,7 @@ namespace GameScene.Utils.Board
                                                             }
                                                         }
                                                     }
-                                                    else if (cubesType < (int)CubeType.Cracker)
+                                                    else if (cubesType < (int)CubeType.AppleTimeBomb)
                                                     {
                                                         if (isNotNull)
                                                         {
@@ -282,11 +262,11 @@ namespace GameScene.Utils.Board
                                         }
                                         else
                                         {
-                                            if (tile.LayerCubeData[(int)TileLayer.Mid] != null && tile.LayerCubeData[(int)TileLayer.Mid].Type >= CubeType.Bee && tile.LayerCubeData[(int)TileLayer.Mid].Type <= CubeType.Bee4)
+                                            if (tile.LayerCubeData[(int)TileLayer.Mid] != null && tile.LayerCubeData[(int)TileLayer.Mid].Type >= CubeType.Block && tile.LayerCubeData[(int)TileLayer.Mid].Type <= CubeType.Block4)
                                             {
                                                 continue;
                                             }
-                                            if ((int)layer == (int)TileLayer.Down && tile.LayerCubeData[(int)layer].Type == CubeType.Cage && isNotNull)
+                                            if ((int)layer == (int)TileLayer.Top && tile.LayerCubeData[(int)layer].Type == CubeType.Cage && isNotNull)
                                             {
                                                 Transform t = tile.TileSceneObject.transform;
                                                 SFXManager.inst.PlayIceBreak(ICE_FX_TYPE.BREAK_CAGE, t.position.x, t.position.y);
@@ -313,7 +293,7 @@ namespace GameScene.Utils.Board
                                         if (tile.LayerCubeData[(int)TileLayer.Mid] != null)
                                         {
                                             var _type = (int)tile.LayerCubeData[(int)TileLayer.Mid].Type;
-                                            if (_type == (int)CubeType.CrackedIceCube || _type == (int)CubeType.CrackedIceMaker)
+                                            if (_type == (int)CubeType.IceMaker || _type == (int)CubeType.CrackedIceMaker)
                                             {
                                                 SFXManager.inst.PlaySpriteFX(SPRITE_FX_TYPE.FX_FLAKE, t.position.x, t.position.y);
                                                 if (tile.LayerCubeData[(int)TileLayer.Mid].Type == CubeType.CrackedIceMaker)
@@ -323,7 +303,7 @@ namespace GameScene.Utils.Board
                                                 }
 
                                             }
-                                            else if (_type >= (int)CubeType.Cracker)
+                                            else if (_type >= (int)CubeType.AppleTimeBomb)
                                             {
                                                 SFXManager.inst.PlaySpriteFX(SPRITE_FX_TYPE.FX_POP, t.position.x, t.position.y);
                                             }
@@ -343,7 +323,7 @@ namespace GameScene.Utils.Board
                                                 this.isSpawnChocolateNextTurn = false;
                                                 this.chocolateMakerCount = 1;
                                             }
-                                            if ((int)layer == (int)TileLayer.Down && tile.LayerCubeData[(int)layer].Type == CubeType.Cage)
+                                            if ((int)layer == (int)TileLayer.Top && tile.LayerCubeData[(int)layer].Type == CubeType.Cage)
                                             {
                                                 SFXManager.inst.PlayIceBreak(ICE_FX_TYPE.BREAK_CAGE, t.position.x, t.position.y);
                                                 AudioManager.inst.PlayBoardSfx(BOARD_SFX.FLAKE_CRACK);
@@ -384,7 +364,7 @@ namespace GameScene.Utils.Board
                         var CubeData = (int)BombSequence.Type;
                         if (BombSequence.IsPlayOriginTileEffectDone == false)
                         {
-                            if (CubeData >= (int)CubeType.HBomb)
+                            if (CubeData >= (int)CubeType.AppleHBomb)
                             {
                                 var _tile = (NormalBoardTile)BombSequence.OriginateTile;
                                 var _tileObject = _tile.TileSceneObject;
@@ -457,7 +437,7 @@ namespace GameScene.Utils.Board
                                     if (tile.LayerCubeData[(int)TileLayer.Mid] != null)
                                     {
                                         var _type = (int)tile.LayerCubeData[(int)TileLayer.Mid].Type;
-                                        if (_type == (int)CubeType.CrackedIceCube || _type == (int)CubeType.CrackedIceMaker)
+                                        if (_type == (int)CubeType.IceMaker || _type == (int)CubeType.CrackedIceMaker)
                                         {
                                             SFXManager.inst.PlaySpriteFX(SPRITE_FX_TYPE.FX_FLAKE, t.position.x, t.position.y);
                                             if (tile.LayerCubeData[(int)TileLayer.Mid].Type == CubeType.CrackedIceMaker)
@@ -466,7 +446,7 @@ namespace GameScene.Utils.Board
                                                 AudioManager.inst.PlayBoardSfx(BOARD_SFX.FLAKE_CRACK);
                                             }
                                         }
-                                        else if (_type >= (int)CubeType.Cracker)
+                                        else if (_type >= (int)CubeType.AppleTimeBomb)
                                         {
                                             SFXManager.inst.PlaySpriteFX(SPRITE_FX_TYPE.FX_POP, t.position.x, t.position.y);
                                         }
@@ -497,14 +477,14 @@ namespace GameScene.Utils.Board
                                         if (!_destroyTileList.Contains(tile))
                                         {
                                             var cubesType = (int)tile.LayerCubeData[(int)TileLayer.Mid].Type;
-                                            if (tile.LayerCubeData[(int)TileLayer.Down] == null)
+                                            if (tile.LayerCubeData[(int)TileLayer.Top] == null)
                                             {
                                                 if (tile.LayerCubeData[(int)layer].Type == CubeType.Chocolate)
                                                 {
                                                     this.isSpawnChocolateNextTurn = false;
                                                     this.chocolateMakerCount = 1;
                                                 }
-                                                if (cubesType >= (int)CubeType.Cracker)
+                                                if (cubesType >= (int)CubeType.AppleTimeBomb)
                                                 {
                                                     if (isNotNull)
                                                     {
@@ -565,7 +545,7 @@ namespace GameScene.Utils.Board
                                                         }
                                                     }
                                                 }
-                                                else if (cubesType < (int)CubeType.Cracker)
+                                                else if (cubesType < (int)CubeType.AppleTimeBomb)
                                                 {
                                                     if (isNotNull)
                                                     {
@@ -592,11 +572,11 @@ namespace GameScene.Utils.Board
                                     }
                                     else
                                     {
-                                        if (tile.LayerCubeData[(int)TileLayer.Mid] != null && tile.LayerCubeData[(int)TileLayer.Mid].Type >= CubeType.Bee && tile.LayerCubeData[(int)TileLayer.Mid].Type <= CubeType.Bee4)
+                                        if (tile.LayerCubeData[(int)TileLayer.Mid] != null && tile.LayerCubeData[(int)TileLayer.Mid].Type >= CubeType.Block && tile.LayerCubeData[(int)TileLayer.Mid].Type <= CubeType.Block4)
                                         {
                                             continue;
                                         }
-                                        if ((int)layer == (int)TileLayer.Down && tile.LayerCubeData[(int)layer].Type == CubeType.Cage && isNotNull)
+                                        if ((int)layer == (int)TileLayer.Top && tile.LayerCubeData[(int)layer].Type == CubeType.Cage && isNotNull)
                                         {
                                             Transform t = tile.TileSceneObject.transform;
                                             SFXManager.inst.PlayIceBreak(ICE_FX_TYPE.BREAK_CAGE, t.position.x, t.position.y);
@@ -622,7 +602,7 @@ namespace GameScene.Utils.Board
                                     if (tile.LayerCubeData[(int)TileLayer.Mid] != null)
                                     {
                                         var _type = (int)tile.LayerCubeData[(int)TileLayer.Mid].Type;
-                                        if (_type == (int)CubeType.CrackedIceCube || _type == (int)CubeType.CrackedIceMaker)
+                                        if (_type == (int)CubeType.IceMaker || _type == (int)CubeType.CrackedIceMaker)
                                         {
                                             SFXManager.inst.PlaySpriteFX(SPRITE_FX_TYPE.FX_FLAKE, t.position.x, t.position.y);
                                             if (tile.LayerCubeData[(int)TileLayer.Mid].Type == CubeType.CrackedIceMaker)
@@ -632,7 +612,7 @@ namespace GameScene.Utils.Board
                                             }
 
                                         }
-                                        else if (_type >= (int)CubeType.Cracker)
+                                        else if (_type >= (int)CubeType.AppleTimeBomb)
                                         {
                                             SFXManager.inst.PlaySpriteFX(SPRITE_FX_TYPE.FX_POP, t.position.x, t.position.y);
                                         }
@@ -651,7 +631,7 @@ namespace GameScene.Utils.Board
                                             this.isSpawnChocolateNextTurn = false;
                                             this.chocolateMakerCount = 1;
                                         }
-                                        if ((int)layer == (int)TileLayer.Down && tile.LayerCubeData[(int)layer].Type == CubeType.Cage)
+                                        if ((int)layer == (int)TileLayer.Top && tile.LayerCubeData[(int)layer].Type == CubeType.Cage)
                                         {
                                             SFXManager.inst.PlayIceBreak(ICE_FX_TYPE.BREAK_CAGE, t.position.x, t.position.y);
                                             AudioManager.inst.PlayBoardSfx(BOARD_SFX.FLAKE_CRACK);

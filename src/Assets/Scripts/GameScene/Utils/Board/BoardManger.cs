@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using GameScene.Data.Board;
 using GameScene.Data.Board.Interface;
 using GameScene.Data.GameObject.Cubes;
-using GameScene.Data.Level;
-using GameScene.Managers;
 using UnityEngine;
 
 namespace GameScene.Utils.Board
@@ -40,11 +38,11 @@ namespace GameScene.Utils.Board
 						{
 							NormalBoardTile tile = (NormalBoardTile)boardData.TileList[y][x];
 							GenericCube midLayerCube = tile.LayerCubeData[1];
-							if (midLayerCube == null || midLayerCube.Type > CubeType.BLUE_COLORBACKPACK)
+							if (midLayerCube == null || midLayerCube.Type > CubeType.MangoSurroundBomb)
 							{
 								continue;
 							}
-							if (midLayerCube.Type < CubeType.BLACK_B_FACEBOOK_NO1 || midLayerCube.Type > CubeType.BLACK_B_COMIC_NO3)
+							if (midLayerCube.Type < CubeType.AppleTimeBomb || midLayerCube.Type > CubeType.MangoTimeBomb)
 							{
 								if (tile.LayerCubeData[0] == null)
 								{
@@ -73,11 +71,11 @@ namespace GameScene.Utils.Board
 					{
 						NormalBoardTile tile = (NormalBoardTile)boardData.TileList[(int)pos.y][(int)pos.x];
 						GenericCube midLayerCube = tile.LayerCubeData[1];
-						if (midLayerCube.Type >= CubeType.FACEBOOK_NO1 && midLayerCube.Type <= CubeType.BLUE_COLORBACKPACK)
+						if (midLayerCube.Type >= CubeType.Apple && midLayerCube.Type <= CubeType.MangoSurroundBomb)
 						{
 							bombList.Add(midLayerCube.Type);
 						}
-						else if (midLayerCube.Type < CubeType.BLACK_B_FACEBOOK_NO1 || midLayerCube.Type > CubeType.BLACK_B_COMIC_NO3)
+						else if (midLayerCube.Type < CubeType.AppleTimeBomb || midLayerCube.Type > CubeType.MangoTimeBomb)
 						{
 							tempCubes.Add(midLayerCube.Type);
 							if (groupOfCubes.ContainsKey(midLayerCube.Type))
@@ -272,7 +270,7 @@ namespace GameScene.Utils.Board
 										foreach (Vector2 pos in replaceList)
 										{
 											NormalBoardTile tile = (NormalBoardTile)boardData.TileList[(int)pos.y][(int)pos.x];
-											if ((reShuffleList[pos] < CubeType.BLACK_B_FACEBOOK_NO1 || reShuffleList[pos] > CubeType.BLUE_COLORBACKPACK) && tile.LayerCubeData[0] == null && bombList.Count > 1)
+											if ((reShuffleList[pos] < CubeType.AppleTimeBomb || reShuffleList[pos] > CubeType.MangoSurroundBomb) && tile.LayerCubeData[0] == null && bombList.Count > 1)
 											{
 												tempCubes.Add(reShuffleList[pos]);
 												int randNum = rand.Next(bombList.Count);
@@ -378,7 +376,7 @@ namespace GameScene.Utils.Board
 							{
 								NormalBoardTile tile = (NormalBoardTile)boardData.TileList[y][x];
 								GenericCube midLayerCube = tile.LayerCubeData[1];
-								if (midLayerCube != null && midLayerCube.Type <= CubeType.BLUE_COLORBACKPACK && (midLayerCube.Type < CubeType.BLACK_B_FACEBOOK_NO1 || midLayerCube.Type > CubeType.BLACK_B_COMIC_NO3))
+								if (midLayerCube != null && midLayerCube.Type <= CubeType.MangoSurroundBomb && (midLayerCube.Type < CubeType.AppleTimeBomb || midLayerCube.Type > CubeType.MangoTimeBomb))
 								{
 									reShuffleList[new Vector2(x, y)] = midLayerCube.Type;
 								}
@@ -421,7 +419,7 @@ namespace GameScene.Utils.Board
 						{
 							tile.LayerCubeData[1].Type = reShuffleList[new Vector2(x, y)];
 						}
-						if (tile.LayerCubeData[1].Type >= CubeType.BLACK_B_FACEBOOK_NO1 && tile.LayerCubeData[1].Type <= CubeType.BLACK_B_COMIC_NO3 && CubeManager.inst.GetTimeBombCountDown(tile.LayerCubeData[1]) != -1 && CubeManager.inst.GetTimeBombCountDown(tile.LayerCubeData[1]) <= 3)
+						if (tile.LayerCubeData[1].Type >= CubeType.AppleTimeBomb && tile.LayerCubeData[1].Type <= CubeType.MangoTimeBomb && CubeManager.inst.GetTimeBombCountDown(tile.LayerCubeData[1]) != -1 && CubeManager.inst.GetTimeBombCountDown(tile.LayerCubeData[1]) <= 3)
 						{
 							CubeManager.inst.SetAnimState(ANIM_STATE.BOMBSHAKE, tile.LayerCubeData[1]);
 						}
@@ -437,7 +435,7 @@ namespace GameScene.Utils.Board
 				isUpdateHintLastMove = false;
 				isSpawnChocolateNextTurn = false;
 				MessageData msg = new MessageData();
-				msg.To = 4;
+				msg.To = (int)SceneStateManager.SceneStateType.GamePlayScene;
 				msg.From = 4;
 				msg.EventType = 1;
 				SceneManager.inst.PushMessageData(msg);
@@ -446,7 +444,7 @@ namespace GameScene.Utils.Board
 
 		private void GenerateConnectionLine()
 		{
-			Transform lineGroup = GameObject.Find("05_LinePath").transform;
+			Transform lineGroup = UnityEngine.GameObject.Find("05_LinePath").transform;
 			if (pathPool == null)
 			{
 				pathPool = PoolManager.Pools["LinePath"];
@@ -634,7 +632,7 @@ namespace GameScene.Utils.Board
 				{
 					return ret = false;
 				}
-				if (midLayerCube.Type > CubeType.BLUE_COLORBACKPACK)
+				if (midLayerCube.Type > CubeType.MangoSurroundBomb)
 				{
 					return ret = false;
 				}
@@ -663,16 +661,16 @@ namespace GameScene.Utils.Board
 					}
 					if (Main.inst.userInfo.GetLastUnlockedLevel(true) > 3 || GameSceeneManager.inst.CurrentLevelData.id == 3)
 					{
-						if (tmpSCubeType >= CubeType.FACEBOOK_NO1 && tmpSCubeType <= CubeType.BLUE_COLORBACKPACK)
+						if (tmpSCubeType >= CubeType.Apple && tmpSCubeType <= CubeType.MangoSurroundBomb)
 						{
 							if (PathList.Count == 1)
 							{
-								if (tmpTCubeType >= CubeType.FACEBOOK_NO1 && tmpTCubeType <= CubeType.BLUE_COLORBACKPACK)
+								if (tmpTCubeType >= CubeType.Apple && tmpTCubeType <= CubeType.MangoSurroundBomb)
 								{
 									return ret;
 								}
 							}
-							else if (PathList.Count > 1 && ((NormalBoardTile)PathList[1]).LayerCubeData[1].Type >= CubeType.FACEBOOK_NO1 && ((NormalBoardTile)PathList[1]).LayerCubeData[1].Type <= CubeType.BLUE_COLORBACKPACK)
+							else if (PathList.Count > 1 && ((NormalBoardTile)PathList[1]).LayerCubeData[1].Type >= CubeType.Apple && ((NormalBoardTile)PathList[1]).LayerCubeData[1].Type <= CubeType.MangoSurroundBomb)
 							{
 								if (tmpSCubeType == CubeType.ColorBomb)
 								{
@@ -698,7 +696,7 @@ namespace GameScene.Utils.Board
 							}
 						}
 					}
-					if (startCubeType >= CubeType.BLACK_B_FACEBOOK_NO1 && startCubeType <= CubeType.BOMB_0)
+					if (startCubeType >= CubeType.AppleTimeBomb && startCubeType <= CubeType.MangoSurroundBomb)
 					{
 						startCubeType = CubeManager.ChangeBombTypeToNormal(startCubeType);
 					}
@@ -714,7 +712,7 @@ namespace GameScene.Utils.Board
 							if (cubeType != -1)
 							{
 								startCubeType = PathList[PathList.Count - 1].LayerCubeData[1].Type;
-								if (startCubeType >= CubeType.BLACK_B_FACEBOOK_NO1 && startCubeType <= CubeType.BOMB_0)
+								if (startCubeType >= CubeType.AppleTimeBomb && startCubeType <= CubeType.MangoSurroundBomb)
 								{
 									startCubeType = CubeManager.ChangeBombTypeToNormal(startCubeType);
 								}

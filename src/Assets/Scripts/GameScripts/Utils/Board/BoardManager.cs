@@ -55,7 +55,7 @@ namespace GameScene.Utils.Board
                     removeList.Add(cube);
 
                     //Add back the state.
-                    if (cube.Type >= CubeType.DirectionalJellybean_UP && cube.Type <= CubeType.REDIRECT_DOWN)
+                    if (cube.Type >= CubeType.AppleTimeBomb && cube.Type <= CubeType.MangoTimeBomb)
                     {
                         if (CubeManager.inst.GetTimeBombCountDown(cube) <= 3)
                         {
@@ -121,7 +121,7 @@ namespace GameScene.Utils.Board
                                 {
                                     if (boardData.TileList[r][c] is NormalBoardTile)
                                     {
-                                        if (((NormalBoardTile)boardData.TileList[r][c]).LayerCubeData[(int)TileLayer.CUBE_LAYER] == null)
+                                        if (((NormalBoardTile)boardData.TileList[r][c]).LayerCubeData[(int)TileLayer.Mid] == null)
                                         {
                                             if (flag1)
                                             {
@@ -223,7 +223,7 @@ namespace GameScene.Utils.Board
 
                                     if (i < dropPointCubesType.Count)
                                     {
-                                        if (timeBombNeedToSpawn > 0 && dropPointCubesType[dropPointCubesType.Count - i] <= CubeType.BLOCK8)
+                                        if (timeBombNeedToSpawn > 0 && dropPointCubesType[dropPointCubesType.Count - i] <= CubeType.Mango)
                                         {
                                             dropPointCubesType[dropPointCubesType.Count - i] = dropPointCubesType[dropPointCubesType.Count-i] + 7;
                                             timeBombNeedToSpawn--;
@@ -259,7 +259,7 @@ namespace GameScene.Utils.Board
                                     
                                     AnimationDriver.SetupMovingSprite(transition, DestinationPosition ,t, Mathf.Lerp);
                                     cubeAnimList.Add(result);
-                                    ((NormalBoardTile)boardData.TileList[yIndex][j]).LayerCubeData[(int)TileLayer.CUBE_LAYER] = result;
+                                    ((NormalBoardTile)boardData.TileList[yIndex][j]).LayerCubeData[(int)TileLayer.Mid] = result;
                                     isThereMissingNormalTile = true;
                                 }
                             }
@@ -285,10 +285,10 @@ namespace GameScene.Utils.Board
                         if (boardData.TileList[i][j] is NormalBoardTile)
                         {
                             NormalBoardTile nTile = (NormalBoardTile)boardData.TileList[i][j];
-                            if (nTile.LayerCubeData[(int)TileLayer.CUBE_LAYER] != null)
+                            if (nTile.LayerCubeData[(int)TileLayer.Mid] != null)
                             {
-                                cubeInforow += nTile.LayerCubeData[(int)TileLayer.CUBE_LAYER].TypeName + "|";
-                                cubePositionrow += nTile.LayerCubeData[(int)TileLayer.CUBE_LAYER].PositionInBoard.x + "," + nTile.LayerCubeData[(int)TileLayer.CUBE_LAYER].PositionInBoard.y + "|";
+                                cubeInforow += nTile.LayerCubeData[(int)TileLayer.Mid].TypeName + "|";
+                                cubePositionrow += nTile.LayerCubeData[(int)TileLayer.Mid].PositionInBoard.x + "," + nTile.LayerCubeData[(int)TileLayer.Mid].PositionInBoard.y + "|";
                                 tilePositionrow += nTile.PositionInBoard.x + "," + nTile.PositionInBoard.y + "|";
                             }
                             else
@@ -369,16 +369,16 @@ namespace GameScene.Utils.Board
                     {
                         if (boardData.TileList[r][c] is NormalBoardTile)
                         {
-                             if(((NormalBoardTile)boardData.TileList[r][c]).LayerCubeData[(int)TileLayer.CUBE_LAYER] != null)
+                             if(((NormalBoardTile)boardData.TileList[r][c]).LayerCubeData[(int)TileLayer.Mid] != null)
                              {
-                                if(((NormalBoardTile)boardData.TileList[r][c]).LayerCubeData[(int)TileLayer.CUBE_LAYER].Type == CubeType.BeachBall)
+                                if(((NormalBoardTile)boardData.TileList[r][c]).LayerCubeData[(int)TileLayer.Mid].Type == CubeType.BeachBall)
                                 {
                                     Count++;
                                     currentObjective++;
                                 }
-								if(((NormalBoardTile)boardData.TileList[r][c]).LayerCubeData[(int)TileLayer.CUBE_LAYER].Type == CubeType.CrusherClam)
+								if(((NormalBoardTile)boardData.TileList[r][c]).LayerCubeData[(int)TileLayer.Mid].Type == CubeType.CrusherClam)
 								{
-									crusherClamList.Add(((NormalBoardTile)boardData.TileList[r][c]).LayerCubeData[(int)TileLayer.CUBE_LAYER]);
+									crusherClamList.Add(((NormalBoardTile)boardData.TileList[r][c]).LayerCubeData[(int)TileLayer.Mid]);
 								}
 							 
 							}
@@ -410,7 +410,7 @@ namespace GameScene.Utils.Board
                                 {
                                     if(selectedTile.LayerCubeData[1] != null)
                                     {
-                                        if(selectedTile.LayerCubeData[1].Type <= CubeType.TAR_4)
+                                        if(selectedTile.LayerCubeData[1].Type <= CubeType.Mango)
                                             break;
                                     }
                                     else
@@ -523,14 +523,14 @@ namespace GameScene.Utils.Board
                                             AnimationDriver.SetupMovingSprite(transition, tilePosition, time, Mathf.Lerp);
                                             cubeAnimList.Add(upperTile.LayerCubeData[1]);
                                             upperTile.LayerCubeData[1].SetBoardPosition(columnIndex, rowIndex);
-                                            ((NormalBoardTile)boardData.TileList[rowIndex][columnIndex]).LayerCubeData[(int)TileLayer.CUBE_LAYER] = upperTile.LayerCubeData[1];
+                                            ((NormalBoardTile)boardData.TileList[rowIndex][columnIndex]).LayerCubeData[(int)TileLayer.Mid] = upperTile.LayerCubeData[1];
                                             ((NormalBoardTile)boardData.TileList[rowIndex][columnIndex]).LayerCubeData[1].SetBoardPosition(columnIndex, rowIndex);
-                                            upperTile.LayerCubeData[(int)TileLayer.CUBE_LAYER] = null;
+                                            upperTile.LayerCubeData[(int)TileLayer.Mid] = null;
                                             isUpdateHintLastMove = false;
 
                                             //add range status
                                             GenericCube cub = boardData.TileList[rowIndex][columnIndex].LayerCubeData[1];
-                                            AddMoveMentRangeStatus(cub, currentTile.PositionInBoard.x, upperTile.PositionInBoard.x, currentTile.PositionInBoard.y, upperTile.PositionInBoard.y);
+                                            AddMoveMentRangeStatus(cub, currentTile.PositionInBoard.x, upperTile.PositionInBoard.x, currentTile.PositionInBoard.y, upperTile.PositionInBoard.y, false);
                                         }
                                     }
                                 }
@@ -625,7 +625,7 @@ namespace GameScene.Utils.Board
 											    }
                                                 if(boardData.TileList[rowIndex][columnIndex].LayerCubeData[j] == cube)
                                                 {	
-									    		    if(boardData.TileList[rowIndex][columnIndex].LayerCubeData[j] != null && boardData.TileList[rowIndex][columnIndex].LayerCubeData[j].Type >= CubeType.CoinCube3 && boardData.TileList[rowIndex][columnIndex].LayerCubeData[j].Type <= CubeType.CoinCube)
+									    		    if(boardData.TileList[rowIndex][columnIndex].LayerCubeData[j] != null && boardData.TileList[rowIndex][columnIndex].LayerCubeData[j].Type >= CubeType.Block && boardData.TileList[rowIndex][columnIndex].LayerCubeData[j].Type <= CubeType.Block4)
 									    		    {
 												        SFXManager.inst.PlaySandFX(boardData.TileList[rowIndex][columnIndex].TileSceneObject.transform.position);
 									    		    }
@@ -645,23 +645,23 @@ namespace GameScene.Utils.Board
                                 {
 								    if(((NormalBoardTile)boardData.TileList[rowIndex][columnIndex]).PortalData is PortalIn)
 								    {			
-									    if(((NormalBoardTile)boardData.TileList[rowIndex][columnIndex]).LayerCubeData[(int)TileLayer.CUBE_LAYER] != null
+									    if(((NormalBoardTile)boardData.TileList[rowIndex][columnIndex]).LayerCubeData[(int)TileLayer.Mid] != null
 										    &&((NormalBoardTile)boardData.TileList[rowIndex][columnIndex]).LayerCubeData[0] == null)
 									    {
 									
-										    CubeConfig config = CubeManager.inst.cubeConfigList[((NormalBoardTile)boardData.TileList[rowIndex][columnIndex]).LayerCubeData[(int)TileLayer.CUBE_LAYER].Type];
+										    CubeConfig config = CubeManager.inst.cubeConfigList[((NormalBoardTile)boardData.TileList[rowIndex][columnIndex]).LayerCubeData[(int)TileLayer.Mid].Type];
 										
 										    if(config.IsMovable)
 									        {
-			                                    if(((NormalBoardTile)boardData.TileList[rowIndex][columnIndex]).LayerCubeData[(int)TileLayer.CUBE_LAYER].SceneObject!= null)
+			                                    if(((NormalBoardTile)boardData.TileList[rowIndex][columnIndex]).LayerCubeData[(int)TileLayer.Mid].SceneObject!= null)
 			                                    {
-  												    Transition transition = ((NormalBoardTile)boardData.TileList[rowIndex][columnIndex]).LayerCubeData[(int)TileLayer.CUBE_LAYER].SceneObject.gameObject.GetComponent<Transition>();
+  												    Transition transition = ((NormalBoardTile)boardData.TileList[rowIndex][columnIndex]).LayerCubeData[(int)TileLayer.Mid].SceneObject.gameObject.GetComponent<Transition>();
 												
   												    if(!AnimationDriver.IsMoving(transition))
   												    {
 											    	    ((PortalIn)((NormalBoardTile)boardData.TileList[rowIndex][columnIndex]).PortalData).ExecutePortal(
 											    	                                             				((NormalBoardTile)boardData.TileList[rowIndex][columnIndex]).PositionInBoard,
-											    	                                             				((NormalBoardTile)boardData.TileList[rowIndex][columnIndex]).LayerCubeData[(int)TileLayer.CUBE_LAYER].Type
+											    	                                             				((NormalBoardTile)boardData.TileList[rowIndex][columnIndex]).LayerCubeData[(int)TileLayer.Mid].Type
 											            															);	
 											        }
 											    } 
@@ -711,9 +711,9 @@ namespace GameScene.Utils.Board
 							    //Check if the cube is stand on top of the tile.
 							    //Calculate the correct offset between tile and cube
 
-			                  if(((NormalBoardTile)boardData.TileList[rowIndex][columnIndex]).LayerCubeData[(int)TileLayer.CUBE_LAYER] != null)
+			                  if(((NormalBoardTile)boardData.TileList[rowIndex][columnIndex]).LayerCubeData[(int)TileLayer.Mid] != null)
 			                  {
-								    if (((NormalBoardTile)boardData.TileList[rowIndex][columnIndex]).LayerCubeData[(int)TileLayer.CUBE_LAYER].SceneObject !=null)
+								    if (((NormalBoardTile)boardData.TileList[rowIndex][columnIndex]).LayerCubeData[(int)TileLayer.Mid].SceneObject !=null)
 								    {
 									    float buttomBorder = 742f;
                                
@@ -722,7 +722,7 @@ namespace GameScene.Utils.Board
 										    int value = cubeDropPointDictionary[columnIndex];
 										    Vector2 doff = (Vector2)boardData.TileList[value][columnIndex].PositionInScene;
 										
-										    buttomBorder = (int)doff.y + (int)(((NormalBoardTile)boardData.TileList[rowIndex][columnIndex]).LayerCubeData[(int)TileLayer.CUBE_LAYER].TILE_HEIGHT * 0.88f);
+										    buttomBorder = (int)doff.y + (int)(((NormalBoardTile)boardData.TileList[rowIndex][columnIndex]).LayerCubeData[(int)TileLayer.Mid].TILE_HEIGHT * 0.88f);
 									
 									    }
                                         if(((NormalBoardTile)boardData.TileList[rowIndex][columnIndex]).PortalData !=null)
@@ -730,8 +730,8 @@ namespace GameScene.Utils.Board
 									        Vector2 indoff = (Vector2)((NormalBoardTile)boardData.TileList[rowIndex][columnIndex]).PositionInScene;
                                             buttomBorder = indoff.y+40f;
                                         }
-                                        if (((NormalBoardTile)boardData.TileList[rowIndex][columnIndex]).LayerCubeData[(int)TileLayer.CUBE_LAYER].SceneObject.localPosition.y <= buttomBorder &&((NormalBoardTile)boardData.TileList[rowIndex][columnIndex]).LayerCubeData[(int)TileLayer.CUBE_LAYER].SceneObject.GetComponentInChildren<tk2dSprite>()!= null)
-										    ((NormalBoardTile)boardData.TileList[rowIndex][columnIndex]).LayerCubeData[(int)TileLayer.CUBE_LAYER].SceneObject.GetComponentInChildren<tk2dSprite>().renderer.enabled = (true);
+                                        if (((NormalBoardTile)boardData.TileList[rowIndex][columnIndex]).LayerCubeData[(int)TileLayer.Mid].SceneObject.localPosition.y <= buttomBorder &&((NormalBoardTile)boardData.TileList[rowIndex][columnIndex]).LayerCubeData[(int)TileLayer.Mid].SceneObject.GetComponentInChildren<tk2dSprite>()!= null)
+										    ((NormalBoardTile)boardData.TileList[rowIndex][columnIndex]).LayerCubeData[(int)TileLayer.Mid].SceneObject.GetComponentInChildren<tk2dSprite>().renderer.enabled = (true);
 								    }
 							    }
 							}
@@ -777,7 +777,7 @@ namespace GameScene.Utils.Board
                             NormalBoardTile tile = (NormalBoardTile)boardData.TileList[i][j];
                            
                                 bool flag = false;
-                                if (tile.LayerCubeData[(int)TileLayer.CUBE_LAYER] != null&&!flag)
+                                if (tile.LayerCubeData[(int)TileLayer.Mid] != null&&!flag)
                                 {
                                     List<NormalBoardTile> result0 = FindHintHelper(tile);
                                     if (result0 != null)
@@ -791,7 +791,7 @@ namespace GameScene.Utils.Board
                                             bool flag2 = true;
                                             foreach(NormalBoardTile tile2 in result0)
                                             {
-                                                if(tile2.LayerCubeData[(int)TileLayer.CUBE_LAYER].Type < CubeType.TriangleCube || tile2.LayerCubeData[(int)TileLayer.CUBE_LAYER].Type > CubeType.PinkJellyBlockFourWay)
+                                                if(tile2.LayerCubeData[(int)TileLayer.Mid].Type < CubeType.AppleHBomb || tile2.LayerCubeData[(int)TileLayer.Mid].Type > CubeType.ColorBomb)
                                                 {
                                                     flag2 = false;
                                                 }
@@ -850,10 +850,12 @@ namespace GameScene.Utils.Board
                 }
             }
             isAlreadyShowHint = true;
+            shownHintList = selectedList;
         }
+        List<NormalBoardTile> shownHintList = null;
         void ResetShowHint()
         {
-            List<NormalBoardTile> selectedList = hintList[0];
+            List<NormalBoardTile> selectedList = shownHintList != null ? shownHintList : hintList[0];
             foreach (NormalBoardTile tile in selectedList)
             {
                 CubeManager.inst.SetAnimState(ANIM_STATE.IDLE, tile.LayerCubeData[1]);

@@ -8,11 +8,6 @@ using GameScene.Utils.Board;
 
 namespace GameScene
 {
-	using Milenor.BubbleChaser.Core.Param;
-	using Milenor.BubbleChaser.Core.Product;
-	using Milenor.BubbleChaser.Core.Scene;
-	using Milenor.BubbleChaser.Core.Util;
-	using Milenor.BubbleChaser.Core.Common;
 
 	public class GameSceeneManager : BaseScene
 	{
@@ -602,7 +597,7 @@ namespace GameScene
 		
 		private void CheckSceneStateMessage()
 		{
-			List<MessageData> data = SceneStateManager.GetMessageDataListFromDestination(SceneStateManager.SceneStateType.GamePlayScene);
+			List<MessageData> data = SceneStateManager.GetMessageDataListFromDestination((int)SceneStateManager.SceneStateType.GamePlayScene);
 			if (data != null && data.Count > 0)
 			{
 				if (!OnTutorial && IsRunning)
@@ -630,7 +625,7 @@ namespace GameScene
 						}
 					}
 				}
-				SceneStateManager.ClearMessageDataFromDestination(SceneStateManager.SceneStateType.GamePlayScene);
+				SceneStateManager.ClearMessageDataFromDestination((int)SceneStateManager.SceneStateType.GamePlayScene);
 			}
 		}
 	}

@@ -1,7 +1,6 @@
 using GameScene.Data.GameObject.Interface;
 
 
-using GameScene.Manager;
 
 namespace GameScene.Data.GameObject.State
 {

@@ -22,7 +22,7 @@ namespace GameScene.Data.GameObject.Teleport
         public GenericTeleport(String teleportName, char groupId)
         {
             this.TeleportName = teleportName;
-            this.TeleportId = groupId;
+            this.TeleportGroupId = groupId;
         }
         #region IGameObject members
 

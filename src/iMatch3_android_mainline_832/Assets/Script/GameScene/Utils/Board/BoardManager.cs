@@ -19,7 +19,8 @@ namespace GameScene.Utils.Board
 		public enum BoardState{
 			PlayState,
 			FinalizeState,
-			LockInputState
+			LockInputState,
+			InputState = PlayState
 		};
 
 		public enum BoardEventType{
@@ -291,7 +292,7 @@ namespace GameScene.Utils.Board
         private void ProcessIceMaker()
         {
             List<NormalBoardTile> cageList = new List<NormalBoardTile>();
-            List<GenericCube> iceMakerList = CubeManager.inst.cubeList.FindAll(c => c.Type >= CubeType.IceRow && c.Type <= CubeType.IceColumn);
+            List<GenericCube> iceMakerList = CubeManager.inst.cubeList.FindAll(c => c.Type >= CubeType.CrackedIceMaker && c.Type <= CubeType.IceMaker);
             if (iceMakerList == null)
             {
                 return;

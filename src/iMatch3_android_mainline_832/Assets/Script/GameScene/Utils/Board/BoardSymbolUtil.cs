@@ -41,7 +41,7 @@ namespace GameScene.Utils.Board
 						if(node["Name"] != null)
 						{
 							string name = node["Name"].InnerXml;
-							if(!BoardSymbolDictionary.ContainsKey(name))
+							if(!BoardSymbolDictionary.ContainsKey(node["Symbol"].InnerXml))
 							{
 								string symbol = node["Symbol"].InnerXml;
 								string typeName = node.Attributes["TypeName"].Value;

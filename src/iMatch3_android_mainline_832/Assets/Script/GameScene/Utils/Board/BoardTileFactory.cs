@@ -5,7 +5,6 @@ using UnityEngine;
 
 using GameScene.Data;
 using GameScene.Data.GameObject.MineFactory;
-using GameScene.Data.GameObject.Blasts;
 using GameScene.Data.GameObject.Cubes;
 using GameScene.Data.GameObject.Portal;
 using GameScene.Data.GameObject.Teleport;

@@ -1,0 +1,150 @@
+// The host's part: starts the game as the Android player would (the stand-in servers on 127.0.0.1, the scenes
+// registered, the first scene loaded), then runs frames and reads commands on stdin, one a line.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using UnityEngine;
+
+namespace Player
+{
+	public static class Program
+	{
+		// the folder that holds StreamingAssets and Resources: data/ of the checkout
+		public static string FindData()
+		{
+			for (DirectoryInfo d = new DirectoryInfo(AppContext.BaseDirectory); d != null; d = d.Parent)
+				if (Directory.Exists(Path.Combine(d.FullName, "data", "StreamingAssets"))) return Path.Combine(d.FullName, "data");
+			return "data";
+		}
+
+		public static GameServer server;
+
+		public static void Start(string firstScene, string persistentDataPath)
+		{
+			// the game's server stand-in, and the game's server addresses pointed at it
+			server = new GameServer();
+			server.Start();
+			BackendURL.SetHostName(server.Url);
+			FacebookURL.SetHostName(server.Url);
+			GoogleTime.TimeUrl = server.TimeUrl;
+			GoogleTime.CountryUrl = server.CountryUrl;
+			Application.dataRoot = FindData();
+			Application.persistentDataPath = persistentDataPath;
+			Directory.CreateDirectory(persistentDataPath);
+			Scenes.Register();
+			Application.LoadLevel(firstScene);
+		}
+
+		public static int Main(string[] args)
+		{
+			bool sample = args.Length > 0 && args[0] == "sample";
+			string dataPath = Environment.GetEnvironmentVariable("JUICECUBES_DATA");
+			if (string.IsNullOrEmpty(dataPath)) dataPath = Path.Combine(Path.GetTempPath(), "juicecubes-player");
+			Start(sample ? "Sample" : "LoaderScene", dataPath);
+			string line;
+			while ((line = Console.ReadLine()) != null && !Application.quitRequested)
+			{
+				line = line.Trim();
+				if (line.Length == 0 || line.StartsWith("#")) continue;
+				if (line == "quit") break;
+				if (!Command(line)) Console.WriteLine("? " + line);
+			}
+			Runtime.Quit();
+			server.Stop();
+			return 0;
+		}
+
+		public static void Frames(int n)
+		{
+			for (int i = 0; i < n; i++) Runtime.Frame();
+		}
+
+		public static bool Command(string line)
+		{
+			int sp = line.IndexOf(' ');
+			string cmd = sp < 0 ? line : line.Substring(0, sp);
+			string arg = sp < 0 ? string.Empty : line.Substring(sp + 1).Trim();
+			switch (cmd)
+			{
+				case "frames": Frames(int.Parse(arg)); return true;
+				case "tap": return Press(new string[] { arg, arg });
+				case "drag": return Press(arg.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries));
+				case "key":
+					KeyCode key = arg == "menu" ? KeyCode.Menu : KeyCode.Escape;
+					Input.Queue(delegate { Input.SetKey(key); });
+					Frames(1);
+					return true;
+				case "gui": GUI.pressed = arg; Frames(1); return true;
+				case "screen": Console.Write(Screen()); return true;
+			}
+			return false;
+		}
+
+		// an object by its path of names from a root object
+		public static GameObject Find(string path)
+		{
+			string[] parts = path.Split('/');
+			foreach (GameObject go in Runtime.Objects)
+			{
+				if (go.transform.parent != null || go.name != parts[0] || !go.activeInHierarchy) continue;
+				Transform t = go.transform;
+				for (int i = 1; i < parts.Length && t != null; i++)
+				{
+					Transform next = null;
+					foreach (Transform c in t) if (c.name == parts[i] && c.gameObject.activeInHierarchy) { next = c; break; }
+					t = next;
+				}
+				if (t != null) return t.gameObject;
+			}
+			return null;
+		}
+
+		// press on the first object, move over the others, release on the last
+		static bool Press(string[] paths)
+		{
+			List<Vector2> points = new List<Vector2>();
+			foreach (string p in paths)
+			{
+				GameObject go = Find(p);
+				if (go == null) { Console.WriteLine("no object " + p); return true; }
+				GameObject cam = GameObject.Find("Camera");
+				Vector3 c = cam != null ? cam.transform.position : Vector3.zero;
+				Vector3 w = go.collider != null ? go.collider.bounds.center : go.transform.position;
+				points.Add(new Vector2(w.x - c.x, w.y - c.y));
+			}
+			for (int i = 0; i < points.Count; i++)
+			{
+				TouchPhase phase = i == 0 ? TouchPhase.Began : i == points.Count - 1 ? TouchPhase.Ended : TouchPhase.Moved;
+				Vector2 at = points[i];
+				Input.Queue(delegate { Input.Set(phase, at); });
+			}
+			while (!Input.Idle) Runtime.Frame();
+			return true;
+		}
+
+		// what the stand-in's renderer would show: each active object that shows text, with its path
+		public static string Screen()
+		{
+			StringBuilder sb = new StringBuilder();
+			foreach (GameObject go in Runtime.Objects)
+			{
+				if (!go.activeInHierarchy) continue;
+				foreach (Component c in go.GetComponents<Component>())
+				{
+					string type = c.GetType().Name;
+					if (type != "tk2dTextMesh" && type != "TextMesh" && type != "GUIText") continue;
+					object text = c.GetType().GetField("text") != null ? c.GetType().GetField("text").GetValue(c) : c.GetType().GetProperty("text").GetValue(c, null);
+					if (text != null && text.ToString().Length > 0) sb.AppendLine(PathOf(go.transform) + ": " + text);
+				}
+			}
+			foreach (string s in GUI.lastShown) sb.AppendLine("GUI: " + s);
+			return sb.ToString();
+		}
+
+		public static string PathOf(Transform t)
+		{
+			return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+		}
+	}
+}

@@ -1,0 +1,6 @@
+namespace UnityTest
+{
+	public class TestResult
+	{
+	}
+}
