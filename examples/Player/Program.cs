@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using System.Text;
 using UnityEngine;
 
@@ -10,11 +11,11 @@ namespace Player
 {
 	public static class Program
 	{
-		// the folder that holds StreamingAssets and Resources: data/ of the checkout
+		// the folder that holds StreamingAssets and Resources: data/ of the checkout, named by the build
 		public static string FindData()
 		{
-			for (DirectoryInfo d = new DirectoryInfo(AppContext.BaseDirectory); d != null; d = d.Parent)
-				if (Directory.Exists(Path.Combine(d.FullName, "data", "StreamingAssets"))) return Path.Combine(d.FullName, "data");
+			foreach (AssemblyMetadataAttribute a in typeof(Program).Assembly.GetCustomAttributes(typeof(AssemblyMetadataAttribute), false))
+				if (a.Key == "DataRoot") return a.Value;
 			return "data";
 		}
 

@@ -6,8 +6,13 @@ using UnityEngine;
 
 namespace Player
 {
-	public static class Scenes
+	public static partial class Scenes
 	{
+		// the scenes of each part, in a file of their own
+		static partial void RegisterGame();
+		static partial void RegisterMap();
+		static partial void RegisterSample();
+
 		// the popup component of each POPUP_TYPE, in the enum's order
 		static readonly string[] popups = {
 			"TestFacebookPopup", "SummaryWinPopup", "BriefPopup", "SummaryFailPopup", "InfoPopup", "OptionPopup",
@@ -93,6 +98,10 @@ namespace Player
 				Runtime.Placeholder("Background", cam.transform);
 				Runtime.Placeholder("Logo", cam.transform);
 			});
+
+			RegisterGame();
+			RegisterMap();
+			RegisterSample();
 		}
 	}
 }

@@ -79,16 +79,11 @@ public sealed class FB
 		}
 	}
 
-	// stubs/Plugins/<name>, looked for up from where the program runs
+	// stubs/Plugins/<name> of the checkout whose data/ the host named
 	static string FindDataFile(string name)
 	{
-		foreach (string start in new[] { AppContext.BaseDirectory, Directory.GetCurrentDirectory() })
-			for (DirectoryInfo d = new DirectoryInfo(start); d != null; d = d.Parent)
-			{
-				string f = Path.Combine(d.FullName, "stubs", "Plugins", name);
-				if (File.Exists(f)) return f;
-			}
-		return null;
+		string f = Path.Combine(Application.dataRoot, "..", "stubs", "Plugins", name);
+		return File.Exists(f) ? f : null;
 	}
 
 	static JObject Me { get { return (JObject)Users["me"]; } }
