@@ -24,7 +24,7 @@ namespace Player
 		public static void Start(string firstScene, string persistentDataPath)
 		{
 			// the game's server stand-in, and the game's server addresses pointed at it
-			server = new GameServer();
+			server = new GameServer(0, Path.Combine(persistentDataPath, "GameServer.json"));
 			server.Start();
 			BackendURL.SetHostName(server.Url);
 			FacebookURL.SetHostName(server.Url);
@@ -77,7 +77,29 @@ namespace Player
 					Frames(1);
 					return true;
 				case "gui": GUI.pressed = arg; Frames(1); return true;
+				case "type": // type OLD|NEW: the text field showing OLD is typed over with NEW
+					if (arg.IndexOf('|') < 0) return false;
+					GUI.typedOver = arg.Substring(0, arg.IndexOf('|'));
+					GUI.typed = arg.Substring(arg.IndexOf('|') + 1);
+					Frames(1);
+					return true;
+				case "pause": Runtime.Pause(true); return true;
+				case "resume": Runtime.Pause(false); return true;
 				case "screen": Console.Write(Screen()); return true;
+				case "server": return Server(arg.Split(' '));
+			}
+			return false;
+		}
+
+		// the game server's test hooks: server expire [CODE] | score FID LEVEL SCORE | message FROM TO TYPE LEVEL | stop
+		static bool Server(string[] a)
+		{
+			switch (a[0])
+			{
+				case "expire": server.ExpireTokens(a.Length > 1 ? int.Parse(a[1]) : 4011); return true;
+				case "score": server.SetScore(a[1], int.Parse(a[2]), int.Parse(a[3])); return true;
+				case "message": server.AddMessage(a[1], a[2], a[3], int.Parse(a[4])); return true;
+				case "stop": server.Stop(); return true;
 			}
 			return false;
 		}
@@ -109,6 +131,8 @@ namespace Player
 			{
 				GameObject go = Find(p);
 				if (go == null) { Console.WriteLine("no object " + p); return true; }
+				foreach (Component k in go.GetComponents<Component>())
+					if (k is ClickItem && ((ClickItem)k).sprite != null) go = ((ClickItem)k).sprite.gameObject;	// a button is pressed on its sprite
 				GameObject cam = GameObject.Find("Camera");
 				Vector3 c = cam != null ? cam.transform.position : Vector3.zero;
 				Vector3 w = go.collider != null ? go.collider.bounds.center : go.transform.position;
@@ -134,6 +158,8 @@ namespace Player
 				foreach (Component c in go.GetComponents<Component>())
 				{
 					string type = c.GetType().Name;
+					if (c is tk2dAnimatedSprite && ((tk2dAnimatedSprite)c).CurrentClip != null && c.renderer.enabled)	// an animated sprite shows its clip (a node's stars)
+						sb.AppendLine(PathOf(go.transform) + ": [" + ((tk2dAnimatedSprite)c).CurrentClip.name + "]");
 					if (type != "tk2dTextMesh" && type != "TextMesh" && type != "GUIText") continue;
 					object text = c.GetType().GetField("text") != null ? c.GetType().GetField("text").GetValue(c) : c.GetType().GetProperty("text").GetValue(c, null);
 					if (text != null && text.ToString().Length > 0) sb.AppendLine(PathOf(go.transform) + ": " + text);

@@ -11,6 +11,7 @@ namespace Player
 		// the scenes of each part, in a file of their own
 		static partial void RegisterGame();
 		static partial void RegisterMap();
+		static partial void PopupArt(Transform[] prefabs);
 		static partial void RegisterSample();
 
 		// the popup component of each POPUP_TYPE, in the enum's order
@@ -80,6 +81,7 @@ namespace Player
 				pm.popupPrefab = new Transform[popups.Length];
 				for (int i = 0; i < popups.Length; i++)
 					pm.popupPrefab[i] = Prefab(popups[i], GameType(popups[i]));
+				PopupArt(pm.popupPrefab);
 				GameObject audio = new GameObject("AudioManager");
 				AudioManager am = audio.AddComponent<AudioManager>();
 				am.AudioSoruceHolder = audio;
@@ -91,6 +93,10 @@ namespace Player
 				foreach (string manager in new string[] { "SFXManager", "GoogleTime", "AdsLoaderManager", "FlurryCustomEventManager",
 					"ServerUserManager", "SocialManager", "BoosterManager", "GiftManager", "RewardManager" })
 					new GameObject(manager).AddComponent(GameType(manager));
+				// the sync status icons (wifi, sync, ok: the ok one goes by itself)
+				ServerUserManager sum = GameObject.Find("ServerUserManager").GetComponent<ServerUserManager>();
+				sum.SyncStatusPrefabs = new Transform[] { Prefab("SyncStatusWifi", typeof(SyncStatus)), Prefab("SyncStatusSync", typeof(SyncStatus)), Prefab("SyncStatusOK", typeof(SyncStatus)) };
+				sum.SyncStatusPrefabs[2].GetComponent<SyncStatus>().terminateItSelf = true;
 			});
 
 			Runtime.RegisterScene("WelcomeScreen", delegate {

@@ -96,6 +96,7 @@ public class XML
 					Utils.Log("Retry downloading");
 	                count ++;
 	            }
+	            else count ++;
 	        }		
 		}
 		if (xmlString != string.Empty)

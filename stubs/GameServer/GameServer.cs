@@ -2,7 +2,8 @@
 // progress (activity events in; charms, levels and chapters out), friends' scores and progress, the messages the
 // players send each other, device registration and the Google Play receipt check; also the two outside addresses
 // that GoogleTime asks (the time from a Date header, the country as JSON) and the Facebook open graph object pages.
-// A plain HttpListener on 127.0.0.1 that keeps its state in memory: what one call posts, the next GET returns.
+// A plain HttpListener on 127.0.0.1 that keeps its state in memory: what one call posts, the next GET returns;
+// given a state file, it keeps the players, their progress and messages there too, for the next start (not the tokens).
 // As WWWLegacy sends them, a GET or DELETE may come as a POST whose X-HTTP-Method-Override names the method.
 // Every call but the login and the outside addresses carries the token that the login gave
 // (Authorization: Token token="..."); an unknown one is answered 401 with X-Error-Code (4011 unless set).
@@ -41,6 +42,7 @@ public class GameServer
 	readonly Dictionary<string, List<JObject>> inbox = new Dictionary<string, List<JObject>>(); // to facebook id -> messages
 	readonly HashSet<string> purchaseTokens = new HashSet<string>();
 	int port, nextId = 1, nextRequest = 1, refuseCode = 4011;
+	readonly string stateFile;
 	HttpListener listener;
 
 	/// <summary>Each call received, as "METHOD /path?query" with the overridden method.</summary>
@@ -50,7 +52,7 @@ public class GameServer
 	/// <summary>The time that TimeUrl answers in its Date header (null: now).</summary>
 	public DateTime? Time;
 
-	public GameServer(int port = 0) { this.port = port; }
+	public GameServer(int port = 0, string stateFile = null) { this.port = port; this.stateFile = stateFile; }
 
 	/// <summary>The host name for BackendURL.SetHostName and FacebookURL.SetHostName, e.g. http://127.0.0.1:5123</summary>
 	public string Url { get { return "http://127.0.0.1:" + port; } }
@@ -59,6 +61,15 @@ public class GameServer
 
 	public void Start()
 	{
+		if (stateFile != null && File.Exists(stateFile))
+		{
+			JObject state = JObject.Parse(File.ReadAllText(stateFile));
+			foreach (var u in state["users"].ToObject<Dictionary<string, User>>()) users[u.Key] = u.Value;
+			foreach (var m in state["inbox"].ToObject<Dictionary<string, List<JObject>>>()) inbox[m.Key] = m.Value;
+			purchaseTokens.UnionWith(state["purchaseTokens"].ToObject<List<string>>());
+			nextId = (int)state["nextId"];
+			nextRequest = (int)state["nextRequest"];
+		}
 		if (port == 0)
 		{
 			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
@@ -104,19 +115,20 @@ public class GameServer
 			User u = UserByFid(facebookId);
 			Apply(u, "finishLevel", new[] { levelId.ToString(), score.ToString() });
 			u.LastPlay = lastPlay ?? DateTime.UtcNow;
+			Save();
 		}
 	}
 
 	/// <summary>The name that the login answers for this Facebook user.</summary>
 	public void SetName(string facebookId, string name)
 	{
-		lock (sync) UserByFid(facebookId).Name = name;
+		lock (sync) { UserByFid(facebookId).Name = name; Save(); }
 	}
 
 	/// <summary>A message from one Facebook user to another; type is a ServerMessageType name (e.g. "SendTicket").</summary>
 	public void AddMessage(string fromFacebookId, string toFacebookId, string type, int levelId)
 	{
-		lock (sync) Inbox(toFacebookId).Add(Message("req" + (nextRequest++) + "_" + toFacebookId, fromFacebookId, type, levelId));
+		lock (sync) { Inbox(toFacebookId).Add(Message("req" + (nextRequest++) + "_" + toFacebookId, fromFacebookId, type, levelId)); Save(); }
 	}
 
 	/// <summary>The player's game progress, as GET .../game_progress answers it (null if unknown).</summary>
@@ -162,6 +174,7 @@ public class GameServer
 				else
 					reply = Call(method, path, req.QueryString["fids"], json, ref status);
 				text = reply as string ?? JsonConvert.SerializeObject(reply);
+				if (method != "GET") Save();
 			}
 		}
 		catch (Exception e)
@@ -313,6 +326,12 @@ public class GameServer
 			levelData = u.Levels.Select(l => new { levelID = l.Key, score = l.Value }),
 			chapterData = u.Chapters.Select(c => new { levelID = c.Key, status = c.Value.Unlocked ? "unlocked" : "locked", friends = c.Value.Friends, boughtMapPieces = c.Value.Bought }),
 		});
+	}
+
+	void Save()
+	{
+		if (stateFile != null)
+			File.WriteAllText(stateFile, JsonConvert.SerializeObject(new { users, inbox, purchaseTokens, nextId, nextRequest }));
 	}
 
 	User UserByFid(string fid)

@@ -233,14 +233,16 @@ namespace UnityEngine
 		public Hashtable headers { get { Hashtable h = new Hashtable(); h["Content-Type"] = "application/x-www-form-urlencoded"; return h; } }
 	}
 
-	// answered at once (the run repeats exactly); http only to 127.0.0.1, any other host is unreachable
+	// answered at once (the run repeats exactly), an http answer seen from the next frame on as in Unity; http only to
+	// 127.0.0.1, any other host is unreachable
 	public sealed partial class WWW : IDisposable
 	{
 		static HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
 		public string url;
 		public byte[] bytes = new byte[0];
 		public string error;
-		public bool isDone = true;
+		int sentFrame = -1;
+		public bool isDone { get { return Time.frameCount > sentFrame; } }
 		public Dictionary<string, string> responseHeaders = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
 		public WWW(string url) : this(url, (byte[])null, (Hashtable)null) { }
@@ -270,6 +272,7 @@ namespace UnityEngine
 							req.Content.Headers.Remove(h.Key.ToString());
 							req.Content.Headers.TryAddWithoutValidation(h.Key.ToString(), h.Value.ToString());
 						}
+				sentFrame = Time.frameCount;
 				HttpResponseMessage resp = client.Send(req);
 				bytes = resp.Content.ReadAsByteArrayAsync().Result;
 				responseHeaders["STATUS"] = "HTTP/1.1 " + (int)resp.StatusCode + " " + resp.ReasonPhrase;

@@ -29,9 +29,17 @@ namespace UnityEngine
 		// set by the host: the text of the button pressed in the next OnGUI
 		public static string pressed;
 		static string pressing;
+		// set by the host: the text typed into the field showing typedOver, in the next OnGUI
+		public static string typedOver, typed;
 		public static List<string> shown = new List<string>(), lastShown = new List<string>();
 
 		internal static void BeginFrame() { pressing = pressed; pressed = null; shown = new List<string>(); }
+		internal static string Field(string text)
+		{
+			if (typedOver != null && text == typedOver) { text = typed; typedOver = null; }
+			shown.Add(text);
+			return text;
+		}
 		internal static void EndFrame() { lastShown = shown; }
 		internal static bool Press(string text)
 		{
@@ -46,9 +54,9 @@ namespace UnityEngine
 		public static void Label(Rect r, string text) { shown.Add(text); }
 		public static void Label(Rect r, string text, GUIStyle style) { shown.Add(text); }
 		public static void Box(Rect r, string text) { shown.Add(text); }
-		public static string TextField(Rect r, string text) { shown.Add(text); return text; }
-		public static string TextField(Rect r, string text, int maxLength) { shown.Add(text); return text; }
-		public static string TextField(Rect r, string text, GUIStyle style) { shown.Add(text); return text; }
+		public static string TextField(Rect r, string text) { return Field(text); }
+		public static string TextField(Rect r, string text, int maxLength) { return Field(text); }
+		public static string TextField(Rect r, string text, GUIStyle style) { return Field(text); }
 		public static string TextArea(Rect r, string text) { shown.Add(text); return text; }
 	}
 

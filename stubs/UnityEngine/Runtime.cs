@@ -45,12 +45,20 @@ namespace UnityEngine
 			foreach (Type t in components) go.AddComponent(t);
 			return go;
 		}
+		// a plain object of a prefab's art: it holds only the children and components it is given
+		public static GameObject PrefabNode(string name, Transform parent)
+		{
+			GameObject go = MakePlaceholderChild(parent, name).gameObject;
+			go.m_Placeholder = false;
+			return go;
+		}
 		internal static Transform MakePlaceholderChild(Transform parent, string name)
 		{
 			GameObject go = new GameObject(name);
 			go.m_Placeholder = true;
 			if (parent != null && parent.m_GameObject.m_Prefab) { go.m_Prefab = true; objects.Remove(go); }
 			if (parent == null) return go.transform;
+			go.transform.localPosition = new Vector3(64f * parent.m_Children.Count, 0f, 0f);	// art lays siblings apart: a tap meets one
 			go.transform.m_Parent = parent;
 			parent.m_Children.Add(go.transform);
 			return go.transform;

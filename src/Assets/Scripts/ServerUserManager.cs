@@ -1921,6 +1921,7 @@ public class ServerUserManager : MonoBehaviour
 		}
 		currentSyncStatus = syncStatus.GetComponent<SyncStatus>();
 		currentSyncStatus.syncStatusType = sst;
+		Debug.Log("ServerUserManager.SetSyncStatus() " + sst);
 	}
 
 	public void RemoveSyncStatus()

@@ -93,7 +93,7 @@ public class AccountManager : IAccountManager
 			{
 				Debug.Log("AccountManager: backend login failed " + result.Body);
 				accessToken = null;
-				callback(false, "Backend login failed");
+				callback(false, "Backend login failed: server error");
 				return;
 			}
 

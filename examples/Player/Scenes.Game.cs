@@ -1,0 +1,90 @@
+// The host's part: the game scene ("GameScreen" and the background number of the level, as SceneManager.StartLoader
+// names it): the Camera with GameSceeneManager, its HUD, the board with its pools and groups, the cube manager, and
+// blank placeholder prefabs for tiles, cubes and backgrounds.
+using System;
+using UnityEngine;
+using GameScene;
+using GameScene.Utils.Board;
+
+namespace Player
+{
+	public static partial class Scenes
+	{
+		// a tile or cube prefab: a blank placeholder with the collider the board's input hits, and its sprite showing
+		// the clip of its name
+		static Transform Piece(string name, float size)
+		{
+			GameObject go = Runtime.Prefab(name);
+			go.AddComponent<BoxCollider>().size = new Vector3(size, size, 1f);
+			Runtime.Placeholder("Sprite", go.transform, typeof(tk2dAnimatedSprite)).GetComponent<tk2dAnimatedSprite>().Play(name);
+			return go.transform;
+		}
+
+		static Transform[] Pieces(Type names, float size)
+		{
+			string[] n = Enum.GetNames(names);
+			Transform[] t = new Transform[n.Length];
+			for (int i = 0; i < n.Length; i++) t[i] = Piece(n[i], size);
+			return t;
+		}
+
+		// the blender of the HUD, one for each fifth of the score bar
+		static Transform[] Blenders(string name)
+		{
+			Transform[] t = new Transform[6];
+			for (int i = 0; i < t.Length; i++) t[i] = Prefab(name + i);
+			return t;
+		}
+
+		static GameObject Child(string name, Transform parent, params Type[] components)
+		{
+			GameObject go = new GameObject(name, components);
+			go.transform.parent = parent;
+			return go;
+		}
+
+		static void GameScreen()
+		{
+			GameObject cam = Camera("Camera");
+			GameSceeneManager scene = cam.AddComponent<GameSceeneManager>();
+			scene.BackgroundPrefabs = new Transform[] { Prefab("Background1"), Prefab("Background2"), Prefab("Background3") };
+			GUIManager gui = Runtime.Placeholder("GUIManager", cam.transform, typeof(GUIManager)).GetComponent<GUIManager>();
+			gui.noMovePrefab = Prefab("NoMove", typeof(Transition));
+			gui.blenderPrefabs = Blenders("Blender");
+			gui.iceBlenderPrefabs = Blenders("IceBlender");
+			gui.ralrezoPrefabs = Blenders("Ralrezo");
+			gui.iceRalrezoPrefabs = Blenders("IceRalrezo");
+			TutorialManager tutorial = Child("TutorialManager", cam.transform).AddComponent<TutorialManager>();
+			tutorial.TutorialAnimationSpritePrefabs = Pieces(typeof(TutorialAnimSpriteType), 80f);
+			tutorial.ButtonNextPrefab = Prefab("ButtonNext", typeof(Button));
+
+			GameObject elements = Child("GameScreenElements", cam.transform, typeof(Animation));
+			BoardManager board = elements.AddComponent<BoardManager>();
+			board.TilePrefab = Pieces(typeof(BoardManager.TilePrefabIndex), 80f);
+			board.ObstaclePrefab = Pieces(typeof(BoardManager.ObstaclePrefabIndex), 80f);
+			board.PortalPrefab = Pieces(typeof(BoardManager.PortalPrefabIndex), 80f);
+			board.TeleportPrefab = Piece("Teleport", 80f);
+			board.MineFactoryPrefab = Piece("MineFactory", 80f);
+			board.TeleportColors = new Color[] { Color.red, Color.blue, Color.green };
+			board.TeleportHighlightColors = new Color[] { Color.red, Color.blue, Color.green };
+			board.LinePrefab = Prefab("Line");
+			board.LineAnchorPrefab = Prefab("LineAnchor");
+			board.ConsequencePrefab = Prefab("Consequence");
+			Child("1_BoardTile", elements.transform);
+			Child("TilePool", elements.transform, typeof(SpawnPool));
+			Child("CubePool", Child("3_Cubes", elements.transform).transform, typeof(SpawnPool));
+			Child("4_Bombs", elements.transform);
+			Child("LinePath", Child("05_LinePath", elements.transform).transform, typeof(SpawnPool));
+			Child("ConsequencePool", Child("6_Consequence", elements.transform).transform, typeof(SpawnPool));
+
+			CubeManager cubes = Child("CubeManager", cam.transform).AddComponent<CubeManager>();
+			cubes.CubePrefabs = Pieces(typeof(CubeType), 80f);
+		}
+
+		static partial void RegisterGame()
+		{
+			foreach (string name in new string[] { "GameScreen", "GameScreen1", "GameScreen2", "GameScreen3" })
+				Runtime.RegisterScene(name, GameScreen);
+		}
+	}
+}

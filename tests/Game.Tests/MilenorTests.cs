@@ -1,0 +1,102 @@
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Game.Tests
+{
+	// the Milenor SDK: its start-up in the game, and the jobs of its sample app (`-- sample`), run from the player
+	public class MilenorTests
+	{
+		static string Sample(string commands)
+		{
+			string output = PlayerRun.Run("frames 2\n" + commands + "quit\n", null, "sample");
+			Assert.DoesNotContain("Exception", output);
+			return output;
+		}
+
+		[Fact]
+		public void GameStartsTheSdkAndSendsPauseAndResume()
+		{
+			string output = PlayerRun.Run("frames 300\npause\nframes 2\nresume\nframes 2\nquit\n");
+			Assert.Contains("[MilenorSDK] sdk initialized: client juicecubes-android", output);
+			int pause = output.IndexOf("[MilenorSDK] analytics: App Goes Background");
+			Assert.True(pause > 0 && output.IndexOf("[MilenorSDK] analytics: App Comes Foreground") > pause, output);
+		}
+
+		// the Channel screen logs in as a guest; the Mailbox screen shows the account and lists it first
+		[Fact]
+		public void GuestLoginShowsTheAccount()
+		{
+			string output = Sample("gui Channel\nframes 3\ngui Back\ngui Mailbox\nframes 2\ngui Friends\nframes 3\nscreen\n");
+			Match m = Regex.Match(output, @"GUI: User Logged in:(Guest\d{4})");
+			Assert.True(m.Success, output);
+			Assert.Contains("GUI: 0. " + m.Groups[1].Value, output);
+		}
+
+		[Fact]
+		public void SubmittedScoresComeBackRanked()
+		{
+			string output = Sample("gui Leaderboard\nframes 2\ngui Submit\nframes 3\ngui Submit scores\nframes 3\ngui Query\nframes 3\n");
+			Assert.Equal(2, Regex.Matches(output, @"onSubmitScoreSuccess\(\) called").Count);
+			Assert.Contains("[LeaderboardUI] 1. 1_1 100\n[LeaderboardUI] 2. 1_1 100\n", output.Replace("\r", ""));
+		}
+
+		[Fact]
+		public void MailboxMessageIsSentAndFetched()
+		{
+			string output = Sample("gui Mailbox\nframes 2\ngui Login with UI\nframes 3\ngui Friends\nframes 3\n" +
+				"type Please enter the index of your friend|0\ngui Send\nframes 3\ngui Sync\nframes 3\ngui Get Messages\nframes 3\nscreen\n");
+			Assert.Contains("analytics: Mailbox message sent", output);
+			Assert.Contains("Mailbox - GetMessages() Count = 1", output);
+			Assert.Contains("GUI: 1. This is default message.", output);
+		}
+
+		[Fact]
+		public void FriendsListIsFetched()
+		{
+			string output = Sample("gui Friends\nframes 2\ngui Get friends\nframes 3\nscreen\n");
+			Assert.Contains("GUI: Got #0 social friends!", output);
+		}
+
+		[Fact]
+		public void PaymentScreenShowsPaymentsUnsupported()
+		{
+			string output = Sample("gui Payment\nframes 2\ngui Fetch Wallet\nframes 3\nscreen\n");
+			Assert.Contains("[PaymentUI] initialization failed", output);
+			Assert.Contains("GUI: Wallet fetch failed ERROR_PAYMENTS_NOT_SUPPORTED", output);
+		}
+
+		[Fact]
+		public void OfflineAndOnlineMatchmaking()
+		{
+			string output = Sample("gui OfflineMatchmaker\nframes 2\ngui SetAttributes\nframes 3\ngui GetAttributes\nframes 3\nscreen\n" +
+				"gui MatchUsers\nframes 3\nscreen\ngui Back\ngui OnlineMatchmaker\nframes 2\ngui JoinLobby\nframes 3\ngui FetchLobbies\nframes 3\nframes 760\n");
+			Assert.Contains("Attributes : col1 : 10   ,   col2 : 155", output);
+			Assert.Contains("GUI: MatchUsers : ResultCode = SUCCESS   AccountIds count = 0", output);
+			Assert.Contains("MilenorOnlineMatchmaker.FetchLobbies lobby: TestLobbyWithFlow", output);
+			Assert.Contains("MilenorOnlineMatchmaker.JoinLobby - Response [ERROR_TIMEOUT_NO_OTHER_PLAYERS]", output);
+		}
+
+		[Fact]
+		public void RewardVideoCompletes()
+		{
+			string output = Sample("gui Reward\nframes 3\ngui Watch video to get super powers\nframes 3\nscreen\n");
+			Assert.Contains("Ad placement 'RewardVideo' reward result: Completed", output);
+			Assert.Contains("GUI: Rewards received: 1", output);
+			Assert.Contains("GUI: Rewards confirmed: 1", output);
+		}
+
+		[Fact]
+		public void ChannelFlowAndAppTrackScreens()
+		{
+			string output = Sample("gui Channel\nframes 2\ngui Open Channel View\nframes 2\nkey escape\nframes 2\ngui Back\n" +
+				"gui Flow\nframes 2\ngui Create\nframes 3\ngui Join\nframes 3\ngui Get Connection State\nframes 2\nscreen\ngui Back\n" +
+				"gui AppTrack\nframes 2\ngui Launch App Track\nframes 2\n");
+			Assert.Contains("ChannelDemo: Channel Shown!", output);
+			Assert.Contains("ChannelDemo: Channel Closed!", output);
+			Assert.Contains("MilenorFlow.Join - Response [SUCCESS] 'Joined flow flow-1'", output);
+			Assert.Contains("Connection State: Connected.", output);
+			Assert.Contains("[MilenorSDK] apptrack: launch", output);
+			Assert.Contains("[MilenorSDK] apptrack: Foobar_UA_event", output);
+		}
+	}
+}
