@@ -30,6 +30,7 @@ namespace Player
 			FacebookURL.SetHostName(server.Url);
 			GoogleTime.TimeUrl = server.TimeUrl;
 			GoogleTime.CountryUrl = server.CountryUrl;
+			FacebookHelper.GraphUrl = FB.pictureUrl = server.PictureUrl;
 			Application.dataRoot = FindData();
 			Application.persistentDataPath = persistentDataPath;
 			Directory.CreateDirectory(persistentDataPath);
@@ -40,6 +41,7 @@ namespace Player
 		public static int Main(string[] args)
 		{
 			bool sample = args.Length > 0 && args[0] == "sample";
+			Debug.isDebugBuild = Array.IndexOf(args, "development") >= 0;	// a Development Build: the debug popup is reachable
 			string dataPath = Environment.GetEnvironmentVariable("JUICECUBES_DATA");
 			if (string.IsNullOrEmpty(dataPath)) dataPath = Path.Combine(Path.GetTempPath(), "juicecubes-player");
 			Start(sample ? "Sample" : "LoaderScene", dataPath);
@@ -87,6 +89,7 @@ namespace Player
 				case "resume": Runtime.Pause(false); return true;
 				case "screen": Console.Write(Screen()); return true;
 				case "server": return Server(arg.Split(' '));
+				case "facebook": FB.userCancelsLogin = arg == "cancel"; return true;	// facebook cancel|accept: the user's answer to the login dialog
 			}
 			return false;
 		}
@@ -151,20 +154,23 @@ namespace Player
 		// what the stand-in's renderer would show: each active object that shows text, with its path
 		public static string Screen()
 		{
-			StringBuilder sb = new StringBuilder();
+			StringBuilder sb = new StringBuilder(), pictures = new StringBuilder();
 			foreach (GameObject go in Runtime.Objects)
 			{
 				if (!go.activeInHierarchy) continue;
 				foreach (Component c in go.GetComponents<Component>())
 				{
 					string type = c.GetType().Name;
-					if (c is tk2dAnimatedSprite && ((tk2dAnimatedSprite)c).CurrentClip != null && c.renderer.enabled)	// an animated sprite shows its clip (a node's stars)
+					if (c is tk2dAnimatedSprite && ((tk2dAnimatedSprite)c).CurrentClip != null && c.renderer != null && c.renderer.enabled)	// an animated sprite shows its clip (a node's stars, a board's tiles and cubes)
 						sb.AppendLine(PathOf(go.transform) + ": [" + ((tk2dAnimatedSprite)c).CurrentClip.name + "]");
+					if (c.GetType() == typeof(tk2dSprite) && ((tk2dSprite)c).Collection != null)	// a sprite drawn from a texture of its own (a profile picture): listed after the texts
+						pictures.AppendLine(PathOf(go.transform) + ": [" + ((tk2dSprite)c).Collection.name + "]");
 					if (type != "tk2dTextMesh" && type != "TextMesh" && type != "GUIText") continue;
 					object text = c.GetType().GetField("text") != null ? c.GetType().GetField("text").GetValue(c) : c.GetType().GetProperty("text").GetValue(c, null);
 					if (text != null && text.ToString().Length > 0) sb.AppendLine(PathOf(go.transform) + ": " + text);
 				}
 			}
+			sb.Append(pictures);
 			foreach (string s in GUI.lastShown) sb.AppendLine("GUI: " + s);
 			return sb.ToString();
 		}

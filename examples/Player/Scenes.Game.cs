@@ -10,21 +10,23 @@ namespace Player
 {
 	public static partial class Scenes
 	{
-		// a tile or cube prefab: a blank placeholder with the collider the board's input hits, and its sprite showing
-		// the clip of its name
-		static Transform Piece(string name, float size)
+		// a tile or cube prefab: a blank placeholder with the collider the board's input hits and its sprite; a tile's
+		// sprite shows the clip of its name, a cube shows its fruit's clip on itself (CubeManager takes the cube's own
+		// sprite first)
+		static Transform Piece(string name, bool cube)
 		{
 			GameObject go = Runtime.Prefab(name);
-			go.AddComponent<BoxCollider>().size = new Vector3(size, size, 1f);
-			Runtime.Placeholder("Sprite", go.transform, typeof(tk2dAnimatedSprite)).GetComponent<tk2dAnimatedSprite>().Play(name);
+			go.AddComponent<BoxCollider>().size = new Vector3(80f, 80f, 1f);
+			GameObject sprite = Runtime.Placeholder("Sprite", go.transform, cube ? typeof(tk2dSprite) : typeof(tk2dAnimatedSprite));
+			(cube ? go.AddComponent<tk2dAnimatedSprite>() : sprite.GetComponent<tk2dAnimatedSprite>()).Play(name);
 			return go.transform;
 		}
 
-		static Transform[] Pieces(Type names, float size)
+		static Transform[] Pieces(Type names, bool cube = false)
 		{
 			string[] n = Enum.GetNames(names);
 			Transform[] t = new Transform[n.Length];
-			for (int i = 0; i < n.Length; i++) t[i] = Piece(n[i], size);
+			for (int i = 0; i < n.Length; i++) t[i] = Piece(n[i], cube);
 			return t;
 		}
 
@@ -34,6 +36,30 @@ namespace Player
 			Transform[] t = new Transform[6];
 			for (int i = 0; i < t.Length; i++) t[i] = Prefab(name + i);
 			return t;
+		}
+
+		// SFXManager's effect prefabs (it lives in MainScene): blank placeholders, one for each effect of a kind
+		static Transform[] Fx(string name, int count)
+		{
+			Transform[] t = new Transform[count];
+			for (int i = 0; i < count; i++) t[i] = Prefab(name + i);
+			return t;
+		}
+
+		static void SetFxPrefabs(SFXManager sfx)
+		{
+			sfx.particleFxPrefabs = Fx("ParticleFx", 2);
+			sfx.spriteFxPrefabs = Fx("SpriteFx", 4);
+			sfx.textFxPrefabs = Fx("TextFx", 1);
+			sfx.fruitFxPrefabs = Fx("FruitFx", Enum.GetNames(typeof(CubeType)).Length);
+			sfx.streakFxPrefabs = Fx("StreakFx", 7);
+			sfx.iceFxPrefabs = Fx("IceFx", 2);
+			sfx.sparkFxPrefabs = Fx("SparkFx", 1);
+			sfx.switchCubeFxPrefabs = Fx("SwitchCubeFx", 2);
+			sfx.aimingFxPrefabs = Fx("AimingFx", 1);
+			sfx.sliceFxPrefabs = Fx("SliceFx", 1);
+			sfx.sparkleFxPrefabs = Fx("SparkleFx", 1);
+			sfx.sandFxPrefabs = Fx("SandFx", 1);
 		}
 
 		static GameObject Child(string name, Transform parent, params Type[] components)
@@ -55,16 +81,17 @@ namespace Player
 			gui.ralrezoPrefabs = Blenders("Ralrezo");
 			gui.iceRalrezoPrefabs = Blenders("IceRalrezo");
 			TutorialManager tutorial = Child("TutorialManager", cam.transform).AddComponent<TutorialManager>();
-			tutorial.TutorialAnimationSpritePrefabs = Pieces(typeof(TutorialAnimSpriteType), 80f);
+			tutorial.TutorialAnimationSpritePrefabs = Pieces(typeof(TutorialAnimSpriteType));
+			tutorial.TutorialAnimationSpritePrefabs[(int)TutorialAnimSpriteType.Char_Arrow].gameObject.AddComponent<Transition>().XMLFile = "Transition/TutorialArrow.xml";	// the arrow bobs
 			tutorial.ButtonNextPrefab = Prefab("ButtonNext", typeof(Button));
 
 			GameObject elements = Child("GameScreenElements", cam.transform, typeof(Animation));
 			BoardManager board = elements.AddComponent<BoardManager>();
-			board.TilePrefab = Pieces(typeof(BoardManager.TilePrefabIndex), 80f);
-			board.ObstaclePrefab = Pieces(typeof(BoardManager.ObstaclePrefabIndex), 80f);
-			board.PortalPrefab = Pieces(typeof(BoardManager.PortalPrefabIndex), 80f);
-			board.TeleportPrefab = Piece("Teleport", 80f);
-			board.MineFactoryPrefab = Piece("MineFactory", 80f);
+			board.TilePrefab = Pieces(typeof(BoardManager.TilePrefabIndex));
+			board.ObstaclePrefab = Pieces(typeof(BoardManager.ObstaclePrefabIndex));
+			board.PortalPrefab = Pieces(typeof(BoardManager.PortalPrefabIndex));
+			board.TeleportPrefab = Piece("Teleport", false);
+			board.MineFactoryPrefab = Piece("MineFactory", false);
 			board.TeleportColors = new Color[] { Color.red, Color.blue, Color.green };
 			board.TeleportHighlightColors = new Color[] { Color.red, Color.blue, Color.green };
 			board.LinePrefab = Prefab("Line");
@@ -78,7 +105,7 @@ namespace Player
 			Child("ConsequencePool", Child("6_Consequence", elements.transform).transform, typeof(SpawnPool));
 
 			CubeManager cubes = Child("CubeManager", cam.transform).AddComponent<CubeManager>();
-			cubes.CubePrefabs = Pieces(typeof(CubeType), 80f);
+			cubes.CubePrefabs = Pieces(typeof(CubeType), true);
 		}
 
 		static partial void RegisterGame()

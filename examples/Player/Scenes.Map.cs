@@ -68,6 +68,9 @@ namespace Player
 			Transform topAnim = MapArt("Anim", top, 0f, 0f);
 			Transform hearts = topAnim.FindChild("HeartPanel").FindChild("HeartGrp");
 			for (int i = 1; i <= 5; i++) MapArt("Heart" + i, hearts, 40f * i, 0f);
+			MapArt("Button", MapArt("MailPanel", topAnim, 400f, 0f), 0f, 0f);	// the mail button, away from the heart panel's
+			MapArt("GoldPanel", topAnim, 0f, -100f);	// the gold and shop panels apart from the others' buttons
+			MapArt("ShopPanel", topAnim, 600f, 0f);
 			Transform bot = MapObject("BotGUI", cam.transform, 0f, 0f);
 			MapArt("ButtonOption", MapArt("Anim", bot, 0f, 0f), 60f, 60f, typeof(Button));
 
@@ -92,12 +95,24 @@ namespace Player
 		{
 			// the brief's objective picture
 			foreach (POPUP_TYPE brief in new POPUP_TYPE[] { POPUP_TYPE.BRIEF, POPUP_TYPE.BRIEF_IN_GAME })
-				prefabs[(int)brief].FindChild("TransformNode").FindChild("ButtonInfo").FindChild("Anim").FindChild("Sprite").gameObject.AddComponent<tk2dSprite>();
+				foreach (string node in new string[] { "TransformNode", "TransformNode2" })	// the second in a promotion
+					prefabs[(int)brief].FindChild(node).FindChild("ButtonInfo").FindChild("Anim").FindChild("Sprite").gameObject.AddComponent<tk2dSprite>();
+			// the win summary's stars: a sprite in each (BasePopup plays the star sound of its parent's name)
+			for (int i = 1; i <= 3; i++)
+				prefabs[(int)POPUP_TYPE.SUMMARY_WIN].FindChild("TransformNode").FindChild("StarGrp").FindChild("Star" + i).FindChild("Sprite").gameObject.AddComponent<tk2dSprite>();
+			// the how-to-play pages
+			HowToPlayPopup how = prefabs[(int)POPUP_TYPE.HOW_TO_PLAY].GetComponent<HowToPlayPopup>();
+			how.ContentList = new Transform[] { Prefab("HowToPlayPage1"), Prefab("HowToPlayPage2"), Prefab("HowToPlayPage3") };
 			// the options of the welcome screen: a language button where the map's and the game's have Quit
-			Transform node = Runtime.PrefabNode("TransformNode", prefabs[(int)POPUP_TYPE.OPTION2]).transform;
+			Transform options = Runtime.PrefabNode("TransformNode", prefabs[(int)POPUP_TYPE.OPTION2]).transform;
+			options.gameObject.AddComponent<Animation>();
 			string[] names = { "ButtonClose", "ButtonHow", "ButtonFollow", "ButtonDebug", "ButtonLanguage", "ButtonLogout", "TextMusic", "TextMusic_kr",
 				"TextSound", "TextSound_kr", "TextNoti", "TextNoti_kr", "Title", "Title_kr", "Version" };
-			for (int i = 0; i < names.Length; i++) MapArt(names[i], node, 64f * i, 0f);
+			for (int i = 0; i < names.Length; i++) MapArt(names[i], options, 64f * i, 0f);
+			// the options' music, sound and notification switches
+			foreach (POPUP_TYPE option in new POPUP_TYPE[] { POPUP_TYPE.OPTION, POPUP_TYPE.OPTION2 })
+				foreach (string text in new string[] { "TextMusic", "TextSound", "TextNoti" })
+					prefabs[(int)option].FindChild("TransformNode").FindChild(text).FindChild("Switch").FindChild("Slide").FindChild("MoveMe").gameObject.AddComponent<Switch>();
 		}
 
 		static partial void RegisterMap()

@@ -12,7 +12,9 @@ namespace Player
 		static partial void RegisterGame();
 		static partial void RegisterMap();
 		static partial void PopupArt(Transform[] prefabs);
+		static partial void SocialArt(Transform[] prefabs);
 		static partial void RegisterSample();
+		static partial void AchieveArt(Transform[] prefabs, AdsLoaderManager ads);
 
 		// the popup component of each POPUP_TYPE, in the enum's order
 		static readonly string[] popups = {
@@ -82,6 +84,7 @@ namespace Player
 				for (int i = 0; i < popups.Length; i++)
 					pm.popupPrefab[i] = Prefab(popups[i], GameType(popups[i]));
 				PopupArt(pm.popupPrefab);
+				SocialArt(pm.popupPrefab);
 				GameObject audio = new GameObject("AudioManager");
 				AudioManager am = audio.AddComponent<AudioManager>();
 				am.AudioSoruceHolder = audio;
@@ -93,6 +96,8 @@ namespace Player
 				foreach (string manager in new string[] { "SFXManager", "GoogleTime", "AdsLoaderManager", "FlurryCustomEventManager",
 					"ServerUserManager", "SocialManager", "BoosterManager", "GiftManager", "RewardManager" })
 					new GameObject(manager).AddComponent(GameType(manager));
+				SetFxPrefabs(GameObject.Find("SFXManager").GetComponent<SFXManager>());
+				AchieveArt(pm.popupPrefab, GameObject.Find("AdsLoaderManager").GetComponent<AdsLoaderManager>());
 				// the sync status icons (wifi, sync, ok: the ok one goes by itself)
 				ServerUserManager sum = GameObject.Find("ServerUserManager").GetComponent<ServerUserManager>();
 				sum.SyncStatusPrefabs = new Transform[] { Prefab("SyncStatusWifi", typeof(SyncStatus)), Prefab("SyncStatusSync", typeof(SyncStatus)), Prefab("SyncStatusOK", typeof(SyncStatus)) };

@@ -36,7 +36,7 @@ public class Localization {
 			#endregion
 		}else{
 			res = new LocalizationResources();
-			Localization.code = "en-us";
+			Localization.code = "en-US";
 		}
         if (!Application.isWebPlayer)
         {

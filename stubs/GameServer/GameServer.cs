@@ -1,7 +1,8 @@
 // Stands for the game's backend (the JuiceCubes game server, "/api/v2/..."): the Facebook login, the player's game
 // progress (activity events in; charms, levels and chapters out), friends' scores and progress, the messages the
 // players send each other, device registration and the Google Play receipt check; also the two outside addresses
-// that GoogleTime asks (the time from a Date header, the country as JSON) and the Facebook open graph object pages.
+// that GoogleTime asks (the time from a Date header, the country as JSON), the Facebook open graph object pages and
+// the Facebook profile pictures (one plain picture for every user, at PictureUrl/{id}/picture).
 // A plain HttpListener on 127.0.0.1 that keeps its state in memory: what one call posts, the next GET returns;
 // given a state file, it keeps the players, their progress and messages there too, for the next start (not the tokens).
 // As WWWLegacy sends them, a GET or DELETE may come as a POST whose X-HTTP-Method-Override names the method.
@@ -58,6 +59,8 @@ public class GameServer
 	public string Url { get { return "http://127.0.0.1:" + port; } }
 	public string TimeUrl { get { return Url + "/time"; } }
 	public string CountryUrl { get { return Url + "/location"; } }
+	public string PictureUrl { get { return Url + "/graph/"; } }
+	static readonly byte[] picture = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAEAAAABACAIAAAAlC+aJAAAAT0lEQVR42u3PQQkAAAgEsItkJKMazQi+hcEKLNXzWgQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQELgvgzAE8uBFZPgAAAABJRU5ErkJggg==");
 
 	public void Start()
 	{
@@ -161,6 +164,8 @@ public class GameServer
 				}
 				else if (path == "/location")
 					reply = new { country_code = CountryCode, address = new { country_code = CountryCode } };
+				else if (path.StartsWith("/graph/") && path.EndsWith("/picture"))
+					reply = picture;
 				else if (path.StartsWith("/open_graph/"))
 					reply = "<html><head><meta property=\"og:title\" content=\"JuiceCubes\"/></head><body></body></html>";
 				else if (path == "/api/v2/login/facebook" && method == "POST")
@@ -188,8 +193,8 @@ public class GameServer
 			HttpListenerResponse resp = ctx.Response;
 			resp.StatusCode = status;
 			if (errorCode != null) resp.Headers.Add("X-Error-Code", errorCode);
-			resp.ContentType = reply is string ? "text/html" : "application/json";
-			byte[] bytes = Encoding.UTF8.GetBytes(text);
+			resp.ContentType = reply is byte[] ? "image/png" : reply is string ? "text/html" : "application/json";
+			byte[] bytes = reply as byte[] ?? Encoding.UTF8.GetBytes(text);
 			resp.ContentLength64 = bytes.Length;
 			resp.OutputStream.Write(bytes, 0, bytes.Length);
 			resp.Close();

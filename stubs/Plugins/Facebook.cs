@@ -60,6 +60,8 @@ public sealed class FB
 	public static readonly List<Request> requests = new List<Request>();
 	// the feed stories and Open Graph actions published
 	public static readonly List<string> posts = new List<string>();
+	// where the users' pictures are (the host points it at its stand-in)
+	public static string pictureUrl = "https://graph.facebook.com/";
 
 	static JObject users;
 	static bool loggedIn;
@@ -149,7 +151,7 @@ public sealed class FB
 			return Data(Friends(true).Select(f => new JObject { { "id", f["id"] }, { "name", f["name"] } }));
 		else if (path == "me/invitable_friends")
 			return Data(Friends(false).Select(f => new JObject { { "id", "invite-" + f["id"] }, { "name", f["name"] },
-				{ "picture", new JObject { { "data", new JObject { { "url", "https://graph.facebook.com/" + f["id"] + "/picture" } } } } } }));
+				{ "picture", new JObject { { "data", new JObject { { "url", pictureUrl + f["id"] + "/picture" } } } } } }));
 		else if (path == "me/permissions")
 			return versioned
 				? Data(new[] { "installed", "email", "publish_actions", "user_friends" }.Select(p => new JObject { { "permission", p }, { "status", "granted" } }))

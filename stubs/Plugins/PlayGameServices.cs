@@ -46,6 +46,7 @@ public class PlayGameServices
 		if (!signedIn) { PluginMessages.Send(() => GPGManager.unlockAchievementFailed(achievementId, "not signed in")); return; }
 		bool newlyUnlocked = !unlockedAchievements.Contains(achievementId);
 		if (newlyUnlocked) unlockedAchievements.Add(achievementId);
+		if (newlyUnlocked && showsCompletionNotification) Debug.Log("PlayGameServices toast: Achievement unlocked " + achievementId);
 		PluginMessages.Send(() => GPGManager.unlockAchievementSucceeded(achievementId, newlyUnlocked));
 	}
 

@@ -11,7 +11,7 @@ namespace UnityEngine
 		public void Call(string method, params object[] args) { Log(method, args); }
 		public T Call<T>(string method, params object[] args) { Log(method, args); return Answer<T>(method); }
 		public T Get<T>(string field) { return Answer<T>(field); }
-		public T GetStatic<T>(string field) { return Answer<T>(field); }
+		public T GetStatic<T>(string field) { return typeof(T) == typeof(string) ? (T)(object)field : Answer<T>(field); }	// a constant: its name
 		public void CallStatic(string method, params object[] args) { Log(method, args); }
 		public T CallStatic<T>(string method, params object[] args) { Log(method, args); return Answer<T>(method); }
 		public void Dispose() { }

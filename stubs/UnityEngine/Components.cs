@@ -174,7 +174,10 @@ namespace UnityEngine
 		public bool playOnAwake = true;
 		public bool isPlaying;
 		public static List<string> played = new List<string>();
-		public void Play() { if (clip != null) { isPlaying = true; played.Add(clip.name); } }
+		public void Play() { if (clip != null) { isPlaying = true; played.Add(clip.name); started.Add(this); } }
+		// the speaker: each sound started in the frame, logged at its end with the volume it has then
+		static List<AudioSource> started = new List<AudioSource>();
+		internal static void EndFrame() { foreach (AudioSource s in started) Debug.Log("AudioSource.Play " + s.clip.name + " volume " + s.volume); started.Clear(); }
 		public void PlayDelayed(float delay) { Play(); }
 		public void Stop() { isPlaying = false; }
 		public void Pause() { isPlaying = false; }

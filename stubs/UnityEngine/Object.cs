@@ -128,9 +128,16 @@ namespace UnityEngine
 		{
 			foreach (Component c in m_Components)
 				if (type.IsInstanceOfType(c) && !c.m_Destroyed) return c;
-			if (m_Placeholder && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract)
+			if (m_Placeholder && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !Sibling(type))
 				return AddComponent(type);
 			return null;
+		}
+		// the placeholder already holds the game's own script of that kind (a popup asked whether it is another popup)
+		bool Sibling(Type type)
+		{
+			if (!type.IsSubclassOf(typeof(MonoBehaviour)) || type.BaseType == typeof(MonoBehaviour)) return false;
+			foreach (Component c in m_Components) if (type.BaseType.IsInstanceOfType(c) && c.GetType() != type.BaseType) return true;
+			return false;
 		}
 		public Component GetComponent(string type)
 		{

@@ -311,6 +311,7 @@ namespace UnityEngine
 				if (b.m_Started && Live(b)) Call(b, "OnGUI");
 			GUI.EndFrame();
 			RunCoroutines(true);
+			AudioSource.EndFrame();
 			foreach (KeyValuePair<Object, float> d in destroyQueue.ToArray())
 				if (Time.time >= d.Value - 1e-4f) { destroyQueue.Remove(d); DestroyNow(d.Key); }
 		}

@@ -191,7 +191,7 @@ public static class SceneEventType
     public const int Close = SceneEvent.Close;
     public const int Back = 101;
     public const int TriggerShuffle = (int)BaseScene.MessageEventType.RESUME;
-    public const int GameOverTimeBomb = 102;
+    public const int GameOverTimeBomb = (int)BaseScene.MessageEventType.HIGHLIGHTBOMB;
     public const int GameOverLose = 103;
 }
 

@@ -117,6 +117,7 @@ public class UserInfo : IUserData
 
     public void GenerateDefaultData()
     {
+        ticket = GameConfig.inst.TicketSlot;    // full hearts: a default profile is not taken for a played one (UserInfoManager.xmlIsValid)
         passport = 0;
         startLottoTime = 0;
         isPassLevel = false;

@@ -287,6 +287,11 @@ namespace GameScene.Utils.Board
 		public void LoadBoardData(String boardName)
 		{
 			boardData = BoardDataFilesUtil.LoadBoardDataFromFile(boardName);
+			if (boardData == null)
+			{
+				Debug.LogError("BoardManager.LoadBoardData() " + boardName + " : " + BoardDataFilesUtil.ErrorMessage);
+				return;
+			}
             CubeManager.inst.TimeBombCountDown = boardData.TimeBombCountDown;
 			GenerateBoardTranformInScene();
 

@@ -66,6 +66,7 @@ public class UserInfoManager   // Data that store in secured place in device.
 
         // data loaded.
         isDataReady = true;
+        Debug.Log("UserInfoManager.Init() gold: " + userInfo.gold + " ticket: " + userInfo.ticket + " last unlocked: " + userInfo.GetLastUnlockedLevel());
 
         if (isUpdate) Save();
         return userInfo;

@@ -553,6 +553,7 @@ public class SceneManager : MonoBehaviour
             adsDelayTime = GameConfig.inst.StaticAdsContinueTime;
             clickContinue = false;
             SceneStateManager.SetCurrentSceneState(SceneStateManager.SceneStateType.AdvertisementScene);
+            buttonContinue = adsLoader != null ? adsLoader.FindChild("ButtonContinue").GetComponent<Button>() : null;
         
             while (adsDelayTime > 0 && !clickContinue)
             {
@@ -614,6 +615,7 @@ public class SceneManager : MonoBehaviour
         miniLoader = null;
         screenBlock = null;
 		adsLoader = null;
+        buttonContinue = null;
     }
 
     public bool IsLoading()

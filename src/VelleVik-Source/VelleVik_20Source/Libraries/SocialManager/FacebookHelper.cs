@@ -8,6 +8,8 @@ using Facebook.MiniJSON;
 public class FacebookHelper : ISocialHelper
 {
 	private static string[] permissions = { "email", "publish_actions", "user_friends" };
+	// where the profile pictures are asked (a setting, as BackendURL's host is)
+	public static string GraphUrl = "https://graph.facebook.com/";
 	
 	public delegate void FacebookHelperDelegate(FBHResult result);
 	private System.Action<bool, string> loginDelegate;
@@ -357,7 +359,7 @@ public class FacebookHelper : ISocialHelper
 	public string GetImageUrlBySocialId(string socialId){
 		
 		int pictureSize = 150; // maximum size of social network profile is 200 (FB)
-		string url = "https://graph.facebook.com/" +
+		string url = GraphUrl +
 			socialId + "/picture" +
 				"?width=" + pictureSize + "&height=" + pictureSize;
 		return url;

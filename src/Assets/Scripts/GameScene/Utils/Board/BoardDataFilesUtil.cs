@@ -31,7 +31,8 @@ namespace GameScene.Utils.Board
                 if (boardXml != null)
                 {
                     boardData = ConvertXmlDocToBoardData(boardXml);
-                    boardData.GenerateCubePool();
+                    if (boardData != null)
+                        boardData.GenerateCubePool();
                 }
                 return boardData;
             }

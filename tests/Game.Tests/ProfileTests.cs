@@ -1,0 +1,163 @@
+using System;
+using System.IO;
+using Xunit;
+
+namespace Game.Tests
+{
+	// the player's profile and local data (issue 6): the encrypted profile and its safe copy, hearts, gifts,
+	// rewards, promotions and the language, run from the player
+	public class ProfileTests
+	{
+		const string Key = "STORAGE_KEY_PLACEHOLDER";	// LocalStorage's pass phrase
+
+		static string ProfilePath(string dir, string name = "UserInfo") { return Path.Combine(dir, "guest", name + ".xml"); }
+
+		static UserInfo ReadProfile(string dir, string name = "UserInfo")
+		{
+			return XML.DeserializeObject<UserInfo>(StringCipher.Decrypt(File.ReadAllText(ProfilePath(dir, name)), Key));
+		}
+
+		static void WriteProfile(string dir, UserInfo info)
+		{
+			File.WriteAllText(ProfilePath(dir), StringCipher.Encrypt(XML.SerializeObject(info), Key));
+		}
+
+		// a data folder whose profile the game wrote on a first start, then changed as a device would hold it
+		static string Profile(Action<UserInfo> change)
+		{
+			string dir = PlayerRun.NewDataFolder();
+			PlayerRun.Run("frames 300\nquit\n", dir);
+			UserInfo info = ReadProfile(dir);
+			change(info);
+			WriteProfile(dir, info);
+			return dir;
+		}
+
+		static void Progress(UserInfo info)
+		{
+			info.gold = 77;
+			info.ticket = 5;
+			info.userLevelData.Find(m => m.levelId == 1).hiScore = 1500;
+			info.userLevelData.Find(m => m.levelId == 2).unlocked = true;
+		}
+
+		[Fact]
+		public void ProfileIsSavedEncryptedAndReadBack()
+		{
+			string dir = Profile(Progress);
+			string written = File.ReadAllText(ProfilePath(dir));
+			string output = PlayerRun.Run("frames 300\nquit\n", dir);
+			Assert.Contains("UserInfoManager.Init() gold: 77 ticket: 5 last unlocked: 2", output);
+			string saved = File.ReadAllText(ProfilePath(dir));
+			Assert.NotEqual(written, saved);	// written again by the game, encrypted anew
+			Assert.DoesNotContain("<", saved);
+			UserInfo info = ReadProfile(dir);
+			Assert.Equal(77, info.gold);
+			Assert.Equal(1500, info.userLevelData.Find(m => m.levelId == 1).hiScore);
+		}
+
+		[Fact]
+		public void DamagedProfileFallsBackToTheSafeCopy()
+		{
+			string dir = Profile(Progress);
+			PlayerRun.Run("frames 300\nquit\n", dir);	// a good profile is copied to SafeUserInfo.xml
+			Assert.Equal(77, ReadProfile(dir, "SafeUserInfo").gold);
+			string text = File.ReadAllText(ProfilePath(dir));
+			File.WriteAllText(ProfilePath(dir), text.Substring(0, text.Length / 2));
+			string output = PlayerRun.Run("frames 300\nquit\n", dir);
+			Assert.Contains("Target URL guest/SafeUserInfo.xml", output);
+			Assert.Contains("UserInfoManager.Init() gold: 77 ticket: 5 last unlocked: 2", output);
+			Assert.Equal(77, ReadProfile(dir).gold);	// the profile is whole again
+		}
+
+		// hearts follow the device's clock (UserInfo.UpdateTicket reads DateTime.Now): a profile last played 70 minutes ago
+		// with one heart has two more on the map, the next in 20 minutes (TicketCountDown 1800 s), and keeps them
+		[Fact]
+		public void HeartsRefillOnePerCountDown()
+		{
+			string dir = Profile(delegate(UserInfo info) {
+				Progress(info);
+				info.ticket = 1;
+				info.lastPlayTime = DateTime.Now.AddSeconds(-(2 * 1800 + 600)).ToFileTime();
+			});
+			string output = PlayerRun.Run("frames 300\ntap Camera/WelcomePopup(Clone)/TransformNode/ButtonPlay\nframes 300\nscreen\nquit\n", dir);
+			Assert.Contains("ticket: 1 ", output);
+			Assert.Matches(@"Camera/TopGUI/Anim/HeartPanel/Time: (19:[45]\d|20:00)", output);
+			Assert.Equal(3, ReadProfile(dir).ticket);
+		}
+
+		static readonly string WinLevelOne = "frames 200\ntap Camera/WelcomePopup(Clone)/TransformNode/ButtonPlay\nframes 300\n"
+			+ Drag(0, 2, 1, 2, 2, 2, 3, 2) + Drag(6, 2, 6, 3, 6, 4) + Drag(0, 3, 0, 4, 0, 5) + Drag(5, 4, 5, 5, 4, 5) + Drag(6, 8, 7, 7, 8, 7) + "frames 600\n";
+
+		static string Drag(params int[] xy)
+		{
+			string s = "drag";
+			for (int i = 0; i <= xy.Length; i += 2)
+			{
+				int k = i < xy.Length ? i : xy.Length - 2;
+				s += " Camera/GameScreenElements/1_BoardTile/TilePool/Normal(Clone)" + (xy[k + 1] * 9 + xy[k] + 1).ToString("000");
+			}
+			return s + "\nframes 90\n";
+		}
+
+		// RewardData.xml: the first win of level 1 gives 5 gold, shown after Next, and kept in the profile
+		[Fact]
+		public void LevelRewardIsGranted()
+		{
+			string dir = PlayerRun.NewDataFolder();
+			string output = PlayerRun.Run(WinLevelOne + "tap Camera/SummaryWinPopup(Clone)/TransformNode/ButtonNext\nframes 100\nscreen\nquit\n", dir);
+			Assert.Contains("Camera/RewardPopup(Clone)/TransformNode/NamePanel/Plank/RewardAmount: 5", output);
+			Assert.Equal(5, ReadProfile(dir).gold);
+			Assert.Contains("UserInfoManager.Init() gold: 5 ticket: 5 last unlocked: 2", PlayerRun.Run("frames 300\nquit\n", dir));
+		}
+
+		// a gift for level 1 (as the mail popup's AddGift keeps it in UserGift.xml) is opened when the level starts:
+		// three more moves, and the gift is gone
+		[Fact]
+		public void GiftIsOpenedAtItsLevel()
+		{
+			string dir = PlayerRun.NewDataFolder();
+			File.WriteAllText(Path.Combine(dir, "UserGift.xml"), "<UserGiftData><GiftData><GiftData><levelId>1</levelId>" +
+				"<giftType>MoreConstraintOne</giftType><amount>1</amount></GiftData></GiftData></UserGiftData>");
+			string output = PlayerRun.Run("frames 300\ntap Camera/WelcomePopup(Clone)/TransformNode/ButtonPlay\nframes 400\nscreen\nquit\n", dir);
+			Assert.Contains("Camera/GUIManager/BottomGUI/Anim/Gauge1/Text: 8", output);	// Level1.xml: 5 moves
+			Assert.DoesNotContain("<levelId>", File.ReadAllText(Path.Combine(dir, "UserGift.xml")));
+		}
+
+		// PromotionDataNew.xml: the Valentine event is in its dates, so the game asks the time server (the stand-in)
+		[Fact]
+		public void PromotionInItsDatesIsChecked()
+		{
+			string output = PlayerRun.Run("frames 300\nquit\n");
+			Assert.Contains("Checking Google Time", output);
+			Assert.Contains("Check Google Time Done", output);
+			PromotionData.inst = XML.DeserializeObject<PromotionData>(File.ReadAllText(Path.Combine(Player.Program.FindData(), "StreamingAssets", "PromotionDataNew.xml")));
+			Assert.Equal("Valentine", PromotionData.inst.GetPromotionEventByTime(DateTime.UtcNow).EventName);
+			Assert.Equal("XMas", PromotionData.inst.GetPromotionEventByTime(new DateTime(2014, 12, 25)).EventName);
+			Assert.Null(PromotionData.inst.GetPromotionEventByTime(new DateTime(2015, 6, 1)));
+		}
+
+		// the language popup (welcome → options → languages → French) switches the texts on screen; the next start keeps it
+		[Fact]
+		public void LanguageIsSwitchedAndKept()
+		{
+			string dir = PlayerRun.NewDataFolder();
+			string output = PlayerRun.Run("frames 300\ntap Camera/WelcomePopup(Clone)/TransformNode/ButtonOption\nframes 60\n" +
+				"tap Camera/OptionPopup(Clone)/TransformNode/ButtonLanguage\nframes 60\ntap Camera/LanguagePopup(Clone)/TransformNode/Button2\nframes 30\nscreen\nquit\n", dir);
+			Assert.Contains("Camera/LanguagePopup(Clone)/TransformNode/Title: LANGUES", output);
+			Assert.Contains("Camera/WelcomePopup(Clone)/TransformNode/ButtonPlay/Anim/Text: JOUER", output);
+			output = PlayerRun.Run("frames 300\nscreen\nquit\n", dir);
+			Assert.Contains("Camera/WelcomePopup(Clone)/TransformNode/ButtonPlay/Anim/Text: JOUER", output);
+		}
+
+		// the cipher that keeps the profile: what is encrypted comes back, a damaged text is a FormatException
+		[Fact]
+		public void CipherRoundTripAndDamage()
+		{
+			string enc = StringCipher.Encrypt("<UserInfo><ticket>3</ticket></UserInfo>", Key);
+			Assert.Equal("<UserInfo><ticket>3</ticket></UserInfo>", StringCipher.Decrypt(enc, Key));
+			Assert.Throws<FormatException>(() => StringCipher.Decrypt(enc, "another key"));
+			Assert.Throws<FormatException>(() => StringCipher.Decrypt(enc.Substring(0, enc.Length / 2), Key));
+		}
+	}
+}
