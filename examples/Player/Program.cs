@@ -41,7 +41,6 @@ namespace Player
 		public static int Main(string[] args)
 		{
 			bool sample = args.Length > 0 && args[0] == "sample";
-			Debug.isDebugBuild = Array.IndexOf(args, "development") >= 0;	// a Development Build: the debug popup is reachable
 			string dataPath = Environment.GetEnvironmentVariable("JUICECUBES_DATA");
 			if (string.IsNullOrEmpty(dataPath)) dataPath = Path.Combine(Path.GetTempPath(), "juicecubes-player");
 			Start(sample ? "Sample" : "LoaderScene", dataPath);
@@ -163,6 +162,8 @@ namespace Player
 					string type = c.GetType().Name;
 					if (c is tk2dAnimatedSprite && ((tk2dAnimatedSprite)c).CurrentClip != null && c.renderer != null && c.renderer.enabled)	// an animated sprite shows its clip (a node's stars, a board's tiles and cubes)
 						sb.AppendLine(PathOf(go.transform) + ": [" + ((tk2dAnimatedSprite)c).CurrentClip.name + "]");
+					if (c is Animation && ((Animation)c).isPlaying && (((Animation)c).wrapMode == WrapMode.Loop || ((Animation)c).wrapMode == WrapMode.PingPong))	// an animation playing on and on shows its clip (a hinted cube jumps)
+						sb.AppendLine(PathOf(go.transform) + ": (" + typeof(Animation).GetField("playing", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(c) + ")");
 					if (c.GetType() == typeof(tk2dSprite) && ((tk2dSprite)c).Collection != null)	// a sprite drawn from a texture of its own (a profile picture): listed after the texts
 						pictures.AppendLine(PathOf(go.transform) + ": [" + ((tk2dSprite)c).Collection.name + "]");
 					if (type != "tk2dTextMesh" && type != "TextMesh" && type != "GUIText") continue;

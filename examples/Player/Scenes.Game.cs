@@ -12,13 +12,19 @@ namespace Player
 	{
 		// a tile or cube prefab: a blank placeholder with the collider the board's input hits and its sprite; a tile's
 		// sprite shows the clip of its name, a cube shows its fruit's clip on itself (CubeManager takes the cube's own
-		// sprite first)
+		// sprite first) and has the game's CubeAnim, which plays its Sprite's animations
 		static Transform Piece(string name, bool cube)
 		{
 			GameObject go = Runtime.Prefab(name);
 			go.AddComponent<BoxCollider>().size = new Vector3(80f, 80f, 1f);
 			GameObject sprite = Runtime.Placeholder("Sprite", go.transform, cube ? typeof(tk2dSprite) : typeof(tk2dAnimatedSprite));
 			(cube ? go.AddComponent<tk2dAnimatedSprite>() : sprite.GetComponent<tk2dAnimatedSprite>()).Play(name);
+			if (cube)	// a cube's animations (idle, hint, draw) and its two sound sources
+			{
+				go.AddComponent<AudioSource>();
+				go.AddComponent<AudioSource>();
+				go.AddComponent<CubeAnim>().cubeType = (CubeType)Enum.Parse(typeof(CubeType), name);
+			}
 			return go.transform;
 		}
 

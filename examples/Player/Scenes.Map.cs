@@ -100,6 +100,8 @@ namespace Player
 			// the win summary's stars: a sprite in each (BasePopup plays the star sound of its parent's name)
 			for (int i = 1; i <= 3; i++)
 				prefabs[(int)POPUP_TYPE.SUMMARY_WIN].FindChild("TransformNode").FindChild("StarGrp").FindChild("Star" + i).FindChild("Sprite").gameObject.AddComponent<tk2dSprite>();
+			// the debrief stays two seconds before the summary
+			prefabs[(int)POPUP_TYPE.DEBRIEF].GetComponent<DebriefMessagePopup>().ShowTime = 2f;
 			// the how-to-play pages
 			HowToPlayPopup how = prefabs[(int)POPUP_TYPE.HOW_TO_PLAY].GetComponent<HowToPlayPopup>();
 			how.ContentList = new Transform[] { Prefab("HowToPlayPage1"), Prefab("HowToPlayPage2"), Prefab("HowToPlayPage3") };

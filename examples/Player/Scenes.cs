@@ -14,7 +14,7 @@ namespace Player
 		static partial void PopupArt(Transform[] prefabs);
 		static partial void SocialArt(Transform[] prefabs);
 		static partial void RegisterSample();
-		static partial void AchieveArt(Transform[] prefabs, AdsLoaderManager ads);
+		static partial void AchieveArt(AdsLoaderManager ads);
 
 		// the popup component of each POPUP_TYPE, in the enum's order
 		static readonly string[] popups = {
@@ -97,7 +97,7 @@ namespace Player
 					"ServerUserManager", "SocialManager", "BoosterManager", "GiftManager", "RewardManager" })
 					new GameObject(manager).AddComponent(GameType(manager));
 				SetFxPrefabs(GameObject.Find("SFXManager").GetComponent<SFXManager>());
-				AchieveArt(pm.popupPrefab, GameObject.Find("AdsLoaderManager").GetComponent<AdsLoaderManager>());
+				AchieveArt(GameObject.Find("AdsLoaderManager").GetComponent<AdsLoaderManager>());
 				// the sync status icons (wifi, sync, ok: the ok one goes by itself)
 				ServerUserManager sum = GameObject.Find("ServerUserManager").GetComponent<ServerUserManager>();
 				sum.SyncStatusPrefabs = new Transform[] { Prefab("SyncStatusWifi", typeof(SyncStatus)), Prefab("SyncStatusSync", typeof(SyncStatus)), Prefab("SyncStatusOK", typeof(SyncStatus)) };

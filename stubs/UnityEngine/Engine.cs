@@ -21,7 +21,7 @@ namespace UnityEngine
 
 	public static partial class Debug
 	{
-		public static bool isDebugBuild { get; set; }	// false: a release build; the player's "development" argument makes a Development Build
+		public static bool isDebugBuild { get { return false; } }
 		public static Action<string> output = Console.WriteLine;
 		public static void Log(object message) { output(message == null ? "Null" : message.ToString()); }
 		public static void Log(object message, Object context) { Log(message); }

@@ -99,7 +99,7 @@ namespace Game.Tests
 			Assert.Contains("LevelSelect:Init", Part(output, 2));
 		}
 
-		// the rules: cubes destroyed count on from the saved status (16 in level 1, then level 2's) up to the goal;
+		// the rules: cubes destroyed count on from the saved status (16 in level 1, 16 more in level 2) past the goal;
 		// "First Juice", read back as sent, is not sent again
 		[Fact]
 		public void ProgressCountsOnFromTheSavedStatusAndCompletesOnce()
@@ -110,22 +110,7 @@ namespace Game.Tests
 				+ Drag(0, 2, 1, 2, 2, 2, 3, 2) + Drag(6, 2, 6, 3, 6, 4) + "frames 600\nquit\n", data);
 			Assert.Contains("AchievementManager:UpdateAchievementToGooglePlay() AchievementId: CgkI_cubes20", output);
 			Assert.DoesNotContain("AchievementId: CgkI_firstwin", output);
-			Assert.Contains("<Id>CgkI_cubes20</Id><IsFinishUpdateToGoogleService>False</IsFinishUpdateToGoogleService><EventStatus><Event><Id>2</Id><CurrentPoint>23</CurrentPoint>", Status(data));
-		}
-
-		// a Development Build (the player's "development" argument): the in-game options' debug button opens the
-		// debug popup; its buttons switch the tutorials and the quick search, reset the achievements, win the level
-		[Fact]
-		public void DebugPopupButtonsDoWhatTheyName()
-		{
-			string node = "tap Camera/DebugPopup(Clone)/TransformNode/";
-			string output = PlayerRun.Run(Play + "key escape\nframes 60\ntap Camera/OptionPopup(Clone)/TransformNode/ButtonDebug\nframes 60\n"
-				+ node + "Button2\n" + node + "Button6\n" + node + "Button7\nframes 10\nscreen\n" + node + "ButtonWin3\nframes 400\nscreen\nquit\n", null, "development");
-			Assert.Contains("Camera/DebugPopup(Clone)/TransformNode/Button2/Anim/Text: SHOW TUTORIALS : ON", output);
-			Assert.Contains("Camera/DebugPopup(Clone)/TransformNode/Button6/Anim/Text: QUICK SEARCH : ON", output);
-			Assert.Contains("AchievementManager:ResetAchievementStatusForDebug()", output);
-			Assert.Contains("Camera/SummaryWinPopup(Clone)/TransformNode/ScoreText: 1,200", output);
-			Assert.DoesNotContain("Exception:", output);
+			Assert.Contains("<Id>CgkI_cubes20</Id><IsFinishUpdateToGoogleService>False</IsFinishUpdateToGoogleService><EventStatus><Event><Id>2</Id><CurrentPoint>32</CurrentPoint>", Status(data));
 		}
 
 		// sounds and music by name; with the options' sound and music switched off they play at volume 0

@@ -13,13 +13,14 @@ namespace Game.Tests
 		const string ToMap = "frames 300\ntap Camera/WelcomePopup(Clone)/TransformNode/ButtonPlay\nframes 300\n";
 
 		// a data folder holding a saved profile as LocalStorage writes it (encrypted, in the guest's folder):
-		// levels 1 and 2 open, so Play goes to the map
-		internal static string Profile(int gold, int ticket)
+		// levels 1 and 2 (or 1 to LAST, and the chapter gate) open, so Play goes to the map
+		internal static string Profile(int gold, int ticket, int last = 2)
 		{
 			string dir = PlayerRun.NewDataFolder();
+			string levels = "";
+			for (int id = 1; id <= last; id++) levels += "<UserLevelData><levelId>" + (id == 4 ? "10001</levelId><unlocked>true</unlocked></UserLevelData><UserLevelData><levelId>4" : id.ToString()) + "</levelId><unlocked>true</unlocked></UserLevelData>";
 			string xml = "<?xml version=\"1.0\" encoding=\"utf-8\"?><UserInfo><ticket>" + ticket + "</ticket><lastPlayTime>" + DateTime.Now.ToFileTime()
-				+ "</lastPlayTime><userLevelData><UserLevelData><levelId>1</levelId><unlocked>true</unlocked></UserLevelData>"
-				+ "<UserLevelData><levelId>2</levelId><unlocked>true</unlocked></UserLevelData></userLevelData><gold>" + gold + "</gold></UserInfo>";
+				+ "</lastPlayTime><userLevelData>" + levels + "</userLevelData><gold>" + gold + "</gold></UserInfo>";
 			Directory.CreateDirectory(Path.Combine(dir, "guest"));
 			File.WriteAllText(Path.Combine(dir, "guest", "UserInfo.xml"), StringCipher.Encrypt(xml, "STORAGE_KEY_PLACEHOLDER"));
 			return dir;

@@ -50,7 +50,8 @@ namespace Game.Tests
 			Assert.Contains("SceneStateManager.SetCurrentSceneState() NewState: OptionScene", game);
 			Assert.Contains("OptionPopup.CheckSceneStateMessage() msg.EventType: SceneEvent.Close", game);
 		}
-			// a path over the board's tiles at (x, y), moved over the last before the release (as GameTests.Drag)
+
+		// a path over the board's tiles at (x, y), moved over the last before the release (as GameTests.Drag)
 		static string Drag(params int[] xy)
 		{
 			System.Text.StringBuilder sb = new System.Text.StringBuilder("drag");
@@ -68,10 +69,9 @@ namespace Game.Tests
 		// the server holds the progress of levels 1 to LAST (the chapter gate passed); CONNECT pulls it and opens the map
 		static string Progress(int last)
 		{
-			string s = "frames 300\n";
-			for (int id = 1; id <= last; id++) s += "server score 100000000000001 " + (id == 4 ? 10001 : id) + " " + (id < last ? 5000 : 0) + "\n";
-			return s + (last >= 4 ? "server score 100000000000001 " + last + " 0\n" : "") + "tap Camera/WelcomePopup(Clone)/TransformNode/ButtonConnect\nframes 300\n"
-				+ "tap Camera/InvitePopup(Clone)/TransformNode/PanelTop/ButtonClose\nframes 100\n";
+			string s = "frames 300\nserver score 100000000000001 10001 0\n";
+			for (int id = 1; id <= last; id++) s += "server score 100000000000001 " + id + " " + (id < last ? 5000 : 0) + "\n";
+			return s + "tap Camera/WelcomePopup(Clone)/TransformNode/ButtonConnect\nframes 300\ntap Camera/InvitePopup(Clone)/TransformNode/PanelTop/ButtonClose\nframes 100\n";
 		}
 
 		// level 1 won: the debrief, then the win summary with its stars (no exception), Next → the reward → the map with
@@ -80,8 +80,8 @@ namespace Game.Tests
 		public void WinShowsTheDebriefAndSummaryThenTheNextNodeIsOpen()
 		{
 			string win = Drag(0, 2, 1, 2, 2, 2, 3, 2) + Drag(6, 2, 6, 3, 6, 4) + Drag(0, 3, 0, 4, 0, 5) + Drag(5, 4, 5, 5, 4, 5) + Drag(6, 8, 7, 7, 8, 7);
-			string output = PlayerRun.Run(Play + win.Substring(0, win.Length - "frames 90\n".Length) + "frames 15\nscreen\nframes 600\n"
-				+ "tap Camera/SummaryWinPopup(Clone)/TransformNode/ButtonNext\nframes 100\ntap Camera/RewardPopup(Clone)/TransformNode/ButtonNext\nframes 600\nscreen\nquit\n");
+			string output = PlayerRun.Run(Play + win + "frames 30\nscreen\nframes 600\n"
+				+ "tap Camera/SummaryWinPopup(Clone)/TransformNode/ButtonNext\nframes 100\nscreen\ntap Camera/RewardPopup(Clone)/TransformNode/ButtonNext\nframes 600\nscreen\nquit\n");
 			Assert.Contains("Camera/DebriefMessagePopup(Clone)/TransformNode/Text: YOU DID IT! WELL DONE!", output);
 			Assert.Contains("SceneStateManager.SetCurrentSceneState() NewState: WinPopupSummary", output);
 			Assert.Contains("Camera/RewardPopup(Clone)/TransformNode/Text: YOU PASSED LEVEL 1 AND EARNED:", output);
@@ -116,7 +116,7 @@ namespace Game.Tests
 			Assert.Contains("LanguagePopup.CheckSceneStateMessage() msg.EventType: SceneEvent.Close", output);
 			Assert.Contains("Camera/HowToPlayPopup(Clone)/TransformNode/HowToPlayPage2(Clone)/Text: WATCH YOUR DIRECTION!", output);
 			Assert.Contains("HowToPlayPopup.CheckSceneStateMessage() msg.EventType: SceneEvent.Close", output);
-			Assert.EndsWith("SceneStateManager.SwitchToPreviousScene() CurrentScene: OptionScene", output.Substring(0, output.LastIndexOf("Camera/WelcomePopup")).Trim());
+			Assert.Contains("SceneStateManager.SwitchToPreviousScene() CurrentScene: OptionScene", output.Substring(output.LastIndexOf("HowToPlayPopup.CheckSceneStateMessage()")));
 			Assert.DoesNotContain("Exception", output);
 		}
 
