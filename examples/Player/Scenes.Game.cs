@@ -19,8 +19,9 @@ namespace Player
 			go.AddComponent<BoxCollider>().size = new Vector3(80f, 80f, 1f);
 			GameObject sprite = Runtime.Placeholder("Sprite", go.transform, cube ? typeof(tk2dSprite) : typeof(tk2dAnimatedSprite));
 			(cube ? go.AddComponent<tk2dAnimatedSprite>() : sprite.GetComponent<tk2dAnimatedSprite>()).Play(name);
-			if (cube)	// a cube's animations (idle, hint, draw) and its two sound sources
+			if (cube)	// a cube's move, its animations (idle, hint, draw) and its two sound sources
 			{
+				go.AddComponent<Transition>();
 				go.AddComponent<AudioSource>();
 				go.AddComponent<AudioSource>();
 				go.AddComponent<CubeAnim>().cubeType = (CubeType)Enum.Parse(typeof(CubeType), name);

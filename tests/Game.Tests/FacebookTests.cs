@@ -1,16 +1,13 @@
 using System.IO;
 using Xunit;
+using static Game.Tests.PlayerRun;
 
 namespace Game.Tests
 {
 	// issue 8: Facebook and friends, each job run from the player with the Facebook and game server stand-ins
 	public class FacebookTests
 	{
-		const string Me = "100000000000001", Ben = "100000000000002", Cara = "100000000000003";
-		// the player's and the friends' progress on the server, then Connect on the welcome popup: the map opens
-		const string Connect = "frames 100\nserver score " + Me + " 1 500\nserver score " + Me + " 2 500\nserver score " + Ben + " 2 900\n"
-			+ "server score " + Cara + " 3 300\nframes 200\ntap Camera/WelcomePopup(Clone)/TransformNode/ButtonConnect\nframes 300\n";
-		const string CloseInvite = "tap Camera/InvitePopup(Clone)/TransformNode/PanelTop/ButtonClose\nframes 60\n";
+		// (the player's and the friends' ids, Connect and CloseInvite are in PlayerRun)
 
 		[Fact]
 		public void ConnectKnowsTheUserAndFriendsAndShowsTheirPicturesOnTheMap()
@@ -72,6 +69,30 @@ namespace Game.Tests
 			Assert.Contains("Camera/ErrorPopup(Clone)/TransformNode/Title: UNABLE TO CONNECT", output);
 			Assert.Contains("Load GameScreen", output);
 			Assert.DoesNotContain("me/friends", output);
+		}
+
+		// connected with no progress, Connect opens level 1; its first win is posted to Facebook as an Open Graph story
+		[Fact]
+		public void AWonLevelIsPostedAsAStory()
+		{
+			string output = PlayerRun.Run("frames 300\ntap Camera/WelcomePopup(Clone)/TransformNode/ButtonConnect\nframes 300\n" + WinLevelOne + "frames 600\nquit\n");
+			Assert.Contains("FB.API POST me/juicecubes:complete", output);
+			Assert.Contains("/open_graph/stories/juicecubes/complete_level/?levelNo=1&starGained=3&scoreGained=3120&playerName=", output);
+		}
+
+		// the server holds levels 1 to 3 and chapter 1's gate (ChapterData.xml: 3 passports needed); the gate's node opens
+		// the passport popup, whose Ask sends the request to each friend who plays, through the server
+		[Fact]
+		public void AskingFriendsForAPassportAtTheLockedGate()
+		{
+			string output = PlayerRun.Run("frames 100\nserver score " + Me + " 10001 0\nserver score " + Me + " 1 5000\nserver score " + Me + " 2 5000\n"
+				+ "server score " + Me + " 3 5000\ntap Camera/WelcomePopup(Clone)/TransformNode/ButtonConnect\nframes 300\n" + CloseInvite
+				+ "tap Map/Chapter1/Level10001\nframes 100\nscreen\ntap Camera/AskPassportPopup(Clone)/TransformNode/ButtonAsk\nframes 100\nquit\n");
+			Assert.Contains("LevelSelect: last 0 : new last 10001", output);
+			Assert.Contains("Camera/AskPassportPopup(Clone)/TransformNode/Text: ASK 3 FRIENDS OR SEARCH FOR MAP PIECES TO UNLOCK THE NEXT ISLAND!", output);
+			Assert.Contains("FB.AppRequest These friends can help you out!: Needs Help To Unlock The Next Island! to " + Ben + "," + Cara, output);
+			Assert.Contains("{\"fbRequestID\":\"7001_" + Cara + "\",\"to\":\"" + Cara + "\",\"type\":\"AskPassport\",\"levelID\":10001}", output);
+			Assert.Contains("onBackendPushRequest ::{\"success\":true}", output);
 		}
 	}
 }

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -28,7 +29,7 @@ namespace Game.Tests
 
 		static string MapLevel(int id)
 		{
-			return Play + "tap Map/Chapter1/Level" + id + "\nframes 100\ntap Camera/BriefPopup(Clone)/TransformNode/ButtonPlay\nframes 400\n";
+			return Play + "tap Map/Chapter" + (id > 3 ? 2 : 1) + "/Level" + id + "\nframes 100\ntap Camera/BriefPopup(Clone)/TransformNode/ButtonPlay\nframes 400\n";
 		}
 
 		static string WonLevelOne()
@@ -154,6 +155,42 @@ namespace Game.Tests
 		static string Tap(int x, int y)
 		{
 			return "tap Camera/GameScreenElements/1_BoardTile/TilePool/Normal(Clone)" + (y * 9 + x + 1).ToString("000") + "\nframes 30\n";
+		}
+
+		// left idle, the shortest path on the board is hinted: its cubes jump (CubeAnim's HINT state), until a path is drawn
+		[Fact]
+		public void HintShowsAfterIdleTime()
+		{
+			string output = PlayerRun.Run(Play + "screen\n" + Drag(0, 0, 1, 0, 2, 0) + "screen\nquit\n");
+			MatchCollection hint = Regex.Matches(output, @"CubePool/(\w+)\(Clone\)\d+/Sprite: \(jump\)");
+			Assert.Equal(3, hint.Count);
+			Assert.All(hint, m => Assert.Equal("Coconut", m.Groups[1].Value));
+			Assert.True(hint[2].Index < output.IndexOf("Gauge2/Text: 540"));	// on the first screen only
+		}
+
+		// level 5's board (Board04) has no two same fruits side by side, so no path: the game shuffles it, and once idle
+		// it hints a path of one fruit
+		[Fact]
+		public void BoardWithNoMoveIsShuffled()
+		{
+			string output = PlayerRun.Run(MapLevel(5) + "screen\nquit\n", PurchaseTests.Profile(0, 5, 5));
+			MatchCollection hint = Regex.Matches(output, @"CubePool/(\w+)\(Clone\)\d+/Sprite: \(jump\)");
+			Assert.Contains(hint.GroupBy(m => m.Groups[1].Value), fruit => fruit.Count() >= 3);
+			Assert.DoesNotContain("Exception:", output);
+		}
+
+		// level 4 (six apples in five moves, after its tutorial) won in two paths: at the end each of the three moves
+		// left turns a cube into a bomb for 3,000 (only for an objective other than a score)
+		[Fact]
+		public void MovesLeftAtAWinAreTurnedIntoBombs()
+		{
+			string output = PlayerRun.Run(MapLevel(4) + "tap Camera/TutorialManager/Info1/ButtonNext(Clone)\nframes 60\ntap Camera/TutorialManager/Info2/ButtonNext(Clone)\n"
+				+ "frames 200\n" + Drag(0, 0, 1, 0, 2, 0) + Drag(0, 2, 1, 2, 2, 2) + "frames 600\nscreen\nquit\n", PurchaseTests.Profile(0, 5, 4));
+			Assert.Contains("Camera/GUIManager/TopGUI/Anim/ObjectiveDisplay/Objective1/Text: 0", output);
+			Assert.Contains("MoveUsed=2}", output);
+			Assert.Equal(3, Regex.Matches(output, "AudioSource.Play CUBE_TRANSFROM").Count);
+			int score = int.Parse(Regex.Match(output, @"SummaryWinPopup\(Clone\)/TransformNode/ScoreText: ([\d,]+)").Groups[1].Value.Replace(",", ""));
+			Assert.True(score >= 1080 + 3 * 3000, score.ToString());	// the two paths' 1,080, the moves', and the bombs' as they go off
 		}
 
 		// level 3's board has a symbol that BoardSymbolReference.xml lacks: reported, not thrown

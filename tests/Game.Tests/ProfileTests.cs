@@ -86,19 +86,7 @@ namespace Game.Tests
 			Assert.Equal(3, ReadProfile(dir).ticket);
 		}
 
-		static readonly string WinLevelOne = "frames 200\ntap Camera/WelcomePopup(Clone)/TransformNode/ButtonPlay\nframes 300\n"
-			+ Drag(0, 2, 1, 2, 2, 2, 3, 2) + Drag(6, 2, 6, 3, 6, 4) + Drag(0, 3, 0, 4, 0, 5) + Drag(5, 4, 5, 5, 4, 5) + Drag(6, 8, 7, 7, 8, 7) + "frames 600\n";
-
-		static string Drag(params int[] xy)
-		{
-			string s = "drag";
-			for (int i = 0; i <= xy.Length; i += 2)
-			{
-				int k = i < xy.Length ? i : xy.Length - 2;
-				s += " Camera/GameScreenElements/1_BoardTile/TilePool/Normal(Clone)" + (xy[k + 1] * 9 + xy[k] + 1).ToString("000");
-			}
-			return s + "\nframes 90\n";
-		}
+		static readonly string WinLevelOne = "frames 200\ntap Camera/WelcomePopup(Clone)/TransformNode/ButtonPlay\nframes 300\n" + PlayerRun.WinLevelOne + "frames 600\n";
 
 		// RewardData.xml: the first win of level 1 gives 5 gold, shown after Next, and kept in the profile
 		[Fact]
@@ -111,15 +99,17 @@ namespace Game.Tests
 			Assert.Contains("UserInfoManager.Init() gold: 5 ticket: 5 last unlocked: 2", PlayerRun.Run("frames 300\nquit\n", dir));
 		}
 
-		// a gift for level 1 (as the mail popup's AddGift keeps it in UserGift.xml) is opened when the level starts:
-		// three more moves, and the gift is gone
+		// a friend's gift of three moves for level 1 (a SendMoreMove message on the server) is received in the mail popup, kept
+		// in UserGift.xml, and opened when the level is played: three more moves, and the gift is gone
 		[Fact]
-		public void GiftIsOpenedAtItsLevel()
+		public void GiftIsReceivedAndOpenedAtItsLevel()
 		{
 			string dir = PlayerRun.NewDataFolder();
-			File.WriteAllText(Path.Combine(dir, "UserGift.xml"), "<UserGiftData><GiftData><GiftData><levelId>1</levelId>" +
-				"<giftType>MoreConstraintOne</giftType><amount>1</amount></GiftData></GiftData></UserGiftData>");
-			string output = PlayerRun.Run("frames 300\ntap Camera/WelcomePopup(Clone)/TransformNode/ButtonPlay\nframes 400\nscreen\nquit\n", dir);
+			string output = PlayerRun.Run(PlayerRun.Connect + PlayerRun.CloseInvite + "server message " + PlayerRun.Ben + " " + PlayerRun.Me + " SendMoreMove 1\n"
+				+ "tap Camera/TopGUI/Anim/MailPanel/Button\nframes 100\nscreen\ntap Camera/MailPopup(Clone)/TransformNode/PanelBot/ButtonOk\nframes 200\n"
+				+ "tap Camera/MailPopup(Clone)/TransformNode/PanelTop/ButtonClose\nframes 60\ntap Map/Chapter1/Level1\nframes 100\n"
+				+ "tap Camera/BriefPopup(Clone)/TransformNode/ButtonPlay\nframes 400\nscreen\nquit\n", dir);
+			Assert.Contains("MessageNode(Clone)/Text: HAS SENT YOU 3 MOVES FOR LEVEL 1", output);
 			Assert.Contains("Camera/GUIManager/BottomGUI/Anim/Gauge1/Text: 8", output);	// Level1.xml: 5 moves
 			Assert.DoesNotContain("<levelId>", File.ReadAllText(Path.Combine(dir, "UserGift.xml")));
 		}
