@@ -6,6 +6,7 @@ namespace Game.Tests
 {
 	// the player's profile and local data (issue 6): the encrypted profile and its safe copy, hearts, gifts,
 	// rewards, promotions and the language, run from the player
+	[Collection("Engine")]
 	public class ProfileTests
 	{
 		const string Key = "STORAGE_KEY_PLACEHOLDER";	// LocalStorage's pass phrase

@@ -8,6 +8,7 @@ namespace Game.Tests
 {
 	// purchases: gold packs for money (the billing stand-in answers unpaid), and hearts, charms and start boosters
 	// bought with the gold the saved profile holds
+	[Collection("Engine")]
 	public class PurchaseTests
 	{
 		const string ToMap = "frames 300\ntap Camera/WelcomePopup(Clone)/TransformNode/ButtonPlay\nframes 300\n";
