@@ -1,34 +1,20 @@
 using System;
 using System.IO;
-using System.Text;
 using Xunit;
+using static Game.Tests.PlayerRun;
 
 namespace Game.Tests
 {
-	// achievements and Google Play Games, analytics, the ads page between scenes, the debug popup, sound
+	// achievements and Google Play Games, analytics, the ads page between scenes, sound
 	public class AchievementTests
 	{
-		const string Play = "frames 200\ntap Camera/WelcomePopup(Clone)/TransformNode/ButtonPlay\nframes 300\n";
-
-		static string Drag(params int[] xy)
-		{
-			StringBuilder sb = new StringBuilder("drag");
-			for (int i = 0; i <= xy.Length; i += 2)
-			{
-				int k = i < xy.Length ? i : xy.Length - 2;
-				sb.Append(" Camera/GameScreenElements/1_BoardTile/TilePool/Normal(Clone)" + (xy[k + 1] * 9 + xy[k] + 1).ToString("000"));
-			}
-			return sb.Append("\nframes 90\n").ToString();
-		}
-
-		static readonly string WinLevelOne = Play + Drag(0, 2, 1, 2, 2, 2, 3, 2) + Drag(6, 2, 6, 3, 6, 4) + Drag(0, 3, 0, 4, 0, 5)
-			+ Drag(5, 4, 5, 5, 4, 5) + Drag(6, 8, 7, 7, 8, 7) + "frames 600\n";
+		static readonly string WinLevelOneToEnd = Play + WinLevelOne + "frames 600\n";
 
 		// level 1 won; Next, Next → the ads page (two tip pages, Continue) → the map; its brief closed, the
 		// achievements button twice (sign in, then show them). "mark N" lines (answered "? mark N") split the output.
 		static readonly Lazy<string[]> firstWin = new Lazy<string[]>(delegate {
 			string data = PlayerRun.NewDataFolder();
-			string output = PlayerRun.Run(WinLevelOne + "tap Camera/SummaryWinPopup(Clone)/TransformNode/ButtonNext\nframes 60\n"
+			string output = PlayerRun.Run(WinLevelOneToEnd + "tap Camera/SummaryWinPopup(Clone)/TransformNode/ButtonNext\nframes 60\n"
 				+ "tap Camera/RewardPopup(Clone)/TransformNode/ButtonNext\nframes 150\nmark 1\nscreen\ntap AdsLoader(Clone)/ContentGrp/Ads/ButtonMore\nframes 10\n"
 				+ "mark 2\nscreen\ntap AdsLoader(Clone)/ButtonContinue\nframes 15\nmark 3\nscreen\nframes 200\n"
 				+ "tap Camera/BriefPopup(Clone)/TransformNode/ButtonClose\nframes 60\nmark 4\ntap Camera/BotGUI/Anim/ButtonAch\nframes 30\n"

@@ -1,32 +1,13 @@
 using System.Linq;
-using System.Text;
 using System.Text.RegularExpressions;
 using Xunit;
+using static Game.Tests.PlayerRun;
 
 namespace Game.Tests
 {
 	// the game scene: a level's board loaded from its XML (Load a level) and played with drags over its tiles (Play a level)
 	public class GameTests
 	{
-		const string Play = "frames 200\ntap Camera/WelcomePopup(Clone)/TransformNode/ButtonPlay\nframes 300\n";
-
-		// a path over the tiles at (x, y) of the board (tiles are spawned row by row: Normal(Clone)001 is (0,0)),
-		// moved over the last tile before the release, as a finger does
-		static string Drag(params int[] xy)
-		{
-			StringBuilder sb = new StringBuilder("drag");
-			for (int i = 0; i <= xy.Length; i += 2)
-			{
-				int k = i < xy.Length ? i : xy.Length - 2;
-				sb.Append(" Camera/GameScreenElements/1_BoardTile/TilePool/Normal(Clone)" + (xy[k + 1] * 9 + xy[k] + 1).ToString("000"));
-			}
-			return sb.Append("\nframes 90\n").ToString();
-		}
-
-		// the five paths that win level 1 (and level 2, which has the same fruits, with its first two)
-		static readonly string WinPaths = Drag(0, 2, 1, 2, 2, 2, 3, 2) + Drag(6, 2, 6, 3, 6, 4) + Drag(0, 3, 0, 4, 0, 5)
-			+ Drag(5, 4, 5, 5, 4, 5) + Drag(6, 8, 7, 7, 8, 7);
-
 		static string MapLevel(int id)
 		{
 			return Play + "tap Map/Chapter" + (id > 3 ? 2 : 1) + "/Level" + id + "\nframes 100\ntap Camera/BriefPopup(Clone)/TransformNode/ButtonPlay\nframes 400\n";
@@ -35,7 +16,7 @@ namespace Game.Tests
 		static string WonLevelOne()
 		{
 			string data = PlayerRun.NewDataFolder();
-			PlayerRun.Run(Play + WinPaths + "frames 600\nquit\n", data);
+			PlayerRun.Run(Play + WinLevelOne + "frames 600\nquit\n", data);
 			return data;
 		}
 
@@ -81,7 +62,7 @@ namespace Game.Tests
 		public void LevelOneIsWon()
 		{
 			string data = PlayerRun.NewDataFolder();
-			string output = PlayerRun.Run(Play + WinPaths + "frames 600\nscreen\nquit\n", data);
+			string output = PlayerRun.Run(Play + WinLevelOne + "frames 600\nscreen\nquit\n", data);
 			Assert.Contains("SuccessFirst {LevelNumber=1", output);
 			Assert.Contains("Camera/SummaryWinPopup(Clone)/TransformNode/ScoreText: 3,120", output);
 			string map = PlayerRun.Run(Play + "quit\n", data);

@@ -11,6 +11,8 @@ namespace Game.Tests
 		// the player's and the friends' progress on the server, then Connect on the welcome popup: the map opens
 		public const string Connect = "frames 100\nserver score " + Me + " 1 500\nserver score " + Me + " 2 500\nserver score " + Ben + " 2 900\n"
 			+ "server score " + Cara + " 3 300\nframes 200\ntap Camera/WelcomePopup(Clone)/TransformNode/ButtonConnect\nframes 300\n";
+		// a new profile's Play on the welcome popup opens level 1
+		public const string Play = "frames 200\ntap Camera/WelcomePopup(Clone)/TransformNode/ButtonPlay\nframes 300\n";
 		public const string CloseInvite = "tap Camera/InvitePopup(Clone)/TransformNode/PanelTop/ButtonClose\nframes 60\n";
 
 		// a path over the tiles at (x, y) of the board (Normal(Clone)001 is (0,0)), moved over the last tile before the release

@@ -87,7 +87,7 @@ namespace Game.Tests
 			Assert.Equal(3, ReadProfile(dir).ticket);
 		}
 
-		static readonly string WinLevelOne = "frames 200\ntap Camera/WelcomePopup(Clone)/TransformNode/ButtonPlay\nframes 300\n" + PlayerRun.WinLevelOne + "frames 600\n";
+		static readonly string WinLevelOne = PlayerRun.Play + PlayerRun.WinLevelOne + "frames 600\n";
 
 		// RewardData.xml: the first win of level 1 gives 5 gold, shown after Next, and kept in the profile
 		[Fact]

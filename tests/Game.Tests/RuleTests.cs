@@ -7,6 +7,7 @@ using GameScene.Data.Board;
 using GameScene.Utils.Board;
 using GameScene.Utils.GameObject;
 using Xunit;
+using static Game.Tests.PlayerRun;
 
 namespace Game.Tests
 {
@@ -15,7 +16,6 @@ namespace Game.Tests
 	[Collection("Engine")]
 	public class RuleTests
 	{
-		const string Play = "frames 200\ntap Camera/WelcomePopup(Clone)/TransformNode/ButtonPlay\nframes 300\n";
 		const string LevelTwo = Play + "tap Map/Chapter1/Level2\nframes 100\ntap Camera/BriefPopup(Clone)/TransformNode/ButtonPlay\nframes 400\n";
 		const string Gauges = @"Gauge2/Text: ([\d,]+)\n.*Gauge1/Text: (\d+)";
 

@@ -1,11 +1,10 @@
 using Xunit;
+using static Game.Tests.PlayerRun;
 
 namespace Game.Tests
 {
 	public class ScreensTests
 	{
-		const string Play = "frames 300\ntap Camera/WelcomePopup(Clone)/TransformNode/ButtonPlay\nframes 300\n";
-
 		// welcome → Play → level 1 in the game scene → Back (options) → Quit → fail summary → Quit → the level map
 		// → a tap on a node opens the brief (the message to PopupManager) → Play → the game scene again
 		[Fact]
@@ -49,18 +48,6 @@ namespace Game.Tests
 			string game = PlayerRun.Run(Play + "key escape\nframes 60\nscreen\nkey escape\nframes 60\nquit\n");
 			Assert.Contains("SceneStateManager.SetCurrentSceneState() NewState: OptionScene", game);
 			Assert.Contains("OptionPopup.CheckSceneStateMessage() msg.EventType: SceneEvent.Close", game);
-		}
-
-		// a path over the board's tiles at (x, y), moved over the last before the release (as GameTests.Drag)
-		static string Drag(params int[] xy)
-		{
-			System.Text.StringBuilder sb = new System.Text.StringBuilder("drag");
-			for (int i = 0; i <= xy.Length; i += 2)
-			{
-				int k = i < xy.Length ? i : xy.Length - 2;
-				sb.Append(" Camera/GameScreenElements/1_BoardTile/TilePool/Normal(Clone)" + (xy[k + 1] * 9 + xy[k] + 1).ToString("000"));
-			}
-			return sb.Append("\nframes 90\n").ToString();
 		}
 
 		const string ToMap = "key escape\nframes 60\ntap Camera/OptionPopup(Clone)/TransformNode/ButtonQuit\nframes 400\n"
