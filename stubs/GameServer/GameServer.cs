@@ -46,13 +46,6 @@ public class GameServer
 	readonly string stateFile;
 	HttpListener listener;
 
-	/// <summary>Each call received, as "METHOD /path?query" with the overridden method.</summary>
-	public readonly List<string> Calls = new List<string>();
-	/// <summary>The country that CountryUrl answers.</summary>
-	public string CountryCode = "US";
-	/// <summary>The time that TimeUrl answers in its Date header (null: now).</summary>
-	public DateTime? Time;
-
 	public GameServer(int port = 0, string stateFile = null) { this.port = port; this.stateFile = stateFile; }
 
 	/// <summary>The host name for BackendURL.SetHostName and FacebookURL.SetHostName, e.g. http://127.0.0.1:5123</summary>
@@ -110,34 +103,22 @@ public class GameServer
 		lock (sync) { tokens.Clear(); refuseCode = errorCode; }
 	}
 
-	/// <summary>A (friend's) level: unlocked with this score, played at lastPlay (default now).</summary>
-	public void SetScore(string facebookId, int levelId, int score, DateTime? lastPlay = null)
+	/// <summary>A (friend's) level: unlocked with this score, played now.</summary>
+	public void SetScore(string facebookId, int levelId, int score)
 	{
 		lock (sync)
 		{
 			User u = UserByFid(facebookId);
 			Apply(u, "finishLevel", new[] { levelId.ToString(), score.ToString() });
-			u.LastPlay = lastPlay ?? DateTime.UtcNow;
+			u.LastPlay = DateTime.UtcNow;
 			Save();
 		}
-	}
-
-	/// <summary>The name that the login answers for this Facebook user.</summary>
-	public void SetName(string facebookId, string name)
-	{
-		lock (sync) { UserByFid(facebookId).Name = name; Save(); }
 	}
 
 	/// <summary>A message from one Facebook user to another; type is a ServerMessageType name (e.g. "SendTicket").</summary>
 	public void AddMessage(string fromFacebookId, string toFacebookId, string type, int levelId)
 	{
 		lock (sync) { Inbox(toFacebookId).Add(Message("req" + (nextRequest++) + "_" + toFacebookId, fromFacebookId, type, levelId)); Save(); }
-	}
-
-	/// <summary>The player's game progress, as GET .../game_progress answers it (null if unknown).</summary>
-	public string ProgressJson(string facebookId)
-	{
-		lock (sync) return users.TryGetValue(facebookId, out User u) ? Progress(u).ToString(Formatting.None) : null;
 	}
 
 	// ---- the calls ----
@@ -156,14 +137,13 @@ public class GameServer
 			JObject json = body.StartsWith("{") ? JObject.Parse(body) : new JObject();
 			lock (sync)
 			{
-				Calls.Add(method + " " + req.Url.PathAndQuery);
 				if (path == "/time")
 				{
-					ctx.Response.Headers.Set("Date", (Time ?? DateTime.UtcNow).ToUniversalTime().ToString("r"));
-					reply = new { time = (Time ?? DateTime.UtcNow).ToUniversalTime() };
+					ctx.Response.Headers.Set("Date", DateTime.UtcNow.ToString("r"));
+					reply = new { time = DateTime.UtcNow };
 				}
 				else if (path == "/location")
-					reply = new { country_code = CountryCode, address = new { country_code = CountryCode } };
+					reply = new { country_code = "US", address = new { country_code = "US" } };
 				else if (path.StartsWith("/graph/") && path.EndsWith("/picture"))
 					reply = picture;
 				else if (path.StartsWith("/open_graph/"))

@@ -259,7 +259,6 @@ static void drop_queue(void)
 
 static double clk;          /* seconds pumped through _milenor_update */
 static int active = 1;
-static sb evlog;            /* analytics and app-track events, one a line */
 
 static int64_t now_ms(void) { return 1420070400000LL + (int64_t)(clk * 1000); }
 
@@ -274,17 +273,9 @@ static void event(S f, ...)
 	va_start(a, f);
 	vsnprintf(b.s, k + 1, f, a);
 	va_end(a);
-	add(&evlog, "%s\n", b.s);
 	printf("[MilenorSDK] %s\n", b.s);
 	fflush(stdout);
 	free(b.s);
-}
-
-/* the events sent so far, for a host that wants to look (not part of the SDK) */
-int milenor_stub_events(char *buf, int len)
-{
-	put(buf, len, evlog.s);
-	return (int)evlog.n;
 }
 
 typedef struct { S serverUrl, clientId, clientSecret, clientVersion, locale, distributionChannel, definition, buildId; } IdentityParams;
