@@ -154,7 +154,7 @@ namespace Game.Tests
 		[Fact]
 		public void BoardWithNoMoveIsShuffled()
 		{
-			string output = PlayerRun.Run(MapLevel(5) + "screen\nquit\n", PurchaseTests.Profile(0, 5, 5));
+			string output = PlayerRun.Run(MapLevel(5) + "frames 100\nscreen\nquit\n", PurchaseTests.Profile(0, 5, 5));
 			MatchCollection hint = Regex.Matches(output, @"CubePool/(\w+)\(Clone\)\d+/Sprite: \(jump\)");
 			Assert.Contains(hint.GroupBy(m => m.Groups[1].Value), fruit => fruit.Count() >= 3);
 			Assert.DoesNotContain("Exception:", output);
