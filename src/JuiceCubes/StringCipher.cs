@@ -1,17 +1,18 @@
 using System;
-using System.IO;
 using System.Security.Cryptography;
 using System.Text;
 
 /// <summary>
-/// Symmetric encryption of the saved data (profile, gold): AES-256 in CBC mode,
-/// the key derived from the pass phrase with PBKDF2 and a random salt.
-/// The cipher text is Base64 of salt + IV + encrypted bytes.
+/// Symmetric encryption of the saved data (profile, gold): AES-256-GCM, the key derived from the pass phrase
+/// with PBKDF2 and a random salt, so that a wrong pass phrase or a damaged text never reads back.
+/// The cipher text is Base64 of salt + nonce + tag + encrypted bytes.
 /// A cipher text that cannot be read throws FormatException, which the callers catch.
 /// </summary>
 public static class StringCipher
 {
 	private const int SaltSize = 16;
+	private const int NonceSize = 12;
+	private const int TagSize = 16;
 	private const int KeySize = 32;
 	private const int Iterations = 1000;
 
@@ -20,21 +21,15 @@ public static class StringCipher
 		if (string.IsNullOrEmpty(plainText))
 			return string.Empty;
 
-		byte[] salt = RandomNumberGenerator.GetBytes(SaltSize);
-		byte[] key = Rfc2898DeriveBytes.Pbkdf2(passPhrase, salt, Iterations, HashAlgorithmName.SHA256, KeySize);
-		using (Aes aes = Aes.Create())
+		byte[] plainBytes = Encoding.UTF8.GetBytes(plainText);
+		byte[] all = new byte[SaltSize + NonceSize + TagSize + plainBytes.Length];
+		RandomNumberGenerator.Fill(new Span<byte>(all, 0, SaltSize + NonceSize));
+		using (AesGcm aes = new AesGcm(Key(passPhrase, all), TagSize))
 		{
-			aes.Key = key;
-			aes.GenerateIV();
-			byte[] plainBytes = Encoding.UTF8.GetBytes(plainText);
-			byte[] cipherBytes = aes.EncryptCbc(plainBytes, aes.IV, PaddingMode.PKCS7);
-
-			byte[] result = new byte[salt.Length + aes.IV.Length + cipherBytes.Length];
-			Buffer.BlockCopy(salt, 0, result, 0, salt.Length);
-			Buffer.BlockCopy(aes.IV, 0, result, salt.Length, aes.IV.Length);
-			Buffer.BlockCopy(cipherBytes, 0, result, salt.Length + aes.IV.Length, cipherBytes.Length);
-			return Convert.ToBase64String(result);
+			aes.Encrypt(new Span<byte>(all, SaltSize, NonceSize), plainBytes,
+				new Span<byte>(all, SaltSize + NonceSize + TagSize, plainBytes.Length), new Span<byte>(all, SaltSize + NonceSize, TagSize));
 		}
+		return Convert.ToBase64String(all);
 	}
 
 	public static string Decrypt(string cipherText, string passPhrase)
@@ -43,28 +38,30 @@ public static class StringCipher
 			return string.Empty;
 
 		byte[] all = Convert.FromBase64String(cipherText.Trim());
-		using (Aes aes = Aes.Create())
+		if (all.Length < SaltSize + NonceSize + TagSize)
+			throw new FormatException("StringCipher: cipher text too short");
+
+		byte[] plainBytes = new byte[all.Length - SaltSize - NonceSize - TagSize];
+		try
 		{
-			int ivSize = aes.BlockSize / 8;
-			if (all.Length < SaltSize + ivSize + ivSize)
-				throw new FormatException("StringCipher: cipher text too short");
-
-			byte[] salt = new byte[SaltSize];
-			byte[] iv = new byte[ivSize];
-			byte[] cipherBytes = new byte[all.Length - SaltSize - ivSize];
-			Buffer.BlockCopy(all, 0, salt, 0, SaltSize);
-			Buffer.BlockCopy(all, SaltSize, iv, 0, ivSize);
-			Buffer.BlockCopy(all, SaltSize + ivSize, cipherBytes, 0, cipherBytes.Length);
-
-			aes.Key = Rfc2898DeriveBytes.Pbkdf2(passPhrase, salt, Iterations, HashAlgorithmName.SHA256, KeySize);
-			try
+			using (AesGcm aes = new AesGcm(Key(passPhrase, all), TagSize))
 			{
-				return Encoding.UTF8.GetString(aes.DecryptCbc(cipherBytes, iv, PaddingMode.PKCS7));
-			}
-			catch (CryptographicException e)
-			{
-				throw new FormatException("StringCipher: " + e.Message, e);
+				aes.Decrypt(new Span<byte>(all, SaltSize, NonceSize), new Span<byte>(all, SaltSize + NonceSize + TagSize, plainBytes.Length),
+					new Span<byte>(all, SaltSize + NonceSize, TagSize), plainBytes);
 			}
 		}
+		catch (CryptographicException e)
+		{
+			throw new FormatException("StringCipher: " + e.Message, e);
+		}
+		return Encoding.UTF8.GetString(plainBytes);
+	}
+
+	// the key from the pass phrase and the salt at the start of the cipher text
+	private static byte[] Key(string passPhrase, byte[] all)
+	{
+		byte[] salt = new byte[SaltSize];
+		Buffer.BlockCopy(all, 0, salt, 0, SaltSize);
+		return Rfc2898DeriveBytes.Pbkdf2(passPhrase, salt, Iterations, HashAlgorithmName.SHA256, KeySize);
 	}
 }

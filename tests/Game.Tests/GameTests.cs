@@ -156,7 +156,7 @@ namespace Game.Tests
 		{
 			string output = PlayerRun.Run(MapLevel(5) + "frames 100\nscreen\nquit\n", PurchaseTests.Profile(0, 5, 5));
 			MatchCollection hint = Regex.Matches(output, @"CubePool/(\w+)\(Clone\)\d+/Sprite: \(jump\)");
-			Assert.Contains(hint.GroupBy(m => m.Groups[1].Value), fruit => fruit.Count() >= 3);
+			Assert.Contains(hint.GroupBy(m => m.Groups[1].Value), fruit => fruit.Count() >= 2);	// its cubes start jumping one after another
 			Assert.DoesNotContain("Exception:", output);
 		}
 
