@@ -16,8 +16,6 @@ namespace UnityEngine
 			Vector3 c = transform.position;
 			return new Ray(new Vector3(c.x + p.x, c.y + p.y, c.z - 10000f), Vector3.forward);
 		}
-		public Vector3 WorldToScreenPoint(Vector3 p) { Vector3 c = transform.position; return new Vector3(p.x - c.x, p.y - c.y, p.z - c.z); }
-		public Vector3 ScreenToWorldPoint(Vector3 p) { Vector3 c = transform.position; return new Vector3(p.x + c.x, p.y + c.y, p.z + c.z); }
 	}
 
 	public partial class Collider : Component
@@ -39,24 +37,16 @@ namespace UnityEngine
 		public float mass = 1f, angularDrag = 0.05f;
 	}
 
-	public partial class Shader : Object
-	{
-		public static Shader Find(string name) { return new Shader { name = name }; }
-	}
 	public partial class Material : Object
 	{
 		public Color color = Color.white;
 		public Texture mainTexture;
-		public Shader shader;
-		public Material() { }
-		public Material(Material source) { color = source.color; mainTexture = source.mainTexture; shader = source.shader; }
 	}
 	public partial class Renderer : Component
 	{
 		public bool enabled = true;
 		Material m_Material;
 		public Material material { get { if (m_Material == null) m_Material = new Material(); return m_Material; } set { m_Material = value; } }
-		public Material sharedMaterial { get { return material; } set { material = value; } }
 	}
 	public partial class MeshRenderer : Renderer { }
 	public partial class Sprite : Object
@@ -111,7 +101,6 @@ namespace UnityEngine
 		Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
 		public AnimationClip clip;
 		public WrapMode wrapMode;
-		public bool playAutomatically = true;
 		string playing;
 		float started;
 
@@ -128,8 +117,6 @@ namespace UnityEngine
 			}
 			return s.clip;
 		}
-		public void AddClip(AnimationClip c, string name) { states[name] = new AnimationState { name = name, clip = c }; }
-		public int GetClipCount() { return states.Count; }
 		public bool Play() { return clip != null ? Play(clip.name) : playing != null && Play(playing); }
 		public bool Play(string name)
 		{
@@ -138,10 +125,6 @@ namespace UnityEngine
 			states[name].time = 0f;
 			return true;
 		}
-		public bool Play(string name, PlayMode mode) { return Play(name); }
-		public void CrossFade(string name) { Play(name); }
-		public void CrossFade(string name, float fade) { Play(name); }
-		public AnimationState PlayQueued(string name) { Play(name); return this[name]; }
 		public void Stop() { playing = null; }
 		public void Stop(string name) { if (playing == name) playing = null; }
 		public void Rewind() { started = Time.time; }
@@ -157,7 +140,6 @@ namespace UnityEngine
 		}
 		public bool isPlaying { get { return IsPlaying(playing); } }
 	}
-	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
 
 	public partial class AudioClip : Object
 	{
@@ -168,26 +150,14 @@ namespace UnityEngine
 	{
 		public AudioClip clip;
 		public float volume = 1f;
-		public float pitch = 1f;
 		public bool loop;
-		public bool mute;
-		public bool playOnAwake = true;
 		public bool isPlaying;
-		public static List<string> played = new List<string>();
-		public void Play() { if (clip != null) { isPlaying = true; played.Add(clip.name); started.Add(this); } }
+		public void Play() { if (clip != null) { isPlaying = true; started.Add(this); } }
 		// the speaker: each sound started in the frame, logged at its end with the volume it has then
 		static List<AudioSource> started = new List<AudioSource>();
 		internal static void EndFrame() { foreach (AudioSource s in started) Debug.Log("AudioSource.Play " + s.clip.name + " volume " + s.volume); started.Clear(); }
 		public void PlayDelayed(float delay) { Play(); }
 		public void Stop() { isPlaying = false; }
-		public void Pause() { isPlaying = false; }
-		public void PlayOneShot(AudioClip c) { if (c != null) played.Add(c.name); }
-		public void PlayOneShot(AudioClip c, float volumeScale) { PlayOneShot(c); }
-	}
-	public partial class AudioListener : Behaviour
-	{
-		public static float volume = 1f;
-		public static bool pause;
 	}
 
 	public partial class ParticleSystem : Component
@@ -203,11 +173,9 @@ namespace UnityEngine
 		public string text = string.Empty;
 		public Material material = new Material();
 	}
-	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 	public partial class TextMesh : Component
 	{
 		public string text = string.Empty;
 		public Color color = Color.white;
-		public TextAnchor anchor;
 	}
 }

@@ -16,7 +16,6 @@ namespace UnityEngine
 		public static float timeScale = 1f;
 		public static float deltaTime { get { return Runtime.deltaTime * timeScale; } }
 		public static float realtimeSinceStartup { get { return time; } }
-		public static float timeSinceLevelLoad { get { return time; } }
 	}
 
 	public static partial class Debug
@@ -58,7 +57,6 @@ namespace UnityEngine
 		public static List<string> openedURLs = new List<string>();
 
 		public static void LoadLevel(string name) { Runtime.LoadLevel(name, false); }
-		public static void LoadLevelAdditive(string name) { Runtime.LoadLevel(name, true); }
 		public static AsyncOperation LoadLevelAdditiveAsync(string name) { return Runtime.LoadLevelAsync(name); }
 		public static void OpenURL(string url) { openedURLs.Add(url); Debug.Log("OpenURL " + url); }
 		public static void Quit() { Debug.Log("Application.Quit"); quitRequested = true; }
@@ -111,15 +109,10 @@ namespace UnityEngine
 			}
 		}
 		public static void Reload() { values = null; }
-		public static bool HasKey(string key) { return Values.ContainsKey(key); }
-		public static void DeleteKey(string key) { Values.Remove(key); Save(); }
-		public static void DeleteAll() { Values.Clear(); Save(); }
 		public static string GetString(string key, string def = "") { string v; return Values.TryGetValue(key, out v) ? v : def; }
 		public static int GetInt(string key, int def = 0) { int v; return int.TryParse(GetString(key, null), out v) ? v : def; }
-		public static float GetFloat(string key, float def = 0f) { float v; return float.TryParse(GetString(key, null), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out v) ? v : def; }
 		public static void SetString(string key, string value) { Values[key] = value; Save(); }
 		public static void SetInt(string key, int value) { SetString(key, value.ToString()); }
-		public static void SetFloat(string key, float value) { SetString(key, value.ToString(System.Globalization.CultureInfo.InvariantCulture)); }
 		public static void Save()
 		{
 			if (values == null) return;
@@ -138,7 +131,6 @@ namespace UnityEngine
 
 	public partial class ScriptableObject : Object
 	{
-		public static T CreateInstance<T>() where T : ScriptableObject { return (T)Activator.CreateInstance(typeof(T), true); }
 	}
 
 	public static partial class Resources
@@ -205,8 +197,6 @@ namespace UnityEngine
 		public static bool GetMouseButton(int b) { return b == 0 && m_Held; }
 		public static bool GetMouseButtonUp(int b) { return b == 0 && m_Up; }
 		public static bool GetKeyDown(KeyCode key) { return m_Keys.Contains(key); }
-		public static bool GetKey(KeyCode key) { return m_Keys.Contains(key); }
-		public static bool GetKeyUp(KeyCode key) { return false; }
 		public static void ResetInputAxes() { m_Touches = new Touch[0]; m_Down = m_Held = m_Up = false; m_Keys.Clear(); }
 	}
 

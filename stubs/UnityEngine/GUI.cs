@@ -9,10 +9,7 @@ namespace UnityEngine
 	{
 		public GUIStyleState normal = new GUIStyleState();
 		public bool wordWrap;
-		public int fontSize;
-		public TextAnchor alignment;
 		public GUIStyle() { }
-		public GUIStyle(GUIStyle other) { wordWrap = other.wordWrap; fontSize = other.fontSize; alignment = other.alignment; }
 		public static GUIStyle none { get { return new GUIStyle(); } }
 	}
 	public partial class GUISkin : Object
@@ -24,8 +21,6 @@ namespace UnityEngine
 	public static partial class GUI
 	{
 		public static GUISkin skin = new GUISkin();
-		public static Color color = Color.white;
-		public static bool enabled = true;
 		// set by the host: the text of the button pressed in the next OnGUI
 		public static string pressed;
 		static string pressing;
@@ -44,7 +39,7 @@ namespace UnityEngine
 		internal static bool Press(string text)
 		{
 			shown.Add("[" + text + "]");
-			if (pressing == null || text != pressing || !enabled) return false;
+			if (pressing == null || text != pressing) return false;
 			pressing = null;
 			return true;
 		}
@@ -53,9 +48,7 @@ namespace UnityEngine
 		public static bool Button(Rect r, Texture image, GUIStyle style) { return Press(image != null ? image.name : ""); }
 		public static void Label(Rect r, string text) { shown.Add(text); }
 		public static void Label(Rect r, string text, GUIStyle style) { shown.Add(text); }
-		public static void Box(Rect r, string text) { shown.Add(text); }
 		public static string TextField(Rect r, string text) { return Field(text); }
-		public static string TextField(Rect r, string text, int maxLength) { return Field(text); }
 		public static string TextField(Rect r, string text, GUIStyle style) { return Field(text); }
 		public static string TextArea(Rect r, string text) { shown.Add(text); return text; }
 	}
@@ -68,13 +61,6 @@ namespace UnityEngine
 		public static void EndArea() { }
 		public static Vector2 BeginScrollView(Vector2 pos, params GUILayoutOption[] options) { return pos; }
 		public static void EndScrollView() { }
-		public static void BeginHorizontal(params GUILayoutOption[] options) { }
-		public static void EndHorizontal() { }
-		public static void BeginVertical(params GUILayoutOption[] options) { }
-		public static void EndVertical() { }
-		public static bool Button(string text, params GUILayoutOption[] options) { return GUI.Press(text); }
-		public static void Label(string text, params GUILayoutOption[] options) { GUI.shown.Add(text); }
-		public static string TextField(string text, params GUILayoutOption[] options) { GUI.shown.Add(text); return text; }
 		public static string TextArea(string text, params GUILayoutOption[] options) { GUI.shown.Add(text); return text; }
 	}
 }
