@@ -1,7 +1,7 @@
 // Stands for the Milenor SDK's ad service, plain: an added placement loads (ready one frame later); a shown
 // full-screen ad plays through and is depleted, then loads again; a reward video (a placement named *Reward*)
 // completes and is confirmed with a voucher; a layouted or rendered ad stays shown until hidden. The events fire
-// from Update of the component that MilenorManager adds. Also NestCode.Utility, the game's helper around it.
+// from Update of the component that MilenorManager adds.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -206,30 +206,6 @@ public class MilenorAds : MonoBehaviour
 		foreach (Action action in pending)
 		{
 			action();
-		}
-	}
-}
-
-namespace NestCode
-{
-	// the game's helper around the Milenor ads: the placements it shows, and its video ads
-	public static class Utility
-	{
-		public static void Init(GameObject milenorObject, bool isDebug, string distributionChannel, string clientVersion, string buildId)
-		{
-			MilenorAds.AddPlacement("RewardVideo");
-			MilenorAds.AddPlacement("LevelStartInterstitial");
-			MilenorAds.AddPlacement("PauseMenuPromo", 0, 0, Screen.width, Screen.height);
-		}
-
-		public static bool IsAdsReady(string placement)
-		{
-			return MilenorAds.IsReady(placement);
-		}
-
-		public static void ShowVideoAds(string placement, string reason)
-		{
-			MilenorAds.ShowAd(placement);
 		}
 	}
 }

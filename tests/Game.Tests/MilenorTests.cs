@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -32,12 +34,15 @@ namespace Game.Tests
 			Assert.Contains("GUI: 0. " + m.Groups[1].Value, output);
 		}
 
+		// a leaderboard keeps one entry per account and level, its best score
 		[Fact]
 		public void SubmittedScoresComeBackRanked()
 		{
-			string output = Sample("gui Leaderboard\nframes 2\ngui Submit\nframes 3\ngui Submit scores\nframes 3\ngui Query\nframes 3\n");
-			Assert.Equal(2, Regex.Matches(output, @"onSubmitScoreSuccess\(\) called").Count);
-			Assert.Contains("[LeaderboardUI] 1. 1_1 100\n[LeaderboardUI] 2. 1_1 100\n", output.Replace("\r", ""));
+			string output = Sample("gui Leaderboard\nframes 2\ngui Submit\nframes 3\ntype 100|200\ngui Submit\nframes 3\ntype 200|150\ngui Submit\nframes 3\n"
+				+ "gui Submit scores\nframes 3\ngui Query\nframes 3\n");
+			Assert.Equal(4, Regex.Matches(output, @"onSubmitScoreSuccess\(\) called").Count);
+			Assert.Contains("[LeaderboardUI] 1. 1_1 200\n", output.Replace("\r", ""));
+			Assert.DoesNotContain("[LeaderboardUI] 2. ", output);
 		}
 
 		[Fact]
@@ -83,6 +88,38 @@ namespace Game.Tests
 			Assert.Contains("Ad placement 'RewardVideo' reward result: Completed", output);
 			Assert.Contains("GUI: Rewards received: 1", output);
 			Assert.Contains("GUI: Rewards confirmed: 1", output);
+		}
+
+		// with no hearts, the no-heart popup's video gives a heart, twice a day; then the popup no longer offers it
+		[Fact]
+		public void RewardVideoGivesAHeartTwiceADay()
+		{
+			string dir = PurchaseTests.Profile(0, 0);
+			string more = "tap Camera/TopGUI/Anim/HeartPanel/ButtonMoreTicket\nframes 100\n", video = "tap Camera/NoTicketPopup(Clone)/TransformNode/VDOgroup/ButtonVDO\nframes 100\n";
+			string output = PlayerRun.Run(PlayerRun.Play + "tap Map/Chapter1/Level2\nframes 100\ntap Camera/BriefPopup(Clone)/TransformNode/ButtonPlay\nframes 100\n" + video
+				+ "tap Camera/BriefPopup(Clone)/TransformNode/ButtonClose\nframes 100\n" + more + video + more + "screen\nquit\n", dir);
+			Assert.Equal(2, Regex.Matches(output, "Reward AddMoreHeart").Count);
+			Assert.Contains("NoTicketPopup(Clone)/TransformNode/Title: GET MORE HEARTS!", output.Substring(output.LastIndexOf("Reward AddMoreHeart")));
+			Assert.DoesNotContain("WATCH A VIDEO", output.Substring(output.LastIndexOf("Reward AddMoreHeart")));
+			string saved = PurchaseTests.Saved(dir);
+			Assert.Contains("<ticket>2</ticket>", saved);
+			Assert.Contains("<videosWatched>2</videosWatched>", saved);
+		}
+
+		// at the locked gate (levels 1 to 3 won, chapter 1's gate open), the video adds a passport: the next one costs more
+		[Fact]
+		public void RewardVideoAddsAPassportAtTheGate()
+		{
+			string dir = PurchaseTests.Profile(0, 5, 3);
+			string xml = PurchaseTests.Saved(dir).Replace("<levelId>3</levelId>", "<levelId>3</levelId><hiScore>5000</hiScore>")
+				.Replace("</userLevelData>", "<UserLevelData><levelId>10001</levelId><unlocked>true</unlocked></UserLevelData></userLevelData><countDownStartTime>" + DateTime.Now.ToFileTime() + "</countDownStartTime>");
+			File.WriteAllText(Path.Combine(dir, "guest", "UserInfo.xml"), StringCipher.Encrypt(xml, "STORAGE_KEY_PLACEHOLDER"));
+			string gate = "tap Map/Chapter1/Level10001\nframes 100\n";
+			string output = PlayerRun.Run(PlayerRun.Play + gate + "tap Camera/AskPassportPopup(Clone)/TransformNode/VDOgroup/ButtonVDO\nframes 100\n"
+				+ "tap Camera/AskPassportPopup(Clone)/TransformNode/ButtonClose\nframes 100\n" + gate + "screen\nquit\n", dir);
+			Assert.Contains("Reward AddPassport", output);
+			Assert.Contains("Camera/AskPassportPopup(Clone)/TransformNode/ButtonBuy/Anim/Text: 15", output);	// GameConfig.PassportSale[1]
+			Assert.Contains("Map/Chapter1/Level10001/Anim/Star: [1]", PlayerRun.Run(PlayerRun.Play + "screen\nquit\n", dir));
 		}
 
 		[Fact]

@@ -446,17 +446,19 @@ void _milenor_leaderboard_set_callbacks(P submitOk, P matchmakeOk, P fetchOk, P 
 /* an element of an array of scores: a score object, or a string holding one */
 static char *elem(S e) { return *e == '"' ? unq(e) : jraw(e); }
 
-/* each submission is an entry; entries stay sorted by points, highest first */
+/* one entry per account and level, its best score; entries stay sorted by points, highest first */
 static void add_score(S json)
 {
 	S v = jget(json, "_points");
 	score x = { unq(jget(json, "_levelId")), dup(me.id), jraw(jget(json, "_properties")), v ? (int64_t)strtod(v, NULL) : 0 };
 	if (!x.props) x.props = dup("{}");
-	int k = nsc;
-	sc = realloc(sc, (nsc + 1) * sizeof *sc);
+	int k = 0;
+	while (k < nsc && (strcmp(sc[k].level, x.level) || strcmp(sc[k].acc, x.acc))) k++;
+	if (k < nsc && sc[k].pts >= x.pts) { free(x.level); free(x.acc); free(x.props); return; }
+	if (k < nsc) { free(sc[k].level); free(sc[k].acc); free(sc[k].props); }
+	else sc = realloc(sc, ++nsc * sizeof *sc);
 	while (k > 0 && sc[k - 1].pts < x.pts) { sc[k] = sc[k - 1]; k--; }
 	sc[k] = x;
-	nsc++;
 }
 
 /* the entries of a level, best first */
