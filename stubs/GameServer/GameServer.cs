@@ -1,4 +1,5 @@
-// Stands for the game's backend (the JuiceCubes game server, "/api/v2/..."): the Facebook login, the player's game
+// Stands for the game's backend (the JuiceCubes game server, "/api/v2/..."): the Facebook login (answering the user's
+// name as Facebook knows it: FacebookUsers.json of the Facebook stand-in), the player's game
 // progress (activity events in; charms, levels and chapters out), friends' scores and progress, the messages the
 // players send each other, device registration and the Google Play receipt check; also the two outside addresses
 // that GoogleTime asks (the time from a Date header, the country as JSON), the Facebook open graph object pages and
@@ -23,7 +24,7 @@ public class GameServer
 {
 	class User
 	{
-		public string Id, ItemId, FacebookId, Name;
+		public string Id, ItemId, FacebookId;
 		public List<string> Charms = new List<string>();
 		public SortedDictionary<int, int> Levels = new SortedDictionary<int, int>();          // levelID -> score
 		public SortedDictionary<int, Chapter> Chapters = new SortedDictionary<int, Chapter>(); // gate levelID (10000+) -> chapter
@@ -193,7 +194,8 @@ public class GameServer
 		User u = UserByFid(fid);
 		string token = Guid.NewGuid().ToString("N");
 		tokens[token] = fid;
-		return new { userId = u.Id, userItemId = u.ItemId, accessToken = token, name = u.Name };
+		JToken fbUser = FB.Users["friends"].Concat(new[] { FB.Users["me"] }).FirstOrDefault(f => (string)f["id"] == fid);
+		return new { userId = u.Id, userItemId = u.ItemId, accessToken = token, name = (string)fbUser?["name"], firstName = (string)fbUser?["first_name"] };
 	}
 
 	bool Authorized(string header)
@@ -324,7 +326,7 @@ public class GameServer
 		if (!users.TryGetValue(fid, out User u))
 		{
 			int n = nextId++;
-			users[fid] = u = new User { Id = n.ToString(), ItemId = (1000 + n).ToString(), FacebookId = fid, Name = "Player " + fid };
+			users[fid] = u = new User { Id = n.ToString(), ItemId = (1000 + n).ToString(), FacebookId = fid };
 		}
 		return u;
 	}

@@ -1,7 +1,8 @@
 // Stand-in of the Facebook SDK for Unity (FB, FBSettings, FBResult, namespace Facebook with FacebookDelegate,
 // HttpMethod and MiniJSON, OGActionType): a sign-in service with one user and that user's friends, read from
 // FacebookUsers.json beside this file. Login signs that user in (unless FB.userCancelsLogin, the user's answer
-// to the login dialog); API answers Graph and FQL queries with JSON built from that state; requests and posts
+// to the login dialog) and, as the SDK does on the device, keeps the session (FacebookSession.txt in
+// persistentDataPath) for Init on the next start, until Logout; API answers Graph and FQL queries with JSON built from that state; requests and posts
 // are kept. Answers arrive on the next frame, as the SDK's do.
 using System;
 using System.Collections.Generic;
@@ -65,6 +66,7 @@ public sealed class FB
 
 	static JObject users;
 	static bool loggedIn;
+	static string SessionFile { get { return Path.Combine(Application.persistentDataPath, "FacebookSession.txt"); } }
 	static int lastId = 7000;
 
 	internal static JObject Users
@@ -104,6 +106,7 @@ public sealed class FB
 	public static void Init(Facebook.InitDelegate onInitComplete, Facebook.HideUnityDelegate onHideUnity = null, string authResponse = null)
 	{
 		Debug.Log("FB.Init");
+		loggedIn = File.Exists(SessionFile) && File.ReadAllText(SessionFile) == (string)Me["id"];
 		if (onInitComplete != null) PluginMessages.Send(() => onInitComplete());
 	}
 
@@ -111,12 +114,13 @@ public sealed class FB
 	{
 		Debug.Log("FB.Login " + scope + (userCancelsLogin ? " (cancelled by the user)" : ""));
 		loggedIn = !userCancelsLogin && (string)Me["id"] != "";
+		if (loggedIn) File.WriteAllText(SessionFile, UserId);
 		Answer(callback, loggedIn
 			? JsonConvert.SerializeObject(new { is_logged_in = true, user_id = UserId, access_token = AccessToken })
 			: "{\"is_logged_in\":false,\"cancelled\":true}");
 	}
 
-	public static void Logout() { Debug.Log("FB.Logout"); loggedIn = false; }
+	public static void Logout() { Debug.Log("FB.Logout"); loggedIn = false; File.Delete(SessionFile); }
 
 	public static void API(string query, Facebook.HttpMethod method, Facebook.FacebookDelegate callback = null, Dictionary<string, string> formData = null)
 	{

@@ -77,7 +77,7 @@ namespace Game.Tests
 		{
 			string output = PlayerRun.Run("frames 300\ntap Camera/WelcomePopup(Clone)/TransformNode/ButtonConnect\nframes 300\n" + WinLevelOne + "frames 600\nquit\n");
 			Assert.Contains("FB.API POST me/juicecubes:complete", output);
-			Assert.Contains("/open_graph/stories/juicecubes/complete_level/?levelNo=1&starGained=3&scoreGained=3120&playerName=", output);
+			Assert.Contains("/open_graph/stories/juicecubes/complete_level/?levelNo=1&starGained=3&scoreGained=3120&playerName=Alex Player&", output);
 		}
 
 		// the server holds levels 1 to 3 and chapter 1's gate (ChapterData.xml: 3 passports needed); the gate's node opens

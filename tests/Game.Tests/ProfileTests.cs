@@ -11,11 +11,11 @@ namespace Game.Tests
 	{
 		const string Key = "STORAGE_KEY_PLACEHOLDER";	// LocalStorage's pass phrase
 
-		static string ProfilePath(string dir, string name = "UserInfo") { return Path.Combine(dir, "guest", name + ".xml"); }
+		static string ProfilePath(string dir, string name = "UserInfo", string account = "guest") { return Path.Combine(dir, account, name + ".xml"); }
 
-		static UserInfo ReadProfile(string dir, string name = "UserInfo")
+		static UserInfo ReadProfile(string dir, string name = "UserInfo", string account = "guest")
 		{
-			return XML.DeserializeObject<UserInfo>(StringCipher.Decrypt(File.ReadAllText(ProfilePath(dir, name)), Key));
+			return XML.DeserializeObject<UserInfo>(StringCipher.Decrypt(File.ReadAllText(ProfilePath(dir, name, account)), Key));
 		}
 
 		static void WriteProfile(string dir, UserInfo info)
@@ -98,6 +98,30 @@ namespace Game.Tests
 			Assert.Contains("Camera/RewardPopup(Clone)/TransformNode/NamePanel/Plank/RewardAmount: 5", output);
 			Assert.Equal(5, ReadProfile(dir).gold);
 			Assert.Contains("UserInfoManager.Init() gold: 5 ticket: 5 last unlocked: 2", PlayerRun.Run("frames 300\nquit\n", dir));
+		}
+
+		// a player who connected starts the next run logged in (the Facebook session is kept), on the account's own profile
+		[Fact]
+		public void ConnectedPlayerStartsOnTheAccountsProfile()
+		{
+			string dir = PlayerRun.NewDataFolder();
+			PlayerRun.Run("frames 300\ntap Camera/WelcomePopup(Clone)/TransformNode/ButtonConnect\nframes 300\n" + PlayerRun.WinLevelOne
+				+ "frames 600\ntap Camera/SummaryWinPopup(Clone)/TransformNode/ButtonNext\nframes 100\nquit\n", dir);
+			string output = PlayerRun.Run("frames 300\nquit\n", dir);
+			int login = output.IndexOf("AccountManager: logged in as 1");
+			Assert.True(login >= 0 && output.IndexOf("Target URL 1/UserInfo.xml") > login, output);
+			Assert.Contains("UserInfoManager.Init() gold: 5 ticket: 5 last unlocked: 2", output);
+		}
+
+		// Connect takes the levels from the server but keeps the player's hearts and gold
+		[Fact]
+		public void ConnectKeepsHeartsAndGold()
+		{
+			string dir = Profile(delegate(UserInfo info) { Progress(info); info.ticket = 3; info.lastPlayTime = DateTime.Now.ToFileTime(); });
+			Assert.Contains("onBackendGetGameProgress", PlayerRun.Run(PlayerRun.Connect + "quit\n", dir));
+			UserInfo connected = ReadProfile(dir, "UserInfo", "1");
+			Assert.Equal(3, connected.ticket);
+			Assert.Equal(77, connected.gold);
 		}
 
 		// a friend's gift of three moves for level 1 (a SendMoreMove message on the server) is received in the mail popup, kept

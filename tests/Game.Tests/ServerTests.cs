@@ -88,7 +88,7 @@ namespace Game.Tests
 			Assert.Contains("Map/Chapter1/Level2/FriendInd(Clone)/Sprite/image: [fb" + Cara + "]", output);
 			string panel = "Camera/BriefPopup(Clone)/FriendTransformNode/FriendPanelNode/FriendPanel";
 			Assert.Contains(panel + "2/ScoreText: 7,000\n" + panel + "2/Name: CARA FRIEND", output.Replace("\r", ""));
-			Assert.Contains(panel + "3/Rank: #2\n" + panel + "3/ScoreText: 5,000", output.Replace("\r", ""));
+			Assert.Contains(panel + "3/Rank: #2\n" + panel + "3/ScoreText: 5,000\n" + panel + "3/Name: ALEX", output.Replace("\r", ""));	// my row: my first name
 			Assert.Contains(panel + "4/ScoreText: 3,000\n" + panel + "4/Name: BEN FRIEND", output.Replace("\r", ""));
 		}
 

@@ -36,8 +36,8 @@ public class UserInfo : IUserData
     // #If lucky button feature is enabled, it indicates that the current user is new to lotto system
     public bool isPassLevel = false;
 
-    // Ready-to-Use Lives
-    public int ticket;
+    // Ready-to-Use Lives: a new profile's are full (GameConfig.TicketSlot), so it is not taken for a played one (UserInfoManager.xmlIsValid)
+    public int ticket = 5;
     // Waiting-to-Use Lives
     public int passport;
 
@@ -117,7 +117,6 @@ public class UserInfo : IUserData
 
     public void GenerateDefaultData()
     {
-        ticket = GameConfig.inst.TicketSlot;    // full hearts: a default profile is not taken for a played one (UserInfoManager.xmlIsValid)
         passport = 0;
         startLottoTime = 0;
         isPassLevel = false;

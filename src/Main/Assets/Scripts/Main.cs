@@ -43,20 +43,19 @@ public class Main : MonoBehaviour
         FacebookEventLoggerManager.Init();
         FlurryUtility.Init(flurryKey, null, false);
         LevelDataManager.Init();
-        userInfo = UserInfoManager.Init(new LocalStorage(AccountManager.GuestId));
         PromotionData.Init();
         AchievementManager.Init();
         GiftManager.inst.Init();
         RewardManager.inst.Init();
         BoosterManager.inst.Init();
+        // ServerUserManager loads the profile: the account's when the Facebook session was kept, else the guest's
         ServerUserManager.inst.Init(OnServerInit);
-
-        SceneManager.inst.LoadScene("WelcomeScreen");
     }
 
     void OnServerInit(bool success)
     {
         Debug.Log("Main.OnServerInit() " + success);
+        SceneManager.inst.LoadScene("WelcomeScreen");
     }
 
     void OnApplicationPause(bool paused)

@@ -100,7 +100,7 @@ public class AccountManager : IAccountManager
 			accountId = data.userId;
 			userItemId = data.userItemId;
 			accessToken = data.accessToken;
-			FBUserData = new FacebookUser() { Id = socialHelper.SocialUserId, Name = data.name };
+			FBUserData = new FacebookUser() { Id = socialHelper.SocialUserId, Name = data.name, FirstName = data.firstName };
 			Debug.Log("AccountManager: logged in as " + accountId);
 			callback(true, "Login was successful!");
 		}, JsonWriter.Serialize(body), IWWW2_HttpMethod.POST);
@@ -114,4 +114,5 @@ public class ServerLoginData
 	public string userItemId;
 	public string accessToken;
 	public string name;
+	public string firstName;
 }
