@@ -38,7 +38,8 @@ namespace Game.Tests
 			Assert.Contains("LevelSelect: last 0 : new last 2", output);	// level 1 done: the map opens at level 2
 		}
 
-		// a level won is pushed to the server on the way to the map, and the next start's CONNECT reads it back
+		// a level won is pushed to the server on the way to the map, and the next start (still logged in: CONNECT is hidden)
+		// reads it back on PLAY
 		[Fact]
 		public void FinishedLevelIsPushedAndReadBackOnTheNextStart()
 		{
@@ -46,7 +47,7 @@ namespace Game.Tests
 			string first = PlayerRun.Run(Start + Connect + WinLevel1 + QuitToMap + "quit\n", data);
 			Assert.Contains("DoPushActivity {\"events\":[{\"eventType\":\"finishLevel\",\"attr\":[\"1\",\"2700\"]},{\"eventType\":\"unlockLevel\",\"attr\":[\"2\"]}]}", first);
 			Assert.Contains("onBackendSaveGameProgress ::{\"success\":true}", first);
-			string next = PlayerRun.Run(Start + Connect + "quit\n", data);
+			string next = PlayerRun.Run(Start + "tap Camera/WelcomePopup(Clone)/TransformNode/ButtonPlay\nframes 300\nquit\n", data);
 			Assert.Contains("onBackendGetGameProgress ::{\"facebookID\":\"" + Me + "\",\"charms\":[],\"levelData\":[{\"levelID\":1,\"score\":2700},{\"levelID\":2,\"score\":0}]", next);
 			Assert.Contains("LevelSelect: last 0 : new last 2", next);
 		}
