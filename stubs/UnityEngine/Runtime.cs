@@ -52,15 +52,16 @@ namespace UnityEngine
 			go.m_Placeholder = false;
 			return go;
 		}
+		static int placed;
 		internal static Transform MakePlaceholderChild(Transform parent, string name)
 		{
 			GameObject go = new GameObject(name);
 			go.m_Placeholder = true;
 			if (parent != null && parent.m_GameObject.m_Prefab) { go.m_Prefab = true; objects.Remove(go); }
 			if (parent == null) return go.transform;
-			go.transform.localPosition = new Vector3(64f * parent.m_Children.Count, 0f, 0f);	// art lays siblings apart: a tap meets one
 			go.transform.m_Parent = parent;
 			parent.m_Children.Add(go.transform);
+			go.transform.position = parent.root.position + new Vector3(64f * ++placed, 0f, 0f);	// art lays each apart in its tree: a tap meets one
 			return go.transform;
 		}
 
