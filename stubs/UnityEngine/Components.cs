@@ -145,19 +145,21 @@ namespace UnityEngine
 	{
 		public float length = 1f;
 	}
-	// plays nothing: keeps what it was told
+	// plays nothing: keeps what it was told; a sound ends once its clip's length has passed on the clock, unless it loops
 	public partial class AudioSource : Behaviour
 	{
 		public AudioClip clip;
 		public float volume = 1f;
 		public bool loop;
-		public bool isPlaying;
-		public void Play() { if (clip != null) { isPlaying = true; started.Add(this); } }
+		bool played;
+		float from;
+		public bool isPlaying { get { return played && clip != null && (loop || Time.time < from + clip.length - 1e-4f); } }
+		public void Play() { if (clip != null) { played = true; from = Time.time; started.Add(this); } }
 		// the speaker: each sound started in the frame, logged at its end with the volume it has then
 		static List<AudioSource> started = new List<AudioSource>();
 		internal static void EndFrame() { foreach (AudioSource s in started) Debug.Log("AudioSource.Play " + s.clip.name + " volume " + s.volume); started.Clear(); }
-		public void PlayDelayed(float delay) { Play(); }
-		public void Stop() { isPlaying = false; }
+		public void PlayDelayed(float delay) { Play(); from += delay; }
+		public void Stop() { played = false; }
 	}
 
 	public partial class ParticleSystem : Component

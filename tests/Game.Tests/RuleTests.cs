@@ -140,5 +140,22 @@ namespace Game.Tests
 			Assert.Contains("CubePool/AppleSurroundBomb(Clone)001: [AppleSurroundBomb]", diagonal);
 			Assert.DoesNotContain("Exception:", vertical + diagonal);
 		}
+
+		// a sound ends once its clip's length (1 s) has passed: AudioManager plays each effect on a source whose sound
+		// has ended, so a level's many sounds keep a few sources (a sound that never ended took a new one each time)
+		[Fact]
+		public void EndedSoundLeavesItsSourceToTheNext()
+		{
+			AudioManager before = AudioManager.inst;
+			UnityEngine.GameObject go = new UnityEngine.GameObject("Sounds");
+			AudioManager sounds = go.AddComponent<AudioManager>();
+			sounds.AudioSoruceHolder = go;
+			sounds.boardSfx = new UnityEngine.AudioClip[(int)BOARD_SFX.POP_ADD + 1];
+			sounds.boardSfx[(int)BOARD_SFX.POP_ADD] = new UnityEngine.AudioClip { name = "POP_ADD" };
+			for (int i = 0; i < 10; i++) { sounds.PlayBoardSfx(BOARD_SFX.POP_ADD); Player.Program.Frames(15); }
+			Assert.Equal(2, go.GetComponents<UnityEngine.AudioSource>().Length);
+			UnityEngine.Object.Destroy(go);
+			AudioManager.inst = before;
+		}
 	}
 }
