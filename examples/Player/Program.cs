@@ -78,6 +78,10 @@ namespace Player
 					Frames(1);
 					return true;
 				case "gui": GUI.pressed = arg; Frames(1); return true;
+				case "alert": // alert TEXT: the button showing TEXT of the device's alert on screen is pressed
+					if (!EtceteraAndroid.pressAlertButton(arg)) Console.WriteLine("no alert button " + arg);
+					Frames(1);
+					return true;
 				case "type": // type OLD|NEW: the text field showing OLD is typed over with NEW
 					if (arg.IndexOf('|') < 0) return false;
 					GUI.typedOver = arg.Substring(0, arg.IndexOf('|'));

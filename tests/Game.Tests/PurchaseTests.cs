@@ -52,6 +52,17 @@ namespace Game.Tests
 			Assert.Contains("<gold>500</gold>", Saved(dir));
 		}
 
+		// OK on the purchase-cancelled alert hands the failure to the gold popup, which closes: the map's buttons work again
+		[Fact]
+		public void UnpaidGoldPackAlertOkFreesTheMap()
+		{
+			string output = Run(Profile(500, 5), "tap Camera/TopGUI/Anim/GoldPanel/Button\nframes 100\ntap Camera/GetGoldPopup(Clone)/TransformNode/Panel1/ButtonBuy\nframes 100\n"
+				+ "alert OK\nframes 60\ntap Camera/TopGUI/Anim/GoldPanel/Button\nframes 100\ntap Camera/GetGoldPopup(Clone)/TransformNode/PanelTitle/ButtonClose\nframes 100\n");
+			Assert.Contains("PurchaseUtility.onEtceteraPurchaseFailOkPressed() AddMessage To OutputList", output);
+			Assert.Equal(2, Regex.Matches(output, "NewState: GetGoldScene").Count);
+			Assert.DoesNotContain("GetGoldPopup(Clone)", output.Substring(output.LastIndexOf("NewState: GetGoldScene")));	// closed by Close
+		}
+
 		[Fact]
 		public void HeartsBoughtWithGold()
 		{

@@ -1,3 +1,4 @@
+using System.Text.RegularExpressions;
 using Xunit;
 using static Game.Tests.PlayerRun;
 
@@ -48,6 +49,16 @@ namespace Game.Tests
 			string game = PlayerRun.Run(Play + "key escape\nframes 60\nscreen\nkey escape\nframes 60\nquit\n");
 			Assert.Contains("SceneStateManager.SetCurrentSceneState() NewState: OptionScene", game);
 			Assert.Contains("OptionPopup.CheckSceneStateMessage() msg.EventType: SceneEvent.Close", game);
+		}
+
+		// the exit alert on the welcome screen is answered: Cancel keeps the game (Back asks again), OK quits it (the player ends)
+		[Fact]
+		public void ExitAlertCancelKeepsOkQuits()
+		{
+			string output = PlayerRun.Run("frames 300\nkey escape\nframes 30\nalert Cancel\nframes 30\nkey escape\nframes 30\nalert OK\nframes 30\nscreen\nquit\n");
+			Assert.Equal(2, Regex.Matches(output, "EtceteraAndroid.showAlert Quit Game: Are you sure\\? \\[OK\\] \\[Cancel\\]").Count);
+			Assert.Contains("Main:Exit App OK", output);
+			Assert.DoesNotContain("ButtonPlay/Anim/Text: PLAY", output);	// no screen after OK
 		}
 
 		const string ToMap = "key escape\nframes 60\ntap Camera/OptionPopup(Clone)/TransformNode/ButtonQuit\nframes 400\n"
