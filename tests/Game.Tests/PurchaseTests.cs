@@ -101,6 +101,20 @@ namespace Game.Tests
 			Assert.Contains("<gold>470</gold>", Saved(dir));
 		}
 
+		// the brief's second and third panels buy their own boosters (each button has a place of its own, not the first
+		// panel's info button): the colour bomb on the board and five more moves
+		[Fact]
+		public void SecondAndThirdStartBoostersBoughtInTheBrief()
+		{
+			string dir = Profile(500, 3);
+			string output = Run(dir, "tap Map/Chapter1/Level2\nframes 100\ntap Camera/BriefPopup(Clone)/TransformNode/BoosterPanel2/Button\nframes 30\n"
+				+ "tap Camera/BriefPopup(Clone)/TransformNode/BoosterPanel3/Button\nframes 30\ntap Camera/BriefPopup(Clone)/TransformNode/ButtonPlay\nframes 300\n");
+			Assert.DoesNotContain("BoosterExplanationScene", output);
+			Assert.Contains("CubePool/ColorBomb(Clone)001: [ColorBomb]", output);
+			Assert.Contains("Camera/GUIManager/BottomGUI/Anim/Gauge1/Text: 7", output);	// level 2's 2 moves and 5
+			Assert.Contains("<gold>430</gold>", Saved(dir));
+		}
+
 		// the hearts, a charm and a start booster each open the get-gold popup when the gold is too little
 		[Fact]
 		public void TooLittleGoldOpensGetGold()
