@@ -52,6 +52,17 @@ namespace Game.Tests
 			Assert.Contains("<gold>500</gold>", Saved(dir));
 		}
 
+		// OK on the purchase-cancelled alert hands the failure to the gold popup, which closes: the map's buttons work again
+		[Fact]
+		public void UnpaidGoldPackAlertOkFreesTheMap()
+		{
+			string output = Run(Profile(500, 5), "tap Camera/TopGUI/Anim/GoldPanel/Button\nframes 100\ntap Camera/GetGoldPopup(Clone)/TransformNode/Panel1/ButtonBuy\nframes 100\n"
+				+ "alert OK\nframes 60\ntap Camera/TopGUI/Anim/GoldPanel/Button\nframes 100\ntap Camera/GetGoldPopup(Clone)/TransformNode/PanelTitle/ButtonClose\nframes 100\n");
+			Assert.Contains("PurchaseUtility.onEtceteraPurchaseFailOkPressed() AddMessage To OutputList", output);
+			Assert.Equal(2, Regex.Matches(output, "NewState: GetGoldScene").Count);
+			Assert.DoesNotContain("GetGoldPopup(Clone)", output.Substring(output.LastIndexOf("NewState: GetGoldScene")));	// closed by Close
+		}
+
 		[Fact]
 		public void HeartsBoughtWithGold()
 		{
@@ -88,6 +99,20 @@ namespace Game.Tests
 			Assert.Contains("FlurryAndroid.logEvent GetVHBombBoost {FurthestLevelNumber=2, CurrentLevel=2, PlayersCurrentGold=470", output);
 			Assert.Matches(@"CubePool/\w+\(Clone\)\d*: \[\w+[VH]Bomb\]", output);	// the booster's bomb on the board
 			Assert.Contains("<gold>470</gold>", Saved(dir));
+		}
+
+		// the brief's second and third panels buy their own boosters (each button has a place of its own, not the first
+		// panel's info button): the colour bomb on the board and five more moves
+		[Fact]
+		public void SecondAndThirdStartBoostersBoughtInTheBrief()
+		{
+			string dir = Profile(500, 3);
+			string output = Run(dir, "tap Map/Chapter1/Level2\nframes 100\ntap Camera/BriefPopup(Clone)/TransformNode/BoosterPanel2/Button\nframes 30\n"
+				+ "tap Camera/BriefPopup(Clone)/TransformNode/BoosterPanel3/Button\nframes 30\ntap Camera/BriefPopup(Clone)/TransformNode/ButtonPlay\nframes 300\n");
+			Assert.DoesNotContain("BoosterExplanationScene", output);
+			Assert.Contains("CubePool/ColorBomb(Clone)001: [ColorBomb]", output);
+			Assert.Contains("Camera/GUIManager/BottomGUI/Anim/Gauge1/Text: 7", output);	// level 2's 2 moves and 5
+			Assert.Contains("<gold>430</gold>", Saved(dir));
 		}
 
 		// the hearts, a charm and a start booster each open the get-gold popup when the gold is too little
