@@ -174,15 +174,19 @@ namespace Game.Tests
 			Assert.True(score >= 1080 + 3 * 3000, score.ToString());	// the two paths' 1,080, the moves', and the bombs' as they go off
 		}
 
-		// level 3's board has a symbol that BoardSymbolReference.xml lacks: reported, not thrown
+		// from a new profile levels 1, 2 and 3 are won in turn: after each win the map opens the next node (level 3's gate
+		// last), and level 3's board (Board03) shows its tiles under its cubes
 		[Fact]
-		public void UnknownBoardSymbolIsReported()
+		public void LevelsOneToThreeAreWonInTurn()
 		{
-			string data = WonLevelOne();
-			PlayerRun.Run(MapLevel(2) + Drag(0, 2, 1, 2, 2, 2, 3, 2) + Drag(6, 2, 6, 3, 6, 4) + "frames 600\nquit\n", data);
-			string output = PlayerRun.Run(MapLevel(3) + "quit\n", data);
-			Assert.Contains("BoardManager.LoadBoardData() Board03 : The given key 'zz' was not present in the dictionary.", output);
-			Assert.DoesNotContain("Exception:", output);
+			const string Next = "frames 600\ntap Camera/SummaryWinPopup(Clone)/TransformNode/ButtonNext\nframes 100\ntap Camera/RewardPopup(Clone)/TransformNode/ButtonNext\nframes 600\n";
+			const string PlayBrief = "tap Camera/BriefPopup(Clone)/TransformNode/ButtonPlay\nframes 400\n";
+			string output = PlayerRun.Run(Play + WinLevelOne + Next + PlayBrief + Drag(0, 2, 1, 2, 2, 2, 3, 2) + Drag(6, 2, 6, 3, 6, 4) + Next
+				+ PlayBrief + "screen\n" + WinLevelOne + Next + "screen\nquit\n");
+			Assert.Equal(new[] { "2", "3", "10001" }, Regex.Matches(output, @"LevelSelect: last 0 : new last (\d+)").Select(m => m.Groups[1].Value));
+			Assert.Contains("1_BoardTile/TilePool/Normal(Clone)081/Sprite: [Normal]", output.Substring(output.IndexOf("new last 3")));
+			Assert.Contains("Map/Chapter1/Level3/Anim/Star: [3]", output);
+			Assert.DoesNotContain("Error:", output);
 		}
 	}
 }

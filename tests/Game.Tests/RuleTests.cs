@@ -57,6 +57,19 @@ namespace Game.Tests
 			Assert.Equal(1, GameObjectFactory.CreatePortalObjectFromName("PortalIn", "pi-1").PortalPairId);
 		}
 
+		// a board symbol that BoardSymbolReference.xml lacks is reported (the board is null, the message names it), not thrown
+		[Fact]
+		public void UnknownBoardSymbolIsReported()
+		{
+			UseData(Player.Program.FindData());
+			BoardSymbolUtil.InitialBoardSymbolData();
+			new UnityEngine.GameObject("CubeManager").AddComponent<CubeManager>();
+			System.Xml.XmlDocument board = new System.Xml.XmlDocument();
+			board.LoadXml("<?xml version=\"1.0\" encoding=\"utf-8\"?><BoardData><BoardId>9</BoardId><BoardName>Board09</BoardName><Map>n,zz</Map></BoardData>");
+			Assert.Null(BoardDataFilesUtil.ConvertXmlDocToBoardData(board));
+			Assert.Equal("The given key 'zz' was not present in the dictionary.", BoardDataFilesUtil.ErrorMessage);
+		}
+
 		// LevelData/Level{id}.xml is read, reset and saved under the level's own id (they wrote Level{id+1})
 		[Fact]
 		public void LevelIsReadResetAndSavedUnderItsOwnId()
