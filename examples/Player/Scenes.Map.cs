@@ -1,5 +1,5 @@
 // The host's part: the level map ("LevelSelect1", "LevelSelect2": SceneManager.StartLoader appends the map's number
-// to "LevelSelect"): the Camera with LevelSelect and its top and bottom GUI, and the "Map" with the chapters, level
+// to "LevelSelect"; map 2 holds chapters 2 and 3): the Camera with LevelSelect and its top and bottom GUI, and the "Map" with the chapters, level
 // nodes, story balloons, islands, focus points and airports that LevelSelect looks up by name; blank placeholders for art.
 using System;
 using UnityEngine;
@@ -87,6 +87,7 @@ namespace Player
 			{
 				Airport(map, "AirportA", 200f, 900f);
 				Chapter(map, 2, 4, 6, 300f);
+				Chapter(map, 3, 7, 8, 700f);
 			}
 		}
 

@@ -94,5 +94,27 @@ namespace Game.Tests
 			Assert.Contains("{\"fbRequestID\":\"7001_" + Cara + "\",\"to\":\"" + Cara + "\",\"type\":\"AskPassport\",\"levelID\":10001}", output);
 			Assert.Contains("onBackendPushRequest ::{\"success\":true}", output);
 		}
+
+		// the server holds levels 1 to 6 and chapter 2's gate; three friends' passports for it are accepted from the mail.
+		// At the next Connect the gate opens chapter 3 (map 2), and past its story the share popup shows: Share posts the
+		// feed story, and the popup's close (after Share, or its own) goes on to level 7's brief
+		[Fact]
+		public void PassingChapterTwosGateOpensTheSharePopup()
+		{
+			foreach (string button in new[] { "ButtonShare", "ButtonClose" })
+			{
+				string data = PlayerRun.NewDataFolder(), progress = "frames 100\nserver score " + Me + " 10001 0\nserver score " + Me + " 10002 0\n";
+				for (int id = 1; id <= 6; id++) progress += "server score " + Me + " " + id + " 5000\n";
+				foreach (string friend in new[] { Ben, Cara, "100000000000004" }) progress += "server message " + friend + " " + Me + " SendPassport 10002\n";
+				PlayerRun.Run(progress + "tap Camera/WelcomePopup(Clone)/TransformNode/ButtonConnect\nframes 300\n" + CloseInvite
+					+ "tap Camera/TopGUI/Anim/MailPanel/Button\nframes 100\ntap Camera/MailPopup(Clone)/TransformNode/PanelBot/ButtonOk\nframes 200\nquit\n", data);
+				string output = PlayerRun.Run("frames 200\ntap Camera/WelcomePopup(Clone)/TransformNode/ButtonConnect\nframes 600\ntap Map/BorderLowerLeft\nframes 600\nscreen\n"
+					+ "tap Camera/ShareEventPopup(Clone)/TransformNode/" + button + "\nframes 300\nscreen\nquit\n", data);
+				Assert.Contains("Add Activity : unlockLevel : 7", output);
+				Assert.Contains("Camera/ShareEventPopup(Clone)/TransformNode/Text: YOU ARRIVED AT A NEW ISLAND, FULL OF NEW LEVELS!", output);
+				Assert.Equal(button == "ButtonShare", output.Contains("FB.Feed  discovered a new episode in Juice Cubes!"));
+				Assert.Contains("Camera/BriefPopup(Clone)/TransformNode/Title: LEVEL 7", output);
+			}
+		}
 	}
 }

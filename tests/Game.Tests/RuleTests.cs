@@ -83,18 +83,18 @@ namespace Game.Tests
 			Assert.Equal(1200, (XML.DeserializeObject(XML.LoadUserXML("LevelData/Level2.xml"), "LevelData") as LevelData).scoreTarget[0]);
 		}
 
-		// ChapterData.xml (borders at levels 3 and 6, maps 1 and 2): a level's chapter is the first border at or past it,
+		// ChapterData.xml (borders at levels 3, 6 and 8, maps 1 and 2): a level's chapter is the first border at or past it,
 		// one more past the last border; a gate level 1000N is chapter N; the map is the first whose last chapter holds it
 		[Fact]
 		public void ChapterAndMapFollowTheBorderLevels()
 		{
 			UseData(Player.Program.FindData());
 			LevelDataManager.Init();
-			Assert.Equal(new[] { 1, 1, 2, 2, 3, 1, 2 }, new[] { 1, 3, 4, 6, 7, 10001, 10002 }.Select(LevelDataManager.GetCurrentChapterNo));
+			Assert.Equal(new[] { 1, 1, 2, 2, 3, 4, 1, 2 }, new[] { 1, 3, 4, 6, 7, 9, 10001, 10002 }.Select(LevelDataManager.GetCurrentChapterNo));
 			Assert.Equal(new[] { 3, 6, 3, 6 }, new[] { 3, 4, 10001, 10002 }.Select(l => LevelDataManager.GetChapterBorder(l).level));
-			Assert.Null(LevelDataManager.GetChapterBorder(7));
+			Assert.Null(LevelDataManager.GetChapterBorder(9));
 			Assert.Equal(new[] { 1, 2, 2 }, new[] { 2, 5, 7 }.Select(LevelDataManager.GetCurrentLevelMap));
-			Assert.Equal(2, LevelDataManager.ChapterCount);
+			Assert.Equal(3, LevelDataManager.ChapterCount);
 		}
 
 		// the refill pool: nine columns of nine, drawn only from the board's drop fruits, about as often as their chances;

@@ -53,10 +53,10 @@ namespace Game.Tests
 		const string ToMap = "key escape\nframes 60\ntap Camera/OptionPopup(Clone)/TransformNode/ButtonQuit\nframes 400\n"
 			+ "tap Camera/SummaryFailPopup(Clone)/TransformNode/ButtonQuit\nframes 600\n";
 
-		// the server holds the progress of levels 1 to LAST (the chapter gate passed); CONNECT pulls it and opens the map
+		// the server holds the progress of levels 1 to LAST (the chapter gates passed); CONNECT pulls it and opens the map
 		static string Progress(int last)
 		{
-			string s = "frames 300\nserver score 100000000000001 10001 0\n";
+			string s = "frames 300\nserver score 100000000000001 10001 0\n" + (last > 6 ? "server score 100000000000001 10002 0\n" : "");
 			for (int id = 1; id <= last; id++) s += "server score 100000000000001 " + id + " " + (id < last ? 5000 : 0) + "\n";
 			return s + "tap Camera/WelcomePopup(Clone)/TransformNode/ButtonConnect\nframes 300\ntap Camera/InvitePopup(Clone)/TransformNode/PanelTop/ButtonClose\nframes 100\n";
 		}
@@ -121,19 +121,19 @@ namespace Game.Tests
 			Assert.DoesNotContain("Exception", output);
 		}
 
-		// levels 1 to 5 done: the map of chapter 2; level 6 (ChapterData's CommingSoonLevel) opens the coming-soon popup,
+		// levels 1 to 7 done: the map of chapters 2 and 3; level 8 (ChapterData's CommingSoonLevel) opens the coming-soon popup,
 		// Back closes it; the fly button goes back to map 1 and the other forth to map 2
 		[Fact]
 		public void ComingSoonAndFlyToTheOtherMapAndBack()
 		{
-			string output = PlayerRun.Run(Progress(6) + "tap Map/Chapter2/Level6\nframes 100\nscreen\nkey escape\nframes 60\n"
+			string output = PlayerRun.Run(Progress(8) + "tap Map/Chapter3/Level8\nframes 100\nscreen\nkey escape\nframes 60\n"
 				+ "tap Map/AirportA/ButtonFly\nframes 600\nscreen\ntap Map/AirportB/ButtonFly\nframes 600\nscreen\nquit\n");
 			Assert.Contains("Camera/CommingSoonPopup(Clone)/TransformNode/Title: COMING SOON!", output);
 			Assert.Contains("CommingSoonPopup.CheckSceneStateMessage() MSG.Count: 1", output);
 			string map1 = output.Substring(output.IndexOf("Load LevelSelect1"));
 			Assert.Contains("Map/Chapter1/Level3/Anim/Star: [3]", map1);
 			Assert.Contains("Load LevelSelect2", map1);
-			Assert.Contains("Map/Chapter2/Level6/Anim/Star: [0]", map1.Substring(map1.IndexOf("Load LevelSelect2")));
+			Assert.Contains("Map/Chapter3/Level8/Anim/Star: [0]", map1.Substring(map1.IndexOf("Load LevelSelect2")));
 			Assert.DoesNotContain("Exception", output);
 		}
 

@@ -158,6 +158,7 @@ public class LocalizationResources
     public string AskPassportRequestTitle = "These friends can help you out!";
     public string SendTicketRequestTitle = "You are giving a heart to a friend!";
     public string SendPassportRequestTitle = "Map request!";
+    public string InviteRequestTitle = "Play Juice Cubes with me!";
 
     public string Chapter10001 = "Octopus";
     public string Chapter10002 = "Pearl Pool";

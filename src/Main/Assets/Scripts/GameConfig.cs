@@ -14,7 +14,7 @@ public class GameConfig : MonoBehaviour
     public int ExtraTicketSlot = 8;
     public int TicketCountDown = 1800;          // seconds for one heart
     public int TicketSale = 10;                 // gold for a full set of hearts
-    public int[] PassportSale = { 10, 15, 20 }; // gold for a passport, by stars
+    public int[] PassportSale = { 10, 15, 20, 0 }; // gold for the passports still missing, by passports held (all three: none)
     public int LottoCountDown = 8 * 3600;
     public int InviteCountDown = 24 * 3600;
     public int StruckDay = 7;
