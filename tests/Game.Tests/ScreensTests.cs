@@ -137,6 +137,17 @@ namespace Game.Tests
 			Assert.DoesNotContain("Exception", output);
 		}
 
+		// level 6, the last of chapter 2 (map 2), won: the map tells chapter 2's story, then walks on to its gate, whose
+		// passport popup opens (the story was looked up as Chapter1, which map 2 lacks)
+		[Fact]
+		public void WinningLevelSixWalksOnToChapterTwosGate()
+		{
+			string output = PlayerRun.Run(Progress(6) + "tap Map/Chapter2/Level6\nframes 100\ntap Camera/BriefPopup(Clone)/TransformNode/ButtonPlay\nframes 400\n" + WinLevelOne
+				+ "frames 600\ntap Camera/SummaryWinPopup(Clone)/TransformNode/ButtonNext\nframes 700\ntap Map/BorderLowerLeft\nframes 600\nscreen\nquit\n");
+			Assert.Contains("LevelSelect: last 0 : new last 10002", output);
+			Assert.Contains("Camera/AskPassportPopup(Clone)/TransformNode/Title: EXPLORE MAP", output);
+		}
+
 		// level 4 has a tutorial (Tutorial/Level4Brief.xml, Level4GamePlay.xml): two info steps, each closed by its Next,
 		// then a quest step that refuses any path but the one it names and ends when that path is made
 		[Fact]

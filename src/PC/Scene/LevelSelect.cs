@@ -591,7 +591,7 @@ public class LevelSelect : BaseScene
 				}
 	        }
 			if (prevUnlockLevel == 6) {
-				Transform chapter = map.FindChild("Chapter1");
+				Transform chapter = map.FindChild("Chapter" + this.lastLevelChapter);
 				stageScene = STAGE_FINISHING_CHAPTER;
 				StartCoroutine(StoryTelling(chapter, null, true));
 			} else if (isPassNewLevel) {
