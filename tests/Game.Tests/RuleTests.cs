@@ -57,6 +57,19 @@ namespace Game.Tests
 			Assert.Equal(1, GameObjectFactory.CreatePortalObjectFromName("PortalIn", "pi-1").PortalPairId);
 		}
 
+		// a board symbol that BoardSymbolReference.xml lacks is reported (the board is null, the message names it), not thrown
+		[Fact]
+		public void UnknownBoardSymbolIsReported()
+		{
+			UseData(Player.Program.FindData());
+			BoardSymbolUtil.InitialBoardSymbolData();
+			new UnityEngine.GameObject("CubeManager").AddComponent<CubeManager>();
+			System.Xml.XmlDocument board = new System.Xml.XmlDocument();
+			board.LoadXml("<?xml version=\"1.0\" encoding=\"utf-8\"?><BoardData><BoardId>9</BoardId><BoardName>Board09</BoardName><Map>n,zz</Map></BoardData>");
+			Assert.Null(BoardDataFilesUtil.ConvertXmlDocToBoardData(board));
+			Assert.Equal("The given key 'zz' was not present in the dictionary.", BoardDataFilesUtil.ErrorMessage);
+		}
+
 		// LevelData/Level{id}.xml is read, reset and saved under the level's own id (they wrote Level{id+1})
 		[Fact]
 		public void LevelIsReadResetAndSavedUnderItsOwnId()
@@ -70,18 +83,18 @@ namespace Game.Tests
 			Assert.Equal(1200, (XML.DeserializeObject(XML.LoadUserXML("LevelData/Level2.xml"), "LevelData") as LevelData).scoreTarget[0]);
 		}
 
-		// ChapterData.xml (borders at levels 3 and 6, maps 1 and 2): a level's chapter is the first border at or past it,
+		// ChapterData.xml (borders at levels 3, 6 and 8, maps 1 and 2): a level's chapter is the first border at or past it,
 		// one more past the last border; a gate level 1000N is chapter N; the map is the first whose last chapter holds it
 		[Fact]
 		public void ChapterAndMapFollowTheBorderLevels()
 		{
 			UseData(Player.Program.FindData());
 			LevelDataManager.Init();
-			Assert.Equal(new[] { 1, 1, 2, 2, 3, 1, 2 }, new[] { 1, 3, 4, 6, 7, 10001, 10002 }.Select(LevelDataManager.GetCurrentChapterNo));
+			Assert.Equal(new[] { 1, 1, 2, 2, 3, 4, 1, 2 }, new[] { 1, 3, 4, 6, 7, 9, 10001, 10002 }.Select(LevelDataManager.GetCurrentChapterNo));
 			Assert.Equal(new[] { 3, 6, 3, 6 }, new[] { 3, 4, 10001, 10002 }.Select(l => LevelDataManager.GetChapterBorder(l).level));
-			Assert.Null(LevelDataManager.GetChapterBorder(7));
+			Assert.Null(LevelDataManager.GetChapterBorder(9));
 			Assert.Equal(new[] { 1, 2, 2 }, new[] { 2, 5, 7 }.Select(LevelDataManager.GetCurrentLevelMap));
-			Assert.Equal(2, LevelDataManager.ChapterCount);
+			Assert.Equal(3, LevelDataManager.ChapterCount);
 		}
 
 		// the refill pool: nine columns of nine, drawn only from the board's drop fruits, about as often as their chances;
