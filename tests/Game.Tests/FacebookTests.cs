@@ -108,11 +108,11 @@ namespace Game.Tests
 				foreach (string friend in new[] { Ben, Cara, "100000000000004" }) progress += "server message " + friend + " " + Me + " SendPassport 10002\n";
 				PlayerRun.Run(progress + "tap Camera/WelcomePopup(Clone)/TransformNode/ButtonConnect\nframes 300\n" + CloseInvite
 					+ "tap Camera/TopGUI/Anim/MailPanel/Button\nframes 100\ntap Camera/MailPopup(Clone)/TransformNode/PanelBot/ButtonOk\nframes 200\nquit\n", data);
-				string output = PlayerRun.Run("frames 200\ntap Camera/WelcomePopup(Clone)/TransformNode/ButtonConnect\nframes 600\ntap Map/BorderLowerLeft\nframes 600\nscreen\n"
+				string output = PlayerRun.Run("frames 200\ntap Camera/WelcomePopup(Clone)/TransformNode/ButtonPlay\nframes 600\ntap Map/BorderLowerLeft\nframes 600\nscreen\n"
 					+ "tap Camera/ShareEventPopup(Clone)/TransformNode/" + button + "\nframes 300\nscreen\nquit\n", data);
 				Assert.Contains("Add Activity : unlockLevel : 7", output);
 				Assert.Contains("Camera/ShareEventPopup(Clone)/TransformNode/Text: YOU ARRIVED AT A NEW ISLAND, FULL OF NEW LEVELS!", output);
-				Assert.Equal(button == "ButtonShare", output.Contains("FB.Feed  discovered a new episode in Juice Cubes!"));
+				Assert.Equal(button == "ButtonShare", output.Contains("FB.Feed Alex discovered a new episode in Juice Cubes!"));
 				Assert.Contains("Camera/BriefPopup(Clone)/TransformNode/Title: LEVEL 7", output);
 			}
 		}
