@@ -10,6 +10,9 @@ using UnityEngine;
 /// </summary>
 public static class UserProfilePicManager
 {
+	// one picture written at a time: the map, the brief and the mail may fetch and save the same one at once
+	private static readonly object fileLock = new object();
+
 	private static string GetPath()
 	{
 		if (Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer)
@@ -51,6 +54,6 @@ public static class UserProfilePicManager
 			yield return null;
 
 		ThreadedUserProfilePicSave saver = new ThreadedUserProfilePicSave(GetPath() + fileName, encoder.GetBytes());
-		ThreadPool.QueueUserWorkItem(saver.Run);
+		ThreadPool.QueueUserWorkItem(delegate(object state) { lock (fileLock) saver.Run(state); });
 	}
 }

@@ -189,11 +189,11 @@ public sealed class FB
 		SendRequest(new Request { message = message, data = data, title = title, to = to }, excludeIds, callback);
 	}
 
-	// with no addressee the user picks, in the dialog, the friends who play
+	// with no addressee the user picks, in the dialog, the friends (who play or not) less the excluded ones
 	static void SendRequest(Request request, string[] excludeIds, Facebook.FacebookDelegate callback)
 	{
 		if (request.to == null || request.to.Length == 0)
-			request.to = Friends(true).Select(f => (string)f["id"]).Where(id => excludeIds == null || !excludeIds.Contains(id)).ToArray();
+			request.to = Users["friends"].Select(f => (string)f["id"]).Where(id => excludeIds == null || !excludeIds.Contains(id)).ToArray();
 		request.to = request.to.Select(id => id.StartsWith("invite-") ? id.Substring(7) : id).ToArray();
 		Debug.Log("FB.AppRequest " + request.title + ": " + request.message + " to " + string.Join(",", request.to));
 		if (!loggedIn || request.to.Length == 0) { Answer(callback, "{\"cancelled\":true}"); return; }

@@ -60,6 +60,31 @@ namespace Game.Tests
 			Assert.Contains("\"to\":\"" + Cara + "\",\"type\":\"SendTicket\",\"levelID\":0}],\"acknowledgements\":[\"req3_" + Me + "\"]", output);
 		}
 
+		// issue 17: Cara is on no map node, so each of her ten messages asks for her picture in the same frame; the
+		// saves of one picture used to run at once and kill the player (IOException) in most runs
+		[Fact]
+		public void TheMailShowsThePictureOfAFriendWhoseMessagesAllAskForIt()
+		{
+			string data = PlayerRun.NewDataFolder();
+			string commands = "frames 100\nserver score " + Me + " 1 500\nserver score " + Me + " 2 500\nframes 200\n"
+				+ "tap Camera/WelcomePopup(Clone)/TransformNode/ButtonConnect\nframes 300\n" + CloseInvite;
+			foreach (string m in new[] { "SendTicket 0", "AskTicket 0", "SendPassport 10001", "AskPassport 10001", "SendMoreMove 1", "AskMoreMove 1",
+				"SendMoreMove 2", "AskMoreMove 2", "SendMoreMove 3", "AskMoreMove 3" })
+				commands += "server message " + Cara + " " + Me + " " + m + "\n";
+			string output = PlayerRun.Run(commands + "tap Camera/TopGUI/Anim/MailPanel/Button\nframes 100\nscreen\nquit\n", data);
+			Assert.Contains("MessageNode(Clone)/FriendInd/Sprite/image: [fb" + Cara + "]", output);
+			Assert.True(File.Exists(Path.Combine(data, "ProfilePic", Cara + ".jpg")));
+		}
+
+		// issue 17: the brief's INVITE FRIEND asks with no addressee, excluding the friends who play: the dialog offers the others
+		[Fact]
+		public void TheBriefsInviteFriendInvitesAFriendWhoDoesNotPlay()
+		{
+			string output = PlayerRun.Run(Connect + CloseInvite + "tap Map/Chapter1/Level1\nframes 100\n"
+				+ "tap Camera/BriefPopup(Clone)/FriendTransformNode/FriendPanelNode/InvitePanel\nframes 100\nquit\n");
+			Assert.Contains("much more! to 100000000000004\n", output);
+		}
+
 		[Fact]
 		public void ACancelledLoginLeavesTheGamePlayableWithoutFriends()
 		{
