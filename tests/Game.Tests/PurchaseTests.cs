@@ -89,30 +89,22 @@ namespace Game.Tests
 			Assert.Contains("<freezeTime>true</freezeTime>", saved);
 		}
 
+		// the brief's three panels each buy their own booster (each button has a place of its own, not the first panel's
+		// info button): the line bomb and the colour bomb on the board, and five more moves
 		[Fact]
-		public void StartBoosterBoughtInTheBrief()
+		public void StartBoostersBoughtInTheBrief()
 		{
 			string dir = Profile(500, 3);
 			string output = Run(dir, "tap Map/Chapter1/Level2\nframes 100\ntap Camera/BriefPopup(Clone)/TransformNode/BoosterPanel1/Button\nframes 30\n"
+				+ "tap Camera/BriefPopup(Clone)/TransformNode/BoosterPanel2/Button\nframes 30\ntap Camera/BriefPopup(Clone)/TransformNode/BoosterPanel3/Button\nframes 30\n"
 				+ "tap Camera/BriefPopup(Clone)/TransformNode/ButtonPlay\nframes 300\n");
 			Assert.Contains("Ticket :2", output);
-			Assert.Contains("FlurryAndroid.logEvent GetVHBombBoost {FurthestLevelNumber=2, CurrentLevel=2, PlayersCurrentGold=470", output);
-			Assert.Matches(@"CubePool/\w+\(Clone\)\d*: \[\w+[VH]Bomb\]", output);	// the booster's bomb on the board
-			Assert.Contains("<gold>470</gold>", Saved(dir));
-		}
-
-		// the brief's second and third panels buy their own boosters (each button has a place of its own, not the first
-		// panel's info button): the colour bomb on the board and five more moves
-		[Fact]
-		public void SecondAndThirdStartBoostersBoughtInTheBrief()
-		{
-			string dir = Profile(500, 3);
-			string output = Run(dir, "tap Map/Chapter1/Level2\nframes 100\ntap Camera/BriefPopup(Clone)/TransformNode/BoosterPanel2/Button\nframes 30\n"
-				+ "tap Camera/BriefPopup(Clone)/TransformNode/BoosterPanel3/Button\nframes 30\ntap Camera/BriefPopup(Clone)/TransformNode/ButtonPlay\nframes 300\n");
 			Assert.DoesNotContain("BoosterExplanationScene", output);
+			Assert.Contains("FlurryAndroid.logEvent GetVHBombBoost {FurthestLevelNumber=2, CurrentLevel=2, PlayersCurrentGold=400", output);
+			Assert.Matches(@"CubePool/\w+\(Clone\)\d*: \[\w+[VH]Bomb\]", output);	// the boosters' bombs on the board
 			Assert.Contains("CubePool/ColorBomb(Clone)001: [ColorBomb]", output);
 			Assert.Contains("Camera/GUIManager/BottomGUI/Anim/Gauge1/Text: 7", output);	// level 2's 2 moves and 5
-			Assert.Contains("<gold>430</gold>", Saved(dir));
+			Assert.Contains("<gold>400</gold>", Saved(dir));
 		}
 
 		// the hearts, a charm and a start booster each open the get-gold popup when the gold is too little
