@@ -71,7 +71,8 @@ namespace Game.Tests
 			foreach (string m in new[] { "SendTicket 0", "AskTicket 0", "SendPassport 10001", "AskPassport 10001", "SendMoreMove 1", "AskMoreMove 1",
 				"SendMoreMove 2", "AskMoreMove 2", "SendMoreMove 3", "AskMoreMove 3" })
 				commands += "server message " + Cara + " " + Me + " " + m + "\n";
-			string output = PlayerRun.Run(commands + "tap Camera/TopGUI/Anim/MailPanel/Button\nframes 100\nscreen\nquit\n", data);
+			// the last frames give the worker thread time to write the picture before the player ends
+			string output = PlayerRun.Run(commands + "tap Camera/TopGUI/Anim/MailPanel/Button\nframes 100\nscreen\nframes 3000\nquit\n", data);
 			Assert.Contains("MessageNode(Clone)/FriendInd/Sprite/image: [fb" + Cara + "]", output);
 			Assert.True(File.Exists(Path.Combine(data, "ProfilePic", Cara + ".jpg")));
 		}
