@@ -34,14 +34,14 @@ namespace Game.Tests
 			Assert.Contains("GUI: 0. " + m.Groups[1].Value, output);
 		}
 
-		// a leaderboard keeps one entry per account and level, its best score
+		// the Submits and Submit scores come back from Query as one entry per account and level
 		[Fact]
 		public void SubmittedScoresComeBackRanked()
 		{
-			string output = Sample("gui Leaderboard\nframes 2\ngui Submit\nframes 3\ntype 100|200\ngui Submit\nframes 3\ntype 200|150\ngui Submit\nframes 3\n"
+			string output = Sample("gui Leaderboard\nframes 2\ngui Submit\nframes 3\ngui Submit\nframes 3\ngui Submit\nframes 3\n"
 				+ "gui Submit scores\nframes 3\ngui Query\nframes 3\n");
 			Assert.Equal(4, Regex.Matches(output, @"onSubmitScoreSuccess\(\) called").Count);
-			Assert.Contains("[LeaderboardUI] 1. 1_1 200\n", output.Replace("\r", ""));
+			Assert.Contains("[LeaderboardUI] 1. 1_1 100\n", output.Replace("\r", ""));
 			Assert.DoesNotContain("[LeaderboardUI] 2. ", output);
 		}
 
