@@ -662,6 +662,10 @@ public class SFXManager : MonoBehaviour {
 					case CubeType.Chocolate:
 						animAiming = "Aiming_SandCastle";
 						break;
+					case CubeType.CrackedIceMaker:
+					case CubeType.IceMaker:
+						animAiming = "Aiming_IceMaker";
+						break;
 					}
 				} else {
 					animAiming = "Aiming_Ice";
