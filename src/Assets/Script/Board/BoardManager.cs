@@ -739,7 +739,8 @@ namespace GameScene.Utils.Board
 
 				//for display blast cube
 				int i = 0;
-				for (; PathList[i].LayerCubeData[1].Type == CubeType.ColorBomb && PathList.Count > (i + 1); i++) { }  //ignore colorbombs on list front-most
+				for (; PathList[i].LayerCubeData[1] != null && PathList[i].LayerCubeData[1].Type == CubeType.ColorBomb && PathList.Count > (i + 1); i++) { }  //ignore colorbombs on list front-most
+				if (PathList[i].LayerCubeData[1] == null) return;	// a cover over an empty tile: no cube to show
 
 				List<List<NormalBoardTile>> hintListsWithPath = new List<List<NormalBoardTile>>();
 
