@@ -53,7 +53,7 @@ public class FlurryUtility : MonoBehaviour {
 		if (age > 0) FlurryAndroid.setAge(age);
 		if (!string.IsNullOrEmpty(userId)) FlurryAndroid.setUserID(userId);
 
-		FlurryAndroid.onStartSession(flurryKey, true, true);
+		FlurryAndroid.onStartSession(flurryKey, true, _isEnableTestAds);
 	}
 
 	public static void startSessionAndroid(int age, string userId, string flurryKey, bool isTestMode, bool isInitAds = true) {
