@@ -1,4 +1,5 @@
 using System.IO;
+using System.Text.RegularExpressions;
 using Xunit;
 using static Game.Tests.PlayerRun;
 
@@ -84,6 +85,12 @@ namespace Game.Tests
 			string output = PlayerRun.Run(Connect + CloseInvite + "tap Map/Chapter1/Level1\nframes 100\n"
 				+ "tap Camera/BriefPopup(Clone)/FriendTransformNode/FriendPanelNode/InvitePanel\nframes 100\nquit\n");
 			Assert.Contains("much more! to 100000000000004\n", output);
+
+			// offline, each tap on the panel says so: the second one finds the network down and the third may try again
+			const string Invite = "tap Camera/BriefPopup(Clone)/FriendTransformNode/FriendPanelNode/InvitePanel\nframes 100\nscreen\n";
+			const string Ok = "tap Camera/ErrorPopup(Clone)/TransformNode/ButtonOK\nframes 60\n";
+			string offline = PlayerRun.Run(Connect + CloseInvite + "tap Map/Chapter1/Level1\nframes 100\nserver stop\n" + Invite + Ok + Invite + Ok + Invite + "quit\n");
+			Assert.Equal(3, Regex.Matches(offline, "ErrorPopup\\(Clone\\)/TransformNode/Title: UNABLE TO CONNECT").Count);
 		}
 
 		[Fact]

@@ -464,6 +464,7 @@ public class FriendPanel : MonoBehaviour
 				else
 				{
 					PopupManager.inst.SpawnSpecialPopup(POPUP_TYPE.ERROR, string.Empty, null);
+					invitePanelButton.disabled = false;
 				}
 				return true;
 			}
@@ -486,6 +487,7 @@ public class FriendPanel : MonoBehaviour
 				else
 				{
 					PopupManager.inst.SpawnSpecialPopup(POPUP_TYPE.ERROR, string.Empty, null);
+					sendBtn.disabled = false;
 				}
 				return true;
 			}
@@ -507,6 +509,7 @@ public class FriendPanel : MonoBehaviour
 				else
 				{
 					PopupManager.inst.SpawnSpecialPopup(POPUP_TYPE.ERROR, string.Empty, null);
+					inviteBtn.disabled = false;
 				}
 				return true;
 			}
