@@ -16,7 +16,7 @@ namespace GameScene.Data.Board
 
         public Vector2 Position { get; set; }
 
-        public string TypeName { get; protected set; }
+        public new string TypeName { get { return base.TypeName; } protected set { base.TypeName = value; } }
 
 
 
