@@ -5,6 +5,7 @@ namespace GameScene.Utils.Board
     using GameScene.Data.Board;
     using System.Xml;
     using System.Linq;
+    using System.Globalization;
     using GameScene.Utils.GameObject;
 
     /// <summary>
@@ -84,7 +85,7 @@ namespace GameScene.Utils.Board
 
                 if (xmlDoc.ChildNodes[1]["BombSpawnMultiple"] != null)
                 {
-                    boardData.BombSpawnMultiple = Convert.ToSingle(xmlDoc.ChildNodes[1]["BombSpawnMultiple"].InnerXml);
+                    boardData.BombSpawnMultiple = Convert.ToSingle(xmlDoc.ChildNodes[1]["BombSpawnMultiple"].InnerXml, CultureInfo.InvariantCulture);
                 }
                 else
                 {
@@ -224,7 +225,7 @@ namespace GameScene.Utils.Board
             {
                 foreach (XmlElement node in nodeList.ChildNodes)
                 {
-                    timeBombChangeList.Add(Convert.ToSingle(node.InnerText));
+                    timeBombChangeList.Add(Convert.ToSingle(node.InnerText, CultureInfo.InvariantCulture));
                 }
             }
 
