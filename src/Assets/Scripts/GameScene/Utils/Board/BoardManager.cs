@@ -280,7 +280,8 @@ namespace GameScene.Utils.Board
 
                                     if (Score != 0)
                                     {
-                                        SFXManager.inst.PlayTextFX(TEXT_FX_TYPE.STAR_POP_OUT, tile.TileSceneObject.transform.position.x, tile.TileSceneObject.transform.position.y, Score.ToString());
+                                        if (isNotNull)
+                                            SFXManager.inst.PlayTextFX(TEXT_FX_TYPE.STAR_POP_OUT, tile.TileSceneObject.transform.position.x, tile.TileSceneObject.transform.position.y, Score.ToString());
                                         this.Score += Score;
                                     }
                                 }
@@ -589,7 +590,8 @@ namespace GameScene.Utils.Board
                                 }
                                 if (Score != 0)
                                 {
-                                    SFXManager.inst.PlayTextFX(TEXT_FX_TYPE.STAR_POP_OUT, tile.TileSceneObject.transform.position.x, tile.TileSceneObject.transform.position.y, Score.ToString());
+                                    if (isNotNull)
+                                        SFXManager.inst.PlayTextFX(TEXT_FX_TYPE.STAR_POP_OUT, tile.TileSceneObject.transform.position.x, tile.TileSceneObject.transform.position.y, Score.ToString());
                                     this.Score += Score;
                                 }
                             }
