@@ -55,6 +55,11 @@ namespace Game.Tests
 			Assert.Contains("Camera/GUIManager/BottomGUI/Anim/Gauge2/Text: 0", output);
 			Assert.Contains("Camera/GUIManager/BottomGUI/Anim/Gauge1/Text: 5", output);
 			Assert.DoesNotContain("Exception:", output);
+
+			// from level 3 on, two bombs of two colours may be linked: an apple and a peach still may not
+			string level3 = PlayerRun.Run(MapLevel(3) + Drag(2, 0, 3, 0) + "frames 100\nquit\n", PurchaseTests.Profile(0, 5, 3));
+			Assert.Contains("Current CubeType :Apple", level3);
+			Assert.DoesNotContain("Current CubeType :Peach", level3);
 		}
 
 		// level 1 won when its moves are used with the score over the target: the win popup, level 2 open on the map

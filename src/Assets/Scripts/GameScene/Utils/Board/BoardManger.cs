@@ -71,7 +71,7 @@ namespace GameScene.Utils.Board
 					{
 						NormalBoardTile tile = (NormalBoardTile)boardData.TileList[(int)pos.y][(int)pos.x];
 						GenericCube midLayerCube = tile.LayerCubeData[1];
-						if (midLayerCube.Type >= CubeType.Apple && midLayerCube.Type <= CubeType.MangoSurroundBomb)
+						if (midLayerCube.Type >= CubeType.AppleTimeBomb && midLayerCube.Type <= CubeType.MangoSurroundBomb)
 						{
 							bombList.Add(midLayerCube.Type);
 						}
@@ -162,7 +162,8 @@ namespace GameScene.Utils.Board
 							Vector2 lastReplace = default(Vector2);
 							List<Vector2> replaceList = new List<Vector2>();
 							List<NormalBoardTile> hintResult = tmpHintList[rnd];
-							while (replaceList.Count < 3)
+							int attempts = 0;
+							while (replaceList.Count < 3 && attempts++ < hintResult.Count)
 							{
 								int rndPos = UnityEngine.Random.Range(0, hintResult.Count);
 								replaceList = new List<Vector2>();
@@ -299,13 +300,13 @@ namespace GameScene.Utils.Board
 										}
 									}
 								}
-								foreach (CubeType type2 in bombList)
-								{
-									int randPos = rand.Next(tempPos.Count);
-									Vector2 randomKey = tempPos[randPos];
-									reShuffleList[randomKey] = type2;
-									tempPos.RemoveAt(randPos);
-								}
+							}
+							foreach (CubeType type2 in bombList)
+							{
+								int randPos = rand.Next(tempPos.Count);
+								Vector2 randomKey = tempPos[randPos];
+								reShuffleList[randomKey] = type2;
+								tempPos.RemoveAt(randPos);
 							}
 						}
 						else if (twoHintList.Count > 0 && bombList.Count >= 2)
@@ -661,11 +662,11 @@ namespace GameScene.Utils.Board
 					}
 					if (Main.inst.userInfo.GetLastUnlockedLevel(true) > 3 || GameSceeneManager.inst.CurrentLevelData.id == 3)
 					{
-						if (tmpSCubeType >= CubeType.Apple && tmpSCubeType <= CubeType.MangoSurroundBomb)
+						if (tmpSCubeType >= CubeType.AppleHBomb && tmpSCubeType <= CubeType.ColorBomb)
 						{
 							if (PathList.Count == 1)
 							{
-								if (tmpTCubeType >= CubeType.Apple && tmpTCubeType <= CubeType.MangoSurroundBomb)
+								if (tmpTCubeType >= CubeType.AppleHBomb && tmpTCubeType <= CubeType.ColorBomb)
 								{
 									return ret;
 								}
