@@ -427,8 +427,8 @@ namespace GameScene.Utils.Board
 				if(tileSecond.LayerCubeData[1] != null)
 					secondType = tileSecond.LayerCubeData[1].Type;
 				
-				int countTimeBombFirst = 0;
-				int countTimeBombSecond = 0;
+				int countTimeBombFirst = -1;
+				int countTimeBombSecond = -1;
 				if(tileFirst.LayerCubeData[1] != null)
 				{
 					CubeManager.inst.SetAnimState(ANIM_STATE.SWITCH_IN, tileFirst.LayerCubeData[1]);
@@ -522,8 +522,8 @@ namespace GameScene.Utils.Board
 
 
 					Transform target = tile.TileSceneObject.transform;
-					int element = (int)tile.LayerCubeData[1].Type;
 					GenericCube midCube = tile.LayerCubeData[1];
+					int element = midCube != null ? (int)midCube.Type : 0;
 					
 					if(midCube != null && tile.LayerCubeData[0] == null)
 					{
