@@ -397,7 +397,8 @@ namespace GameScene.Utils.Board
                     int XRandom = UnityEngine.Random.Range(0, 9);
                     int YRandom = 0;
                     GenericBoardTileData selectedTile = new EmpthyBlockBoardTile();
-                    while(true)
+                    bool hasDropTile = HasBeachBallDropTile();
+                    while(hasDropTile)
                     {
                         XRandom = UnityEngine.Random.Range(0, 9);
                         if(cubeDropPointDictionary.ContainsKey(XRandom))
@@ -419,13 +420,30 @@ namespace GameScene.Utils.Board
                             }
                         }
                     }
-                    if(selectedTile.LayerCubeData[1] != null)
-                        CubeManager.inst.DeSpawnCube(selectedTile.LayerCubeData[1]);
+                    if(hasDropTile)
+                    {
+                        if(selectedTile.LayerCubeData[1] != null)
+                            CubeManager.inst.DeSpawnCube(selectedTile.LayerCubeData[1]);
                     
-                    CubeManager.inst.SpawnCubeInTile(CubeType.BeachBall,selectedTile);
-                    currentObjective++;
+                        CubeManager.inst.SpawnCubeInTile(CubeType.BeachBall,selectedTile);
+                        currentObjective++;
+                    }
                 }
             }
+        }
+
+        private bool HasBeachBallDropTile()
+        {
+            for(int x = 0; x < 9; x++)
+            {
+                if(cubeDropPointDictionary.ContainsKey(x) && cubeDropPointDictionary[x] != -1)
+                {
+                    GenericBoardTileData tile = boardData.TileList[cubeDropPointDictionary[x]][x];
+                    if(tile.LayerCubeData[0] == null && (tile.LayerCubeData[1] == null || tile.LayerCubeData[1].Type <= CubeType.Mango))
+                        return true;
+                }
+            }
+            return false;
         }
 
         /// <summary>
@@ -588,20 +606,25 @@ namespace GameScene.Utils.Board
                                                         {
                                                             NormalBoardTile tile = (NormalBoardTile)boardData.TileList[(int)(positionToDestroy.y)][(int)(positionToDestroy.x)];
                                                             Transform t = tile.TileSceneObject.transform;
+                                                            GenericCube areaCube = tile.LayerCubeData[j];
+                                                            if(areaCube != null)
+                                                            {
                                                             if(Main.inst.currentLevelData.objective == LevelData.OBJECTIVE.DestroyCube)
                                                             {
-                                                                ProcessTargetCube(boardData.TileList[rowIndex][columnIndex].LayerCubeData[j].Type);
+                                                                ProcessTargetCube(areaCube.Type);
                                                             }
-														    AchievementManager.SendEventMessage(AchievementEventDefinition.EventDataType.DestroyCubes, cube.Type.ToString());
-                                                            CubeManager.inst.DeSpawnCube(cube);
-                                                            if(boardData.TileList[rowIndex][columnIndex].LayerCubeData[j] == cube)
+														    AchievementManager.SendEventMessage(AchievementEventDefinition.EventDataType.DestroyCubes, areaCube.Type.ToString());
+                                                            CubeManager.inst.DeSpawnCube(areaCube);
+                                                            if(tile.LayerCubeData[j] == areaCube)
                                                             {
-                                                                boardData.TileList[rowIndex][columnIndex].LayerCubeData[j] = null;
-                                                                if(config.DestroySwap != string.Empty)
+                                                                tile.LayerCubeData[j] = null;
+                                                                CubeConfig areaConfig = CubeManager.inst.cubeConfigList[areaCube.Type];
+                                                                if(areaConfig.DestroySwap != string.Empty)
                                                                 {
-																    CubeType switchType =(CubeType) Enum.Parse(typeof(CubeType), config.DestroySwap);
-                                                                    CubeManager.inst.SpawnCubeInTile(switchType,boardData.TileList[rowIndex][columnIndex]);
+																    CubeType switchType =(CubeType) Enum.Parse(typeof(CubeType), areaConfig.DestroySwap);
+                                                                    CubeManager.inst.SpawnCubeInTile(switchType,tile);
                                                                 }
+                                                            }
                                                             }
 												            if(j == 0)
                                                                 isSettled = false;
