@@ -179,7 +179,6 @@ public class PopupManager : MessageHandler
         string popupName = popupPrefab[(int)type].name;
         if (_popupSpawnStatus.ContainsKey(popupName))
         {
-            if (_popupSpawnStatus[popupName])
             {
                 Transform shadow = Instantiate(popupShadowPrefab, pos, Quaternion.identity) as Transform;
                 shadow.parent = SceneManager.inst.currentScene.transform; 
