@@ -117,7 +117,7 @@ namespace GameScene
 			if (show && !GUIShowing) {
 				GUIShowing = true;
 				StartCoroutine(SetShowGUI(true, 0.5f));
-			} else {
+			} else if (!show) {
 				GUIShowing = false;
 				StartCoroutine(SetShowGUI(false,0));
 			}
