@@ -62,6 +62,7 @@ namespace Game.Tests
 			int relogin = output.IndexOf("Token Error Code:4011 Relogin");
 			int push = output.IndexOf("DoPushActivity {\"events\":[{\"eventType\":\"finishLevel\",\"attr\":[\"1\",\"2700\"]}");
 			Assert.True(relogin > 0 && push > relogin, output);
+			Assert.Contains("DoPushActivity {\"events\":[{\"eventType\":\"finishLevel\",\"attr\":[\"1\",\"2700\"]},{\"eventType\":\"unlockLevel\",\"attr\":[\"2\"]}]}", output);	// once each: the relogin's reload adds no copies
 			Assert.Contains("onBackendSaveGameProgress ::{\"success\":true}", output.Substring(push));
 			Assert.Contains("\"Levels\":{\"1\":2700,\"2\":0}", File.ReadAllText(Path.Combine(data, "GameServer.json")));
 		}

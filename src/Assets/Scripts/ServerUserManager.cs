@@ -26,6 +26,7 @@ public class ServerUserManager : MonoBehaviour
 	public FacebookFriendList fbFriendList{ get; set; }
 	public FacebookFriendList fbFriendNotInstallList{ get; set; }
 	public ServerActivity serverActivity;
+	private string serverActivityFbId;	// the account whose saved activity the list holds
 	public ServerFriendProgressWithLastPlay serverFriendProgressWithLastPlay;
 	public ServerFriendScoreList serverFriendScoreList;
 	public ServerMessages serverMessages;
@@ -1517,6 +1518,7 @@ public class ServerUserManager : MonoBehaviour
 		{
 			string data = XML.SerializeObject(serverActivity, "ServerActivity");
 			XML.CreateUserXML("SocialData/" + fbId + "_ServerActivity.xml", data);
+			serverActivityFbId = fbId;
 		}
 	}
 
@@ -1544,7 +1546,7 @@ public class ServerUserManager : MonoBehaviour
 			}
 		}
 
-		if (data != string.Empty)
+		if (data != string.Empty && serverActivityFbId != fbId)
 		{
 			ServerActivity existingServerActivity = XML.DeserializeObject(data, "ServerActivity") as ServerActivity;
 			foreach (Activity activity in existingServerActivity.events)
@@ -1609,6 +1611,7 @@ public class ServerUserManager : MonoBehaviour
 				}
 			}
 		}
+		serverActivityFbId = fbId;
 	}
 
 	public void SaveServerRequest()
@@ -1857,16 +1860,13 @@ public class ServerUserManager : MonoBehaviour
 			{
 				for (int i = 0; i < m.lastPlay.Length; i++)
 				{
-					if(Debug.isDebugBuild)
+					if(Debug.isDebugBuild && (DateTime.UtcNow - m.lastPlay[i].ToUniversalTime()).Minutes > 10 )
 					{
-						if((DateTime.UtcNow - m.lastPlay[i].ToUniversalTime()).Minutes > 10 )
-						{
-							fbids.Add(m.currents[i], m.levelID);
-						}
-						else if((DateTime.UtcNow - m.lastPlay[i].ToUniversalTime()).TotalDays > days)
-						{
-							fbids.Add(m.currents[i], m.levelID);
-						}
+						fbids.Add(m.currents[i], m.levelID);
+					}
+					else if((DateTime.UtcNow - m.lastPlay[i].ToUniversalTime()).TotalDays > days)
+					{
+						fbids.Add(m.currents[i], m.levelID);
 					}
 				}
 			});
@@ -1879,6 +1879,10 @@ public class ServerUserManager : MonoBehaviour
 		if (serverFriendProgressWithLastPlay != null)
 		{
 			ServerFriendsLatestLevelWithLastPlay selectedLevel = serverFriendProgressWithLastPlay.friendLatestLevelList.Find(m => m.currents.Contains(id));
+			if (selectedLevel == null)
+			{
+				return 0;
+			}
 			DateTime selectedDate = selectedLevel.lastPlay[Array.IndexOf(selectedLevel.currents, id)].ToUniversalTime();
 			if (selectedDate <= new DateTime(2013, 12, 26))
 			{
