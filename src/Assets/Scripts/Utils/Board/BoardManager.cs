@@ -577,6 +577,7 @@ namespace GameScene.Utils.Board
                 }
             }
 
+            Score += totalScore;
             if (BombSequencePool != null)
                 if (BombSequencePool.ContainsKey(pos))
                     ProcessBombList.Add(BombSequencePool[pos]);
