@@ -35,7 +35,7 @@ namespace GameScene.Utils.GameObject
         public static Vector2? GetTeleportInPosition(Char groupId, int teleportId)
         {
             if (TeleportDictionary.ContainsKey(groupId)) {
-                return TeleportDictionary[groupId].Find(t => t.TeleportId == teleportId).PositionInBoard;
+                return TeleportDictionary[groupId].Find(t => t.TeleportId == teleportId)?.PositionInBoard;
             }
 
             return null;
