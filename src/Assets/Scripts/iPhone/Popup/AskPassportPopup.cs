@@ -203,7 +203,7 @@ public class AskPassportPopup : BasePopup
             return;
         }
 
-        if (ts != TimeSpan.Zero)
+        if (ts > TimeSpan.Zero)
         {
             if (timerNode.FindChild("Anim").localScale.x == 0)
             {
@@ -304,7 +304,7 @@ public class AskPassportPopup : BasePopup
                     {
                         validFriendScore++;
                     }
-                    else if (currentValidFrSc.friendScores[k].facebookID.Contains("lotto"))
+                    else if (k < currentValidFrSc.friendScores.Count && currentValidFrSc.friendScores[k].facebookID.Contains("lotto"))
                     {
                         validFriendScore++;
                     }
