@@ -112,6 +112,11 @@ public class FacebookBaseUser
 
 	void LoadPictureSuccess(Texture texture)
 	{
+		if (this.CollectionData != null)
+		{
+			GameObject.Destroy(this.CollectionData.gameObject);
+		}
+		CollectionData = null;
 		Pic = texture;
 		Pic.anisoLevel = 0;
 		AttachPicture();
