@@ -25,7 +25,7 @@ public class FacebookAdManager
 				parameters["event"]="MOBILE_APP_INSTALL";
 				parameters["attribution"]=attributionId;
 				
-				FB.API("YOUR_FACEBOOK_APP_ID/activities", Facebook.HttpMethod.GET,
+				FB.API("YOUR_FACEBOOK_APP_ID/activities", Facebook.HttpMethod.POST,
 			       delegate(FBResult result)
 			       {
 							if(result.Error != null)
