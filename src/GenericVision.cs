@@ -36,7 +36,7 @@ namespace GameScene.Utils.Board
                             GenericCube midLayerCube = tile.LayerCubeData[(int)ETile_GL.MID];
                             if (midLayerCube != null && midLayerCube.Type <= CubeType.MangoSurroundBomb)
                             {
-                                if (midLayerCube.Type >= CubeType.AppleTimeBomb && midLayerCube.Type <= CubeType.MangoTimeBomb)
+                                if (midLayerCube.Type >= CubeType.AppleTimeBomb && midLayerCube.Type <= CubeType.MangoTimeBomb && tile.LayerCubeData[(int)ETile_GL.HIGH] == null)
                                 {
                                     timeBombList.Add(new Vector2((float)midLayerCube.Type, CubeManager.inst.GetTimeBombCountDown(midLayerCube)));
                                 }
@@ -169,9 +169,11 @@ namespace GameScene.Utils.Board
                             Vector2 lastReplace = new Vector2();
                             List<Vector2> replaceList = new List<Vector2>();
                             List<NormalBoardTile> hintResult = tmpHintList[rnd];
-                            while (replaceList.Count < 3)
+                            int rndStart = UnityEngine.Random.Range(0, hintResult.Count);
+                            int tries = 0;
+                            while (replaceList.Count < 3 && tries < hintResult.Count)
                             {
-                                int rndPos = UnityEngine.Random.Range(0, hintResult.Count);
+                                int rndPos = (rndStart + tries++) % hintResult.Count;
                                 replaceList = new List<Vector2>();
                                 replaceList.Add(new Vector2((int)hintResult[rndPos].PositionInBoard.x, (int)hintResult[rndPos].PositionInBoard.y));
                                 for (int i = -1; i <= 1; i++)
@@ -319,13 +321,13 @@ namespace GameScene.Utils.Board
                                         
                                     }
                                 }
-                                foreach (CubeType type in bombList)
-                                {
-                                    int randPos = rand.Next(tempPos.Count);
-                                    Vector2 randomKey = tempPos[randPos];
-                                    reShuffleList[randomKey] = type;
-                                    tempPos.RemoveAt(randPos);
-                                }
+                            }
+                            foreach (CubeType type in bombList)
+                            {
+                                int randPos = rand.Next(tempPos.Count);
+                                Vector2 randomKey = tempPos[randPos];
+                                reShuffleList[randomKey] = type;
+                                tempPos.RemoveAt(randPos);
                             }
                         }
                         else if (twoHintList.Count > 0 && bombList.Count >= 2)
@@ -420,6 +422,7 @@ namespace GameScene.Utils.Board
                         }
                     }
                 }
+                timeBombList.AddRange(timeBombCountList);
                 float delayTime = 0;
                 int tileCount = 0;
                 for (int i = 0; i <= 18; i++)
