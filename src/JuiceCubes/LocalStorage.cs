@@ -26,6 +26,11 @@ public class LocalStorage : ILocalStorage
 				{
 					xmlData = StringCipher.Decrypt(xmlData, "STORAGE_KEY_PLACEHOLDER");
 					data = XML.DeserializeObject<T>(xmlData);
+					if (data == null)
+					{
+						data = new T();
+						data.GenerateDefaultData();
+					}
 				}
 				catch(FormatException)
 				{
