@@ -94,8 +94,8 @@ public class FailConfirmPopup : BasePopup {
 			i++;
 		}
 
-		for (int j = i; j <= GameScene.GameSceeneManager.GameTarget.Count; ++j) {
-			Transform objectiveGrp = node.FindChild("Objective" + (j + 1));
+		for (int j = 1; j <= GameScene.GameSceeneManager.GameTarget.Count; ++j) {
+			Transform objectiveGrp = node.FindChild("Objective" + (j + i));
 			if (objectiveGrp != null) {
 				tk2dTextMesh targetStats = objectiveGrp.FindChild("Text").GetComponent<tk2dTextMesh>();
 				tk2dAnimatedSprite targetImage = objectiveGrp.FindChild("Objective").GetComponent<tk2dAnimatedSprite>();
