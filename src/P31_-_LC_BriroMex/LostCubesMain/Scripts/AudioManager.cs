@@ -24,7 +24,7 @@ public class AudioManager : MonoBehaviour {
 	public AudioSource audioSourceBGM;
 	float t;
 	
-	float SFX_DIM_VOLUME = 0.25f;
+	float SFX_DIM_VOLUME { get { return GameSetting.inst.soundOn ? 0.25f : 0f; } }
 	
 	void Awake() {
 		inst = this;
@@ -88,7 +88,7 @@ public class AudioManager : MonoBehaviour {
 			if(audioSource.isPlaying == false) {
 				audioSource.clip = clip;
 				audioSource.loop = loop;
-				audioSource.volume = 1f;
+				audioSource.volume = GameSetting.inst.soundOn ? 1f : 0f;
 				if(audioSource.enabled) {
 					audioSource.Play();
 				}
