@@ -69,6 +69,8 @@ public class LevelSelect : BaseScene
 	private DateTime lastFrameTime;
 	
 	private List<FriendIndGroup> friendIndGroupList = new List<FriendIndGroup>();
+	private GameObject ralrezoMap;
+	private List<Transform> giftIconList = new List<Transform>();
 	
 #region MAIN
 
@@ -261,9 +263,10 @@ public class LevelSelect : BaseScene
 				}
 				this.timeText.Commit();
 				
-				for (int i = 0; i < last_n_enable; i++) {
-					this.hp.GetChild(i).renderer.enabled = true;
+				for (int i = 0; i < GameConfig.inst.TicketSlot; i++) {
+					this.hp.GetChild(i).renderer.enabled = i < last_n_enable;
 				}
+				extraHp.renderer.enabled = Main.inst.userInfo.ticket > GameConfig.inst.TicketSlot;
 			}
 		} else {
             Debug.Log("TimeCheatDetected!!");
@@ -971,19 +974,20 @@ public class LevelSelect : BaseScene
 			island = chapter.FindChild("Island" + islandNo);
 		}
 		
-		if (GameObject.Find("RalrezoMap")!=null){
+		if (ralrezoMap == null) ralrezoMap = GameObject.Find("RalrezoMap");
+		if (ralrezoMap!=null){
 			if(currentPromotion!=null){
 				if(currentPromotion.EventName == "XMas"){
 					if(GoogleTime.IsCountryPass){
-						GameObject.Find("RalrezoMap").gameObject.SetActive(true);
+						ralrezoMap.SetActive(true);
 					}else{
-						GameObject.Find("RalrezoMap").gameObject.SetActive(false);
+						ralrezoMap.SetActive(false);
 					}
 				}else{
-					GameObject.Find("RalrezoMap").gameObject.SetActive(false);
+					ralrezoMap.SetActive(false);
 				}
 			}else{
-				GameObject.Find("RalrezoMap").gameObject.SetActive(false);	
+				ralrezoMap.SetActive(false);	
 			}
             
 		}
@@ -1704,6 +1708,10 @@ public class LevelSelect : BaseScene
 	}
 	
 	public void RenderGiftIcon(){
+		foreach (Transform icon in giftIconList) {
+			if (icon != null) Destroy(icon.gameObject);
+		}
+		giftIconList.Clear();
 		foreach (GiftData data in GiftManager.inst.UserGiftData.GiftData) {
 			if (data.amount > 0) {
 				int chapterNo = LevelDataManager.GetCurrentChapterNo(data.levelId);
@@ -1714,6 +1722,7 @@ public class LevelSelect : BaseScene
 					child.parent = level;
 					child.localPosition = new Vector3(-4, -12, -1);
 					child.localScale = PlusIndPrefab.localScale;
+					giftIconList.Add(child);
 				}
 			}
 		}
