@@ -36,7 +36,7 @@ public class FacebookUtility:MonoBehaviour
 			var dict = Prime31.Json.decode(result) as Dictionary<string, object>;
 			Prime31.Utils.logObject(dict);
 			object data;
-			if(dict.TryGetValue("data", out data))
+			if(dict != null && dict.TryGetValue("data", out data))
 			{
 				Prime31.Utils.logObject(data);
 				Debug.Log(data);
@@ -74,7 +74,8 @@ public class FacebookUtility:MonoBehaviour
 		Debug.Log ("User" + FB.UserId);
 		if(FB.IsLoggedIn)
 		{
-			callback(null);
+			if (callback != null)
+				callback(null);
 		}
 		else
 		{
@@ -244,7 +245,10 @@ public class FacebookUtility:MonoBehaviour
 			login(result =>
 			      {
 				Utils.LogWarning("FacebookUtility.sendRequestsToFriends() : IsSessionIsValid");
-				showDialog("apprequests",param,callback);
+				if(isSessionValid())
+					showDialog("apprequests",param,callback);
+				else if(callback != null)
+					callback(result);
 			}
 			      );
 		}
