@@ -105,13 +105,15 @@ public class Switch : Button
     void On()
     {
         switchState = SWITCH_STATE.ON;
-        OnStateUp();
+        GameSetting.SetSwitch(kind, true);
+        finishedChanging = false;
     }
 
     void Off()
     {
         switchState = SWITCH_STATE.OFF;
-        OnStateUp();
+        GameSetting.SetSwitch(kind, false);
+        finishedChanging = false;
     }
 
     public bool IsOn
