@@ -49,6 +49,7 @@ public class AdsLoaderManager : MonoBehaviour {
 		AdsLoader adsSetting=setting.adsLoaderList.Find(m => m.level == levelId);
 		if(adsSetting!=null){
 			this.currentAdsSetting=adsSetting;
+			this.currentPage=adsSetting.pageNo;
 			try{
 				if(adsSetting.multiPage){
 					Transform[] adsArray= this.GetType().GetField(adsSetting.adsLoaderName).GetValue(this) as Transform[];
@@ -138,6 +139,7 @@ public class AdsLoaderManager : MonoBehaviour {
 			adsLoaderInstance.name="Ads";
 			
 			AdsSetting currentAdsSetting=setting.adsSettings.Find(m => m.adsLoaderName==this.currentAdsSetting.adsLoaderName && m.pageNo==this.currentPage);
+			if(currentAdsSetting!=null){
 			string topText=XmlTaglocalization.GetLocalizationTextFromTag(currentAdsSetting.headerTag);
 			if(!string.IsNullOrEmpty(topText)){
 				tk2dTextMesh topTextMesh=adsLoaderInstance.FindChild("TopPlank").FindChild("Text").GetComponent<tk2dTextMesh>();
@@ -157,6 +159,7 @@ public class AdsLoaderManager : MonoBehaviour {
 				tk2dTextMesh bodyTextMesh=adsLoaderInstance.FindChild("Text2").GetComponent<tk2dTextMesh>();
 				bodyTextMesh.text=bodyText.ToUpper();
 				bodyTextMesh.Commit();
+			}
 			}
 			// the next page's own ButtonMore is the next button
 			Transform nextButtonTrans=adsLoaderInstance.FindChild("ButtonMore");
