@@ -601,7 +601,7 @@ namespace GameScene.Utils.Board
                     {
                         if (PathList.Count > 0 && !isRemoveingCubeBooster && !isSwapingCubeBooster && row.LayerCubeData[1] != null && waringCubeType != -1)
                         {
-                            if (row.LayerCubeData[1].Type < CubeType.AppleHBomb || row.LayerCubeData[1].Type > CubeType.AppleSurroundBomb)
+                            if (row.LayerCubeData[1].Type < CubeType.AppleHBomb || row.LayerCubeData[1].Type > CubeType.MangoSurroundBomb)
                             {
                                 if ((int)row.LayerCubeData[1].Type != waringCubeType && !isDestroyObstacleBooster)
                                     row.disableCollision();
