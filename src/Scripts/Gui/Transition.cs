@@ -77,10 +77,10 @@ public class TransitionNode
                 offset = MathUtils.ParseVector4(xmlNode.InnerText);
                 break;
             case "startTime":
-                startTime = float.Parse(xmlNode.InnerText);
+                startTime = float.Parse(xmlNode.InnerText, CultureInfo.InvariantCulture);
                 break;
             case "duration":
-                duration = float.Parse(xmlNode.InnerText);
+                duration = float.Parse(xmlNode.InnerText, CultureInfo.InvariantCulture);
                 break;
             case "appScale":
                 appScale = bool.Parse(xmlNode.InnerText);
@@ -275,7 +275,7 @@ public class TransitionNode
             Utils.LogError("NUMBER node:" + tag + " has no valid sprite: " + _XMLFile);
             return;
         }
-        int start = int.Parse(_textSprite.text.Replace(",", string.Empty));
+        int start = int.Parse(_textSprite.text, NumberStyles.Any, Localization.ci);
         _start = new Vector4(start, 0f);
     }
 
@@ -296,7 +296,7 @@ public class TransitionNode
                 _start = _sprite != null ? _sprite.color : _animSprite != null ? _animSprite.color : _textSprite != null ? _textSprite.color : Color.white;
                 break;
             case TRANS_TYPE.NUMBER:
-                _start.x = _textSprite != null ? float.Parse(_textSprite.text) : 0f;
+                _start.x = _textSprite != null ? float.Parse(_textSprite.text, NumberStyles.Any, Localization.ci) : 0f;
                 break;
         }
         startTime = newStartTime;
@@ -801,7 +801,7 @@ public class Transition : MonoBehaviour
                         destroyNodes.Add(node);
                     }
 
-                    _active = node != null && !node.finished;
+                    _active |= node != null && !node.finished;
                 }
             }
             while (destroyNodes.Count > 0)
