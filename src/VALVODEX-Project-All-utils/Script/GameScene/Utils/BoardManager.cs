@@ -357,7 +357,7 @@ namespace GameScene.Utils.Board
                                 {
                                         emptyPos += new Vector3(0, 0, 50);
                                     AnimationDriver.SetupMovingSprite(moveTransition, emptyPos, time, Mathf.Lerp);
-                                    if(cubeAnimList.Contains(upperTile.LayerCubeData[1]))
+                                    if(!cubeAnimList.Contains(upperTile.LayerCubeData[1]))
                                     {
                                         cubeAnimList.Add(upperTile.LayerCubeData[1]);
                                     }
