@@ -92,7 +92,6 @@ public class ErrorPopup : BasePopup
 				PopupManager.inst.DespawnPopup(this, false);
 				break;
 			case "retry":
-				callback("");
 				PopupManager.inst.DespawnPopup(this, false);
 				break;
 			case "refresh":
