@@ -229,6 +229,12 @@ namespace GameScene.Utils.Board
 							}
 
                             CubeManager.inst.SpawnCubeInTile(cubeType, tile);
+
+                            // Special cube require tile information (which will be obtained after the construction of this function), so we save them for future processing.
+                            if (cubeType == CubeType.CrusherClam)
+                            {
+                                CubeManager.inst.AddCrasherClam(symbol, tile);
+                            }
 						}catch(ArgumentException)
 						{
 							Debug.LogError(obj.Name + " is not a member of the enumeration.");
