@@ -16,7 +16,7 @@ namespace GameScene.Data.Board
 
         public new Vector2 Position { get; set; }
 
-        public new string TypeName { get; protected set; }
+        public new string TypeName { get { return base.TypeName; } protected set { base.TypeName = value; } }
 
         #region GenericBoardTileData Members
 
