@@ -5,7 +5,7 @@ using static Game.Tests.PlayerRun;
 
 namespace Game.Tests
 {
-	// issue 8: Facebook and friends, each job run from the player with the Facebook and game server stand-ins
+	// Facebook and friends, each job run from the player with the Facebook and game server stand-ins
 	public class FacebookTests
 	{
 		// (the player's and the friends' ids, Connect and CloseInvite are in PlayerRun)
@@ -61,7 +61,7 @@ namespace Game.Tests
 			Assert.Contains("\"to\":\"" + Cara + "\",\"type\":\"SendTicket\",\"levelID\":0}],\"acknowledgements\":[\"req3_" + Me + "\"]", output);
 		}
 
-		// issue 17: Cara is on no map node, so each of her ten messages asks for her picture in the same frame; the
+		// Cara is on no map node, so each of her ten messages asks for her picture in the same frame; the
 		// saves of one picture used to run at once and kill the player (IOException) in most runs
 		[Fact]
 		public void TheMailShowsThePictureOfAFriendWhoseMessagesAllAskForIt()
@@ -78,7 +78,7 @@ namespace Game.Tests
 			Assert.True(File.Exists(Path.Combine(data, "ProfilePic", Cara + ".jpg")));
 		}
 
-		// issue 17: the brief's INVITE FRIEND asks with no addressee, excluding the friends who play: the dialog offers the others
+		// the brief's INVITE FRIEND asks with no addressee, excluding the friends who play: the dialog offers the others
 		[Fact]
 		public void TheBriefsInviteFriendInvitesAFriendWhoDoesNotPlay()
 		{

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// the player's profile and local data (issue 6): the encrypted profile and its safe copy, hearts, gifts,
+	// the player's profile and local data: the encrypted profile and its safe copy, hearts, gifts,
 	// rewards, promotions and the language, run from the player
 	[Collection("Engine")]
 	public class ProfileTests
