@@ -352,7 +352,7 @@ namespace GameScene.Utils.Board
             if (tile is NormalBoardTile &&
                 tile.LayerCubeData[1] != null &&
                 tile.LayerCubeData[0] == null &&
-                (int)tile.LayerCubeData[1].Type <= 6)
+                tile.LayerCubeData[1].Type <= CubeType.Mango)
             {
                 return true;
             }

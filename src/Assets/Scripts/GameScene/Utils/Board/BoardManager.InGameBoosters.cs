@@ -125,7 +125,7 @@ namespace GameScene.Utils.Board
 				while( posList.Contains(tmppos) || !(boardData.TileList[(int)tmppos.y][(int)tmppos.x] is NormalBoardTile)
 						|| ((NormalBoardTile)boardData.TileList[(int)tmppos.y][(int)tmppos.x]).LayerCubeData[1] == null
 						|| ((NormalBoardTile)boardData.TileList[(int)tmppos.y][(int)tmppos.x]).LayerCubeData[0] != null
-						|| (int)((NormalBoardTile)boardData.TileList[(int)tmppos.y][(int)tmppos.x]).LayerCubeData[1].Type > 6 )
+						|| ((NormalBoardTile)boardData.TileList[(int)tmppos.y][(int)tmppos.x]).LayerCubeData[1].Type > CubeType.Mango )
 				{
 					tmppos.x = UnityEngine.Random.Range(0,9);
 					tmppos.y = UnityEngine.Random.Range(0,9);
@@ -172,7 +172,7 @@ namespace GameScene.Utils.Board
 			while( !(boardData.TileList[y][x] is NormalBoardTile)
 					|| ((NormalBoardTile)boardData.TileList[y][x]).LayerCubeData[1] == null
 				 || ((NormalBoardTile)boardData.TileList[y][x]).LayerCubeData[0] != null
-				 || (int)((NormalBoardTile)boardData.TileList[y][x]).LayerCubeData[1].Type > 6 )
+				 || ((NormalBoardTile)boardData.TileList[y][x]).LayerCubeData[1].Type > CubeType.Mango )
 			{
 				x = UnityEngine.Random.Range(0,9);
 				y = UnityEngine.Random.Range(0,9);
@@ -224,7 +224,7 @@ namespace GameScene.Utils.Board
 
 							if(midLayerCube != null)
 							{
-                                if(((int)midLayerCube.Type >= 37 && (int)midLayerCube.Type <= 42) || ((int)midLayerCube.Type >= 49 && (int)midLayerCube.Type <= 50) || topLayerCube != null)
+                                if((midLayerCube.Type >= CubeType.Block && midLayerCube.Type <= CubeType.Chocolate) || (midLayerCube.Type >= CubeType.CrackedIceMaker && midLayerCube.Type <= CubeType.IceMaker) || topLayerCube != null)
 								{
 									blockTiles.Add(tile);
 								}
@@ -304,9 +304,9 @@ namespace GameScene.Utils.Board
 								{
 									blockTiles.Add(tile);
 								}
-								else if((int)targetDestroy >= 37 && (int)targetDestroy <= 40)
+								else if(targetDestroy >= CubeType.Block && targetDestroy <= CubeType.Block4)
 								{
-									if((int)midLayerCube.Type >= 37 && (int)midLayerCube.Type <= 40)
+									if(midLayerCube.Type >= CubeType.Block && midLayerCube.Type <= CubeType.Block4)
 									{
 										blockTiles.Add(tile);
 									}
@@ -315,9 +315,9 @@ namespace GameScene.Utils.Board
 								{
 									blockTiles.Add(tile);
 								}
-                                else if((int)targetDestroy >= 49 && (int)targetDestroy <= 50)
+                                else if(targetDestroy >= CubeType.CrackedIceMaker && targetDestroy <= CubeType.IceMaker)
                                 {
-                                    if((int)midLayerCube.Type >= 49 && (int)midLayerCube.Type <= 50)
+                                    if(midLayerCube.Type >= CubeType.CrackedIceMaker && midLayerCube.Type <= CubeType.IceMaker)
                                     {
                                         blockTiles.Add(tile);
                                     }
@@ -360,11 +360,11 @@ namespace GameScene.Utils.Board
 					
 						CubeConfig config = CubeManager.inst.cubeConfigList[midLayerCube.Type];
 						
-						if((int)midLayerCube.Type >= 37 && (int)midLayerCube.Type <= 40)
+						if(midLayerCube.Type >= CubeType.Block && midLayerCube.Type <= CubeType.Block4)
 						{
 							midLayerCube.Type = CubeType.Block;
 						}
-						else if((int)midLayerCube.Type >= 49 && (int)midLayerCube.Type <= 50)
+						else if(midLayerCube.Type >= CubeType.CrackedIceMaker && midLayerCube.Type <= CubeType.IceMaker)
 						{
 							midLayerCube.Type = CubeType.CrackedIceMaker;
 						}
@@ -432,13 +432,13 @@ namespace GameScene.Utils.Board
 				if(tileFirst.LayerCubeData[1] != null)
 				{
 					CubeManager.inst.SetAnimState(ANIM_STATE.SWITCH_IN, tileFirst.LayerCubeData[1]);
-					if((int)tileFirst.LayerCubeData[1].Type >= 7 && (int)tileFirst.LayerCubeData[1].Type <= 13)
+					if(tileFirst.LayerCubeData[1].Type >= CubeType.AppleTimeBomb && tileFirst.LayerCubeData[1].Type <= CubeType.MangoTimeBomb)
 						countTimeBombFirst = CubeManager.inst.GetTimeBombCountDown(tileFirst.LayerCubeData[1]);
 				}
 				if(tileSecond.LayerCubeData[1] != null)
 				{
 					CubeManager.inst.SetAnimState(ANIM_STATE.SWITCH_IN, tileSecond.LayerCubeData[1]);
-					if((int)tileSecond.LayerCubeData[1].Type >= 7 && (int)tileSecond.LayerCubeData[1].Type <= 13)
+					if(tileSecond.LayerCubeData[1].Type >= CubeType.AppleTimeBomb && tileSecond.LayerCubeData[1].Type <= CubeType.MangoTimeBomb)
 						countTimeBombSecond = CubeManager.inst.GetTimeBombCountDown(tileSecond.LayerCubeData[1]);
 				}
 
@@ -546,7 +546,7 @@ namespace GameScene.Utils.Board
 					
 						CubeConfig config = CubeManager.inst.cubeConfigList[tile.LayerCubeData[1].Type];
 						
-						if((int)tile.LayerCubeData[1].Type > 6)
+						if(tile.LayerCubeData[1].Type > CubeType.Mango)
 						{
 							if(config.CombineScore > 0)
 							{

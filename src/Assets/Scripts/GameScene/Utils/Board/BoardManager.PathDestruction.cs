@@ -45,11 +45,11 @@ namespace GameScene.Utils.Board
                 CubeType type2 = ChangingCubeTypeList.ContainsKey(PathList[1].PositionInBoard)
                     ? ChangingCubeTypeList[PathList[1].PositionInBoard]
                     : PathList[1].LayerCubeData[1].Type;
-                if ((int) type1 >= 14 && (int) type1 <= 27)
+                if (type1 >= CubeType.AppleHBomb && type1 <= CubeType.MangoVBomb)
                 {
-                    if ((int) type2 >= 14 && (int) type2 <= 27)
+                    if (type2 >= CubeType.AppleHBomb && type2 <= CubeType.MangoVBomb)
                         ProcessTargetCube(LevelData.TARGET_TYPE.CrossBomb);
-                    else if ((int) type2 >= 28 && (int) type2 <= 34)
+                    else if (type2 >= CubeType.AppleSurroundBomb && type2 <= CubeType.MangoSurroundBomb)
                         ProcessTargetCube(LevelData.TARGET_TYPE.GrandCross);
                     else if (type2 == CubeType.ColorBomb)
                     {
@@ -78,9 +78,9 @@ namespace GameScene.Utils.Board
                         }
                     }
                 }
-                else if ((int) type1 >= 28 && (int) type1 <= 34)
+                else if (type1 >= CubeType.AppleSurroundBomb && type1 <= CubeType.MangoSurroundBomb)
                 {
-                    if ((int) type2 >= 28 && (int) type2 <= 34)
+                    if (type2 >= CubeType.AppleSurroundBomb && type2 <= CubeType.MangoSurroundBomb)
                         ProcessTargetCube(LevelData.TARGET_TYPE.LargeSurroundBomb);
                     else if (type2 == CubeType.ColorBomb)
                     {
@@ -91,14 +91,14 @@ namespace GameScene.Utils.Board
                         }
 
                     }
-                    else if ((int) type2 >= 14 && (int) type2 <= 27)
+                    else if (type2 >= CubeType.AppleHBomb && type2 <= CubeType.MangoVBomb)
                         ProcessTargetCube(LevelData.TARGET_TYPE.GrandCross);
                 }
                 else
                 {
                     if (type1 == CubeType.ColorBomb)
                     {
-                        if ((int) type2 >= 28 && (int) type2 <= 34)
+                        if (type2 >= CubeType.AppleSurroundBomb && type2 <= CubeType.MangoSurroundBomb)
                         {
                             ProcessTargetCube(LevelData.TARGET_TYPE.DoubleColor);
                             if (ServerUserManager.inst.IsLoggedIn && ServerUserManager.inst.SocialHelper.IsLoggedIn)
@@ -114,7 +114,7 @@ namespace GameScene.Utils.Board
                                 (ServerUserManager.inst.SocialHelper as FacebookHelper).FacebookPostCombineBomb(CubeType.ScreenBomb, ServerUserManager.inst.fbUser.Name);
                             }
                         }
-                        else if ((int) type2 >= 14 && (int) type2 <= 27)
+                        else if (type2 >= CubeType.AppleHBomb && type2 <= CubeType.MangoVBomb)
                         {
                             ProcessTargetCube(LevelData.TARGET_TYPE.CrossColor);
                             if (ServerUserManager.inst.IsLoggedIn && ServerUserManager.inst.SocialHelper.IsLoggedIn)
@@ -225,7 +225,7 @@ namespace GameScene.Utils.Board
                             {
                                 CubeConfig cubeProperView =
                                 CubeManager.inst.cubeConfigList[path.LayerCubeData[(int) tileLayerType].Type];
-                                if ((int) path.LayerCubeData[(int) tileLayerType].Type > 6)
+                                if (path.LayerCubeData[(int) tileLayerType].Type > CubeType.Mango)
                                 {
                                     if (cubeProperView.CombineScore > 0)
                                         SFXManager.inst.PlayTextFX(TEXT_FX_TYPE.SCORE,
@@ -322,7 +322,7 @@ namespace GameScene.Utils.Board
                 }
 
                 int cubeTypeIndex = PathList.Count - 1;
-                while ((int) PathList[cubeTypeIndex].LayerCubeData[1].Type > 6)
+                while (PathList[cubeTypeIndex].LayerCubeData[1].Type > CubeType.Mango)
                 {
                     cubeTypeIndex--;
                     if (cubeTypeIndex <= 0) break;
@@ -357,7 +357,7 @@ namespace GameScene.Utils.Board
                                 isSpawnChocolateNextTurn = false;
                                 chocolateMakerCount = 1;
                             }
-                            if ((int) tile.LayerCubeData[1].Type >= 49 && (int) tile.LayerCubeData[1].Type <= 50)
+                            if (tile.LayerCubeData[1].Type >= CubeType.CrackedIceMaker && tile.LayerCubeData[1].Type <= CubeType.IceMaker)
                             {
                                 SFXManager.inst.PlaySpriteFX(SPRITE_FX_TYPE.SWORD_HIT, tfTileBomb.position.x,
                                     tfTileBomb.position.y);
@@ -415,8 +415,8 @@ namespace GameScene.Utils.Board
                     Vector2 pos = PathList[PathList.Count - 1].PositionInBoard;
                     var cube = boardData.TileList[(int) pos.y][(int) pos.x].LayerCubeData[1];
                     string type = PathList[PathList.Count - 1].LayerCubeData[1].Type.ToString();
-                    if ((int) PathList[PathList.Count - 1].LayerCubeData[1].Type >= 7 &&
-                        (int) PathList[PathList.Count - 1].LayerCubeData[1].Type <= 34)
+                    if (PathList[PathList.Count - 1].LayerCubeData[1].Type >= CubeType.AppleTimeBomb &&
+                        PathList[PathList.Count - 1].LayerCubeData[1].Type <= CubeType.MangoSurroundBomb)
                     {
                         type =
                             CubeManager.ChangeBombTypeToNormal(
@@ -491,7 +491,7 @@ namespace GameScene.Utils.Board
                     {
                         CubeConfig cubeProperView =
                         CubeManager.inst.cubeConfigList[tile.LayerCubeData[(int) tileLayerType].Type];
-                        if ((int) tile.LayerCubeData[(int) tileLayerType].Type > 6)
+                        if (tile.LayerCubeData[(int) tileLayerType].Type > CubeType.Mango)
                         {
                             if (cubeProperView.CombineScore > 0)
                                 SFXManager.inst.PlayTextFX(TEXT_FX_TYPE.SCORE,

@@ -471,7 +471,7 @@ namespace GameScene.Utils.Board
 					tk2dAnimatedSprite sprite = lineConnect.GetComponent<tk2dAnimatedSprite>();
 					if (sprite != null)
 					{
-						if (CheckCubeTypeInPathList() != -1 && CheckCubeTypeInPathList() <= 6)
+						if (CheckCubeTypeInPathList() != -1 && CheckCubeTypeInPathList() <= (int)CubeType.Mango)
 						{
 							sprite.Play(((CubeType)CheckCubeTypeInPathList()).ToString());
 						}
