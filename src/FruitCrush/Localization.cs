@@ -26,7 +26,7 @@ public class Localization {
 			code = GetDefaultLanguageCode(Application.systemLanguage.ToString());
 		}		
 	
-		res = (LocalizationResources)FileVersionManager.LoadXMLbyVersion<LocalizationResources>("LocalizationResources/" + code + ".xml");
+		res = FileVersionManager.LoadXMLbyVersion<LocalizationResources>("LocalizationResources/" + code + ".xml");
 		if(res != null){
 			Localization.code = code;
 			

@@ -117,7 +117,7 @@ public class Utils {
 	
 	public static string DeserializePictureURLObject(object pictureObj) 
 	{
-		Dictionary< string, object > dataDict = (Dictionary< string, object >)((Dictionary< string, object >)((object)pictureObj))[ "data" ];
+		Dictionary< string, object > dataDict = (Dictionary< string, object >)((Dictionary< string, object >)pictureObj)[ "data" ];
 		object urlObj = null; 
 		if ( dataDict.TryGetValue( "url", out urlObj ) )
 			return (string)urlObj; 

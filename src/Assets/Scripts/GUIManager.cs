@@ -40,7 +40,7 @@ public class GUIManager : MonoBehaviour
 
     private tk2dSlicedSprite timeBar;
     private tk2dSprite scoreBar;
-    private float lastBarpercent = (float)0.9f;
+    private float lastBarpercent = 0.9f;
     private bool timeTick = false;
     private int blenderStatus = 0;
     private bool isIceBlender = false;

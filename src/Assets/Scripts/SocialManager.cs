@@ -696,7 +696,7 @@ public class SocialManager : MonoBehaviour {
 			if(hourAgo > GameConfig.inst.FacebookProfilePicUpdateInterval){
 				return null;
 			}
-			BinaryReader reader = new BinaryReader(File.Open(filePath, FileMode.Open)) as BinaryReader;
+			BinaryReader reader = new BinaryReader(File.Open(filePath, FileMode.Open));
 			if (reader != null) {
 				byte[] imageBytes = reader.ReadBytes(500000);
 				reader.Close();

@@ -416,8 +416,8 @@ public class SFXManager : MonoBehaviour {
 		if (type == STREAK_FX_TYPE.COLOR) {
 			index = (int)STREAK_FX_TYPE.COLOR;
 		}
-		if (!streakCheck.Contains((int)index)) {
-			streakCheck.Add((int)index);
+		if (!streakCheck.Contains(index)) {
+			streakCheck.Add(index);
 			PrefabPool prefabPool = new PrefabPool(t);
 			streakFxPool.CreatePrefabPool(prefabPool);
 		}

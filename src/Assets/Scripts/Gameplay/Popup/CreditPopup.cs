@@ -132,7 +132,7 @@ public class CreditPopup : BasePopup
             else if (hold)
             {
                 temp = (ray.origin.y - startTouchPosition.y);
-                content.Translate(0f, (float)(temp), 0f);
+                content.Translate(0f, temp, 0f);
 
                 diffY = temp;
 

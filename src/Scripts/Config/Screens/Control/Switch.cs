@@ -17,7 +17,7 @@ public class Switch : Button
     public override void Init()
     {
         sprite = transform.GetComponent<tk2dSprite>();
-        spriteBG = (tk2dSprite)transform.FindChild("SlideTap").GetComponent<tk2dSprite>();
+        spriteBG = transform.FindChild("SlideTap").GetComponent<tk2dSprite>();
         scale = transform.parent.parent.localScale.x;
         initialized = true;
         switchState = SWITCH_STATE.ON;

@@ -266,7 +266,7 @@ namespace GameScene.Utils.Board
                                             {
                                                 continue;
                                             }
-                                            if ((int)layer == (int)TileLayer.Top && tile.LayerCubeData[(int)layer].Type == CubeType.Cage && isNotNull)
+                                            if (layer == TileLayer.Top && tile.LayerCubeData[(int)layer].Type == CubeType.Cage && isNotNull)
                                             {
                                                 Transform t = tile.TileSceneObject.transform;
                                                 SFXManager.inst.PlayIceBreak(ICE_FX_TYPE.BREAK_CAGE, t.position.x, t.position.y);
@@ -324,7 +324,7 @@ namespace GameScene.Utils.Board
                                                 this.isSpawnChocolateNextTurn = false;
                                                 this.chocolateMakerCount = 1;
                                             }
-                                            if ((int)layer == (int)TileLayer.Top && tile.LayerCubeData[(int)layer].Type == CubeType.Cage)
+                                            if (layer == TileLayer.Top && tile.LayerCubeData[(int)layer].Type == CubeType.Cage)
                                             {
                                                 SFXManager.inst.PlayIceBreak(ICE_FX_TYPE.BREAK_CAGE, t.position.x, t.position.y);
                                                 AudioManager.inst.PlayBoardSfx(BOARD_SFX.FLAKE_CRACK);
@@ -577,7 +577,7 @@ namespace GameScene.Utils.Board
                                         {
                                             continue;
                                         }
-                                        if ((int)layer == (int)TileLayer.Top && tile.LayerCubeData[(int)layer].Type == CubeType.Cage && isNotNull)
+                                        if (layer == TileLayer.Top && tile.LayerCubeData[(int)layer].Type == CubeType.Cage && isNotNull)
                                         {
                                             Transform t = tile.TileSceneObject.transform;
                                             SFXManager.inst.PlayIceBreak(ICE_FX_TYPE.BREAK_CAGE, t.position.x, t.position.y);
@@ -633,7 +633,7 @@ namespace GameScene.Utils.Board
                                             this.isSpawnChocolateNextTurn = false;
                                             this.chocolateMakerCount = 1;
                                         }
-                                        if ((int)layer == (int)TileLayer.Top && tile.LayerCubeData[(int)layer].Type == CubeType.Cage)
+                                        if (layer == TileLayer.Top && tile.LayerCubeData[(int)layer].Type == CubeType.Cage)
                                         {
                                             SFXManager.inst.PlayIceBreak(ICE_FX_TYPE.BREAK_CAGE, t.position.x, t.position.y);
                                             AudioManager.inst.PlayBoardSfx(BOARD_SFX.FLAKE_CRACK);

@@ -89,20 +89,20 @@ namespace GameScene.Utils.Board
                                 Transform target = tile.TileSceneObject.transform;
                                 Vector2 result = pos - crusherClam.PositionInBoard;
                                 
-                                ((tk2dAnimatedSprite)crusherClam.cubeSprite.transform.Find("body").Find("Sprite").GetComponent<tk2dAnimatedSprite>()).Play("jellyflash");
-                                ((tk2dAnimatedSprite)crusherClam.cubeSprite.transform.Find("up").Find("Anim").Find("Sprite").GetComponent<tk2dAnimatedSprite>()).Play("leftflash");
-                                ((tk2dAnimatedSprite)crusherClam.cubeSprite.transform.Find("up").Find("Anim2").Find("Sprite2").GetComponent<tk2dAnimatedSprite>()).Play("rightflash");
+                                crusherClam.cubeSprite.transform.Find("body").Find("Sprite").GetComponent<tk2dAnimatedSprite>().Play("jellyflash");
+                                crusherClam.cubeSprite.transform.Find("up").Find("Anim").Find("Sprite").GetComponent<tk2dAnimatedSprite>().Play("leftflash");
+                                crusherClam.cubeSprite.transform.Find("up").Find("Anim2").Find("Sprite2").GetComponent<tk2dAnimatedSprite>().Play("rightflash");
                                 
-                                ((tk2dAnimatedSprite)crusherClam.cubeSprite.transform.Find("right").Find("Anim").Find("Sprite").GetComponent<tk2dAnimatedSprite>()).Play("leftflash");
-                                ((tk2dAnimatedSprite)crusherClam.cubeSprite.transform.Find("right").Find("Anim2").Find("Sprite2").GetComponent<tk2dAnimatedSprite>()).Play("rightflash");
+                                crusherClam.cubeSprite.transform.Find("right").Find("Anim").Find("Sprite").GetComponent<tk2dAnimatedSprite>().Play("leftflash");
+                                crusherClam.cubeSprite.transform.Find("right").Find("Anim2").Find("Sprite2").GetComponent<tk2dAnimatedSprite>().Play("rightflash");
                                 
-                                ((tk2dAnimatedSprite)crusherClam.cubeSprite.transform.Find("down").Find("Anim").Find("Sprite").GetComponent<tk2dAnimatedSprite>()).Play("leftflash");
-                                ((tk2dAnimatedSprite)crusherClam.cubeSprite.transform.Find("down").Find("Anim2").Find("Sprite2").GetComponent<tk2dAnimatedSprite>()).Play("rightflash");
+                                crusherClam.cubeSprite.transform.Find("down").Find("Anim").Find("Sprite").GetComponent<tk2dAnimatedSprite>().Play("leftflash");
+                                crusherClam.cubeSprite.transform.Find("down").Find("Anim2").Find("Sprite2").GetComponent<tk2dAnimatedSprite>().Play("rightflash");
                                 
-                                ((tk2dAnimatedSprite)crusherClam.cubeSprite.transform.Find("left").Find("Anim").Find("Sprite").GetComponent<tk2dAnimatedSprite>()).Play("leftflash");
-                                ((tk2dAnimatedSprite)crusherClam.cubeSprite.transform.Find("left").Find("Anim2").Find("Sprite2").GetComponent<tk2dAnimatedSprite>()).Play("rightflash");
+                                crusherClam.cubeSprite.transform.Find("left").Find("Anim").Find("Sprite").GetComponent<tk2dAnimatedSprite>().Play("leftflash");
+                                crusherClam.cubeSprite.transform.Find("left").Find("Anim2").Find("Sprite2").GetComponent<tk2dAnimatedSprite>().Play("rightflash");
 
-                                ((Animation)crusherClam.cubeSprite.transform.Find("body").Find("tint").animation).Play("FadeOut");
+                                crusherClam.cubeSprite.transform.Find("body").Find("tint").animation.Play("FadeOut");
 
                             }
                         }
@@ -130,7 +130,7 @@ namespace GameScene.Utils.Board
             
             foreach (GenericCube crusherClam in crusherClamList)
             {
-                ((Animation)crusherClam.cubeSprite.transform.Find("body").Find("tint").animation).Play("JellyfishGlowing");
+                crusherClam.cubeSprite.transform.Find("body").Find("tint").animation.Play("JellyfishGlowing");
             }
 
 

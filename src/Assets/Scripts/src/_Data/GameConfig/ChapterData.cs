@@ -18,8 +18,8 @@ public class ChapterData {
 
 	public void DebugGenerateDefault(){
 		borderLevelList = new List<BorderLevel>();
-		borderLevelList.Add(new BorderLevel(){ level = (int)10, lottoPercentage = "100,80,60", lottoTime = "7200,7200,7200"});
-		borderLevelList.Add(new BorderLevel(){ level = (int)20, passportNeeded = true, requiredPassportNo = (int)3, lottoPercentage = "100,80,60", lottoTime = "7200,7200,7200"});
+		borderLevelList.Add(new BorderLevel(){ level = 10, lottoPercentage = "100,80,60", lottoTime = "7200,7200,7200"});
+		borderLevelList.Add(new BorderLevel(){ level = 20, passportNeeded = true, requiredPassportNo = 3, lottoPercentage = "100,80,60", lottoTime = "7200,7200,7200"});
 		levelCount = borderLevelList[1].level;
 } }
 
