@@ -32,7 +32,7 @@ namespace GameScene.Utils.Board
                 {
                     if (boardPosY < cubeButtomPointDictionary[boardPosX])
                     {
-                        GenericBoardTileData oo = null;
+                        GenericBoardTileData upperBlocker = null;
                         if (boardPosY != 0)
                         {
                             if (cubeDropPointDictionary[boardPosX] >= 0)
@@ -41,21 +41,21 @@ namespace GameScene.Utils.Board
                                 {
                                     if (boardData.TileList[ii][boardPosX] as NormalBoardTile != null)
                                     {
-                                        var tempOO = boardData.TileList[ii][boardPosX] as NormalBoardTile;
-                                        if (tempOO.LayerCubeData[1] != null)
+                                        var upperTile = boardData.TileList[ii][boardPosX] as NormalBoardTile;
+                                        if (upperTile.LayerCubeData[1] != null)
                                         {
-                                            var tempObj = CubeManager.inst.cubeConfigList[tempOO.LayerCubeData[1].Type];
+                                            var tempObj = CubeManager.inst.cubeConfigList[upperTile.LayerCubeData[1].Type];
                                             if (!tempObj.IsMovable)
                                             {
-                                                oo = tempOO;
+                                                upperBlocker = upperTile;
                                                 ii = cubeDropPointDictionary[boardPosX];
                                             }
-                                            else if (tempOO.LayerCubeData[0] != null)
+                                            else if (upperTile.LayerCubeData[0] != null)
                                             {
-                                                var tempObj1 = CubeManager.inst.cubeConfigList[tempOO.LayerCubeData[0].Type];
+                                                var tempObj1 = CubeManager.inst.cubeConfigList[upperTile.LayerCubeData[0].Type];
                                                 if (!tempObj1.IsMovable)
                                                 {
-                                                    oo = tempOO;
+                                                    upperBlocker = upperTile;
                                                     ii = cubeDropPointDictionary[boardPosX];
                                                 }
                                             }
@@ -63,8 +63,8 @@ namespace GameScene.Utils.Board
                                     }
                                     else if (boardData.TileList[ii][boardPosX] as EmpthyBlockBoardTile != null)
                                     {
-                                        var tempOO = boardData.TileList[ii][boardPosX] as EmpthyBlockBoardTile;
-                                        oo = tempOO;
+                                        var upperTile = boardData.TileList[ii][boardPosX] as EmpthyBlockBoardTile;
+                                        upperBlocker = upperTile;
                                     }
                                 }
                             }
@@ -78,25 +78,25 @@ namespace GameScene.Utils.Board
                                     {
                                         int resultX = Convert.ToInt32(result.Value.x);
                                         int resultY = Convert.ToInt32(result.Value.y);
-                                        var ss = (NormalBoardTile)boardData.TileList[resultY][resultX];
-                                        if (ss.LayerCubeData[0] != null)
+                                        var portalTile = (NormalBoardTile)boardData.TileList[resultY][resultX];
+                                        if (portalTile.LayerCubeData[0] != null)
                                         {
-                                            oo = currTile;
+                                            upperBlocker = currTile;
                                         }
                                         else
                                         {
-                                            oo = null;
+                                            upperBlocker = null;
                                         }
                                     }
                                 }
                                 else
                                 {
-                                    oo = currTile;
+                                    upperBlocker = currTile;
                                 }
                             }
                         }
 
-                        GenericBoardTileData goo = null;
+                        GenericBoardTileData leftBlocker = null;
                         if (boardPosX != 0)
                         {
                             var leftChange = -1;
@@ -113,20 +113,20 @@ namespace GameScene.Utils.Board
 
                             if (boardData.TileList[boardPosY][boardPosX - 1] as NormalBoardTile != null)
                             {
-                                var tempGoo = boardData.TileList[boardPosY][boardPosX - 1] as NormalBoardTile;
-                                if (tempGoo.LayerCubeData[1] != null)
+                                var leftTile = boardData.TileList[boardPosY][boardPosX - 1] as NormalBoardTile;
+                                if (leftTile.LayerCubeData[1] != null)
                                 {
-                                    var tempObj = CubeManager.inst.cubeConfigList[tempGoo.LayerCubeData[1].Type];
+                                    var tempObj = CubeManager.inst.cubeConfigList[leftTile.LayerCubeData[1].Type];
                                     if (!tempObj.IsMovable)
                                     {
-                                        goo = tempGoo;
+                                        leftBlocker = leftTile;
                                     }
-                                    else if (tempGoo.LayerCubeData[0] != null)
+                                    else if (leftTile.LayerCubeData[0] != null)
                                     {
-                                        var tempObj1 = CubeManager.inst.cubeConfigList[tempGoo.LayerCubeData[0].Type];
+                                        var tempObj1 = CubeManager.inst.cubeConfigList[leftTile.LayerCubeData[0].Type];
                                         if (!tempObj1.IsMovable)
                                         {
-                                            goo = tempGoo;
+                                            leftBlocker = leftTile;
                                         }
                                     }
                                 }
@@ -139,30 +139,30 @@ namespace GameScene.Utils.Board
                                     {
                                         int resultX = Convert.ToInt32(result.Value.x);
                                         int resultY = Convert.ToInt32(result.Value.y);
-                                        var ss = (NormalBoardTile)boardData.TileList[resultY][resultX];
-                                        if (ss.LayerCubeData[0] != null)
+                                        var portalTile = (NormalBoardTile)boardData.TileList[resultY][resultX];
+                                        if (portalTile.LayerCubeData[0] != null)
                                         {
-                                            goo = tempGoo;
+                                            leftBlocker = leftTile;
                                         }
                                     }
                                 }
                             }
                             else if (boardData.TileList[boardPosY][boardPosX - 1] as EmpthyBlockBoardTile != null)
                             {
-                                var tempGoo = boardData.TileList[boardPosY][boardPosX - 1] as EmpthyBlockBoardTile;
-                                goo = tempGoo;
+                                var leftTile = boardData.TileList[boardPosY][boardPosX - 1] as EmpthyBlockBoardTile;
+                                leftBlocker = leftTile;
                             }
                             else if (boardData.TileList[boardPosY][boardPosX - 1] as EmpthyBoardTile != null && boardPosY > 0)
                             {
                                 if (boardData.TileList[boardPosY - 1][boardPosX - 1] as NormalBoardTile != null && boardData.TileList[boardPosY - 1][boardPosX - 1].LayerCubeData[0] != null && boardData.TileList[boardPosY - 1][boardPosX - 1].LayerCubeData[1] != null)
                                 {
                                     var empthyBoardTile = boardData.TileList[boardPosY - 1][boardPosX - 1];
-                                    goo = empthyBoardTile;
+                                    leftBlocker = empthyBoardTile;
                                 }
                             }
                         }
 
-                        GenericBoardTileData foo1 = null;
+                        GenericBoardTileData rightBlocker = null;
                         if (boardPosX != 8)
                         {
                             var rightChang = -1;
@@ -179,20 +179,20 @@ namespace GameScene.Utils.Board
 
                             if (boardData.TileList[boardPosY][boardPosX + 1] as NormalBoardTile != null)
                             {
-                                var fooo1 = boardData.TileList[boardPosY][boardPosX + 1] as NormalBoardTile;
-                                if (fooo1.LayerCubeData[1] != null)
+                                var rightTile = boardData.TileList[boardPosY][boardPosX + 1] as NormalBoardTile;
+                                if (rightTile.LayerCubeData[1] != null)
                                 {
-                                    var tempObj = CubeManager.inst.cubeConfigList[fooo1.LayerCubeData[1].Type];
+                                    var tempObj = CubeManager.inst.cubeConfigList[rightTile.LayerCubeData[1].Type];
                                     if (!tempObj.IsMovable)
                                     {
-                                        foo1 = fooo1;
+                                        rightBlocker = rightTile;
                                     }
-                                    else if (fooo1.LayerCubeData[0] != null)
+                                    else if (rightTile.LayerCubeData[0] != null)
                                     {
-                                        var tempObj1 = CubeManager.inst.cubeConfigList[fooo1.LayerCubeData[0].Type];
+                                        var tempObj1 = CubeManager.inst.cubeConfigList[rightTile.LayerCubeData[0].Type];
                                         if (!tempObj1.IsMovable)
                                         {
-                                            foo1 = fooo1;
+                                            rightBlocker = rightTile;
                                         }
                                     }
                                 }
@@ -205,25 +205,25 @@ namespace GameScene.Utils.Board
                                     {
                                         int resultX = Convert.ToInt32(result.Value.x);
                                         int resultY = Convert.ToInt32(result.Value.y);
-                                        var ss = (NormalBoardTile)boardData.TileList[resultY][resultX];
-                                        if (ss.LayerCubeData[0] != null)
+                                        var portalTile = (NormalBoardTile)boardData.TileList[resultY][resultX];
+                                        if (portalTile.LayerCubeData[0] != null)
                                         {
-                                            foo1 = fooo1;
+                                            rightBlocker = rightTile;
                                         }
                                     }
                                 }
                             }
                             else if (boardData.TileList[boardPosY][boardPosX + 1] as EmpthyBlockBoardTile != null)
                             {
-                                var fooo1 = boardData.TileList[boardPosY][boardPosX + 1] as EmpthyBlockBoardTile;
-                                foo1 = fooo1;
+                                var rightTile = boardData.TileList[boardPosY][boardPosX + 1] as EmpthyBlockBoardTile;
+                                rightBlocker = rightTile;
                             }
                             else if (boardData.TileList[boardPosY][boardPosX + 1] as EmpthyBoardTile != null && boardPosY > 0)
                             {
                                 if (boardData.TileList[boardPosY - 1][boardPosX + 1] as NormalBoardTile != null && boardData.TileList[boardPosY - 1][boardPosX + 1].LayerCubeData[0] != null && boardData.TileList[boardPosY - 1][boardPosX + 1].LayerCubeData[1] != null)
                                 {
                                     var empthyBoardTile = boardData.TileList[boardPosY - 1][boardPosX + 1];
-                                    foo1 = empthyBoardTile;
+                                    rightBlocker = empthyBoardTile;
                                 }
                             }
                         }
@@ -233,9 +233,9 @@ namespace GameScene.Utils.Board
                             var tempObj = CubeManager.inst.cubeConfigList[currTile.LayerCubeData[1].Type];
                             if (currTile.LayerCubeData[1].SceneObject != null && tempObj.IsMovable)
                             {
-                                if (boardPosY == 0 || oo == null)
+                                if (boardPosY == 0 || upperBlocker == null)
                                 {
-                                    if (goo != null && foo1 == null)
+                                    if (leftBlocker != null && rightBlocker == null)
                                     {
                                         var v2X1 = (int)currTile.PositionInBoard.x - 1;
                                         var v2Y1 = (int)currTile.PositionInBoard.y + 1;
@@ -243,15 +243,15 @@ namespace GameScene.Utils.Board
                                         {
                                             if (boardData.TileList[v2Y1][v2X1] as NormalBoardTile != null)
                                             {
-                                                var ss = (NormalBoardTile)boardData.TileList[v2Y1][v2X1];
-                                                if (ss.LayerCubeData[1] == null && _slideAvaliableAtColumn.ContainsKey(ss.PositionInBoard) && _slideAvaliableAtColumn[ss.PositionInBoard] == true)
+                                                var slideTile = (NormalBoardTile)boardData.TileList[v2Y1][v2X1];
+                                                if (slideTile.LayerCubeData[1] == null && _slideAvaliableAtColumn.ContainsKey(slideTile.PositionInBoard) && _slideAvaliableAtColumn[slideTile.PositionInBoard] == true)
                                                 {
-                                                    return ss;
+                                                    return slideTile;
                                                 }
                                             }
                                         }
                                     }
-                                    if (foo1 != null && goo == null)
+                                    if (rightBlocker != null && leftBlocker == null)
                                     {
                                         var v2X1 = (int)currTile.PositionInBoard.x + 1;
                                         var v2Y1 = (int)currTile.PositionInBoard.y + 1;
@@ -259,15 +259,15 @@ namespace GameScene.Utils.Board
                                         {
                                             if (boardData.TileList[v2Y1][v2X1] as NormalBoardTile != null)
                                             {
-                                                var ss = (NormalBoardTile)boardData.TileList[v2Y1][v2X1];
-                                                if (ss.LayerCubeData[1] == null && _slideAvaliableAtColumn.ContainsKey(ss.PositionInBoard) && _slideAvaliableAtColumn[ss.PositionInBoard] == true)
+                                                var slideTile = (NormalBoardTile)boardData.TileList[v2Y1][v2X1];
+                                                if (slideTile.LayerCubeData[1] == null && _slideAvaliableAtColumn.ContainsKey(slideTile.PositionInBoard) && _slideAvaliableAtColumn[slideTile.PositionInBoard] == true)
                                                 {
-                                                    return ss;
+                                                    return slideTile;
                                                 }
                                             }
                                         }
                                     }
-                                    if (goo != null && foo1 != null)
+                                    if (leftBlocker != null && rightBlocker != null)
                                     {
                                         UnityEngine.Random.seed = DateTime.Now.Second;
                                         var randomSeed = UnityEngine.Random.Range(0, 2);
@@ -281,10 +281,10 @@ namespace GameScene.Utils.Board
                                             {
                                                 if (boardData.TileList[v2Y1][v2X] as NormalBoardTile != null)
                                                 {
-                                                    var ss = (NormalBoardTile)boardData.TileList[v2Y1][v2X];
-                                                    if (ss.LayerCubeData[1] == null && _slideAvaliableAtColumn.ContainsKey(ss.PositionInBoard) && _slideAvaliableAtColumn[ss.PositionInBoard] == true)
+                                                    var slideTile = (NormalBoardTile)boardData.TileList[v2Y1][v2X];
+                                                    if (slideTile.LayerCubeData[1] == null && _slideAvaliableAtColumn.ContainsKey(slideTile.PositionInBoard) && _slideAvaliableAtColumn[slideTile.PositionInBoard] == true)
                                                     {
-                                                        return ss;
+                                                        return slideTile;
                                                     }
                                                 }
                                             }
@@ -297,10 +297,10 @@ namespace GameScene.Utils.Board
                                             {
                                                 if (boardData.TileList[v2Y1][v2X1] as NormalBoardTile != null)
                                                 {
-                                                    var ss = (NormalBoardTile)boardData.TileList[v2Y1][v2X1];
-                                                    if (ss.LayerCubeData[1] == null && _slideAvaliableAtColumn.ContainsKey(ss.PositionInBoard) && _slideAvaliableAtColumn[ss.PositionInBoard] == true)
+                                                    var slideTile = (NormalBoardTile)boardData.TileList[v2Y1][v2X1];
+                                                    if (slideTile.LayerCubeData[1] == null && _slideAvaliableAtColumn.ContainsKey(slideTile.PositionInBoard) && _slideAvaliableAtColumn[slideTile.PositionInBoard] == true)
                                                     {
-                                                        return ss;
+                                                        return slideTile;
                                                     }
                                                 }
                                             }
@@ -315,10 +315,10 @@ namespace GameScene.Utils.Board
                                     {
                                         if (boardData.TileList[v2Y][v2X] as NormalBoardTile != null)
                                         {
-                                            var ss = (NormalBoardTile)boardData.TileList[v2Y][v2X];
-                                            if (ss.LayerCubeData[1] == null && CheckUsUpperTileIsBlockCube(v2X, v2Y) && _slideAvaliableAtColumn.ContainsKey(ss.PositionInBoard) && _slideAvaliableAtColumn[ss.PositionInBoard] == true)
+                                            var slideTile = (NormalBoardTile)boardData.TileList[v2Y][v2X];
+                                            if (slideTile.LayerCubeData[1] == null && CheckUsUpperTileIsBlockCube(v2X, v2Y) && _slideAvaliableAtColumn.ContainsKey(slideTile.PositionInBoard) && _slideAvaliableAtColumn[slideTile.PositionInBoard] == true)
                                             {
-                                                return ss;
+                                                return slideTile;
                                             }
                                         }
                                     }
@@ -329,10 +329,10 @@ namespace GameScene.Utils.Board
                                     {
                                         if (boardData.TileList[v2Y1][v2X1] as NormalBoardTile != null)
                                         {
-                                            var ss = (NormalBoardTile)boardData.TileList[v2Y1][v2X1];
-                                            if (ss.LayerCubeData[1] == null && CheckUsUpperTileIsBlockCube(v2X1, v2Y1) && _slideAvaliableAtColumn.ContainsKey(ss.PositionInBoard) && _slideAvaliableAtColumn[ss.PositionInBoard] == true)
+                                            var slideTile = (NormalBoardTile)boardData.TileList[v2Y1][v2X1];
+                                            if (slideTile.LayerCubeData[1] == null && CheckUsUpperTileIsBlockCube(v2X1, v2Y1) && _slideAvaliableAtColumn.ContainsKey(slideTile.PositionInBoard) && _slideAvaliableAtColumn[slideTile.PositionInBoard] == true)
                                             {
-                                                return ss;
+                                                return slideTile;
                                             }
                                         }
                                     }
@@ -366,17 +366,17 @@ namespace GameScene.Utils.Board
                             {
                                 if (boardData.TileList[ii][boardPosX] as NormalBoardTile != null)
                                 {
-                                    var tempOO = boardData.TileList[ii][boardPosX] as NormalBoardTile;
-                                    if (tempOO.LayerCubeData[1] != null)
+                                    var upperTile = boardData.TileList[ii][boardPosX] as NormalBoardTile;
+                                    if (upperTile.LayerCubeData[1] != null)
                                     {
-                                        var tempObj = CubeManager.inst.cubeConfigList[tempOO.LayerCubeData[1].Type];
+                                        var tempObj = CubeManager.inst.cubeConfigList[upperTile.LayerCubeData[1].Type];
                                         if (!tempObj.IsMovable)
                                         {
                                             return true;
                                         }
-                                        else if (tempOO.LayerCubeData[0] != null)
+                                        else if (upperTile.LayerCubeData[0] != null)
                                         {
-                                            var tempObj1 = CubeManager.inst.cubeConfigList[tempOO.LayerCubeData[0].Type];
+                                            var tempObj1 = CubeManager.inst.cubeConfigList[upperTile.LayerCubeData[0].Type];
                                             if (!tempObj1.IsMovable)
                                             {
                                                 return true;
@@ -745,7 +745,7 @@ namespace GameScene.Utils.Board
             var testBoardTile = startNode;
             var tilePath = new List<NormalBoardTile>();
 
-            var ff = new List<GenericBoardTileData>();
+            var addedTiles = new List<GenericBoardTileData>();
             foreach (var tilePathList in hintList)
             {
                 if (tilePathList.Contains((NormalBoardTile)startNode) && tilePathList.Contains((NormalBoardTile)endNode))
@@ -770,7 +770,7 @@ namespace GameScene.Utils.Board
                 testBoardTile = boardData.TileList[testY][testX];
                 if (testBoardTile == null) // found a wall -> invalid path
                 {
-                    foreach (var tempRemove in ff)
+                    foreach (var tempRemove in addedTiles)
                     {
                         PathList.Remove(tempRemove);
                     }
@@ -781,11 +781,11 @@ namespace GameScene.Utils.Board
                 if (CheckAddTileDataToTilePath(testBoardTile))
                 {
                     PathList.Add(testBoardTile);
-                    ff.Add(testBoardTile);
+                    addedTiles.Add(testBoardTile);
                 }
                 else
                 {
-                    foreach (var tempRemove in ff)
+                    foreach (var tempRemove in addedTiles)
                     {
                         PathList.Remove(tempRemove);
                     }
