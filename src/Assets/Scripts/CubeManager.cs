@@ -393,19 +393,19 @@ public class CubeManager : MonoBehaviour {
 	
 	public static bool CheckBombSameType(CubeType cubeTypeA, CubeType cubeTypeB)
 	{
-		string cubeTypeAssName = cubeTypeA.ToString();
-		string cubeTypeBssName = cubeTypeB.ToString();
-		if (cubeTypeAssName.ToLowerInvariant().Contains("colorbomb") || cubeTypeBssName.ToLowerInvariant().Contains("colorbomb"))
+		string cubeTypeAName = cubeTypeA.ToString();
+		string cubeTypeBName = cubeTypeB.ToString();
+		if (cubeTypeAName.ToLowerInvariant().Contains("colorbomb") || cubeTypeBName.ToLowerInvariant().Contains("colorbomb"))
 		{
 			return true;
 		}
 		
-		if(cubeTypeAssName.Contains(cubeTypeBssName))
+		if(cubeTypeAName.Contains(cubeTypeBName))
 		{
 			return true;
 		}
 		
-		if(cubeTypeBssName.Contains(cubeTypeAssName))
+		if(cubeTypeBName.Contains(cubeTypeAName))
 		{
 			return true;
 		}

@@ -1425,10 +1425,10 @@ public class LevelSelect : BaseScene
 		if (Main.inst.userInfo.messageCount > 0) {
 			this.mailButton.transform.FindChild("Anim").animation.Play("MailAnimation");
 			this.mailButton.transform.FindChild("Notification").gameObject.SetActive(true);
-			tk2dTextMesh exxcl = (tk2dTextMesh) this.mailButton.transform.FindChild("Notification").FindChild("Exclamation").GetComponent<tk2dTextMesh>();
+			tk2dTextMesh exclamation = (tk2dTextMesh) this.mailButton.transform.FindChild("Notification").FindChild("Exclamation").GetComponent<tk2dTextMesh>();
 			Debug.Log("Message Count " + Main.inst.userInfo.messageCount);
-			exxcl.text = Main.inst.userInfo.messageCount.ToString();
-		    exxcl.Commit();
+			exclamation.text = Main.inst.userInfo.messageCount.ToString();
+		    exclamation.Commit();
 			
 		} else {
 			this.mailButton.transform.FindChild("Anim").animation.Stop("MailAnimation");

@@ -40,9 +40,9 @@ public class FacebookUtility:MonoBehaviour
 			{
 				Prime31.Utils.logObject(data);
 				Debug.Log(data);
-				var dataa=(List<object>)data;
-				var dataaa=(Dictionary<string, object>)dataa[0];
-				foreach(KeyValuePair<string,object> pair in dataaa)
+				var dataList=(List<object>)data;
+				var permissions=(Dictionary<string, object>)dataList[0];
+				foreach(KeyValuePair<string,object> pair in permissions)
 				{
 					if(pair.Value.ToString()=="1")
 					{

@@ -129,11 +129,11 @@ namespace GameScene.Utils.Board
             foreach (string rowInfo in rowData)
             {
                 List<string> tileListStr = new List<string>();
-                string[] cowInfo = rowInfo.Split('|');
+                string[] columnInfo = rowInfo.Split('|');
 
-                if (cowInfo.Length > 0)
+                if (columnInfo.Length > 0)
                 {
-                    foreach (string s in cowInfo)
+                    foreach (string s in columnInfo)
                     {
                         tileListStr.Add(s.ToLowerInvariant());
                     }

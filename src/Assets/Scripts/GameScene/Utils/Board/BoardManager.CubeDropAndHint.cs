@@ -743,15 +743,15 @@ namespace GameScene.Utils.Board
 									    if (cubeDropPointDictionary[columnIndex] != -1)
 									    {
 										    int value = cubeDropPointDictionary[columnIndex];
-										    Vector2 doff = (Vector2)boardData.TileList[value][columnIndex].PositionInScene;
+										    Vector2 dropPointPosition = (Vector2)boardData.TileList[value][columnIndex].PositionInScene;
 										
-										    buttomBorder = (int)doff.y + (int)(((NormalBoardTile)boardData.TileList[rowIndex][columnIndex]).LayerCubeData[(int)TileLayer.Mid].TILE_HEIGHT * 0.88f);
+										    buttomBorder = (int)dropPointPosition.y + (int)(((NormalBoardTile)boardData.TileList[rowIndex][columnIndex]).LayerCubeData[(int)TileLayer.Mid].TILE_HEIGHT * 0.88f);
 									
 									    }
                                         if(((NormalBoardTile)boardData.TileList[rowIndex][columnIndex]).PortalData !=null)
                                         {
-									        Vector2 indoff = (Vector2)((NormalBoardTile)boardData.TileList[rowIndex][columnIndex]).PositionInScene;
-                                            buttomBorder = indoff.y+40f;
+									        Vector2 portalTilePosition = (Vector2)((NormalBoardTile)boardData.TileList[rowIndex][columnIndex]).PositionInScene;
+                                            buttomBorder = portalTilePosition.y+40f;
                                         }
                                         if (((NormalBoardTile)boardData.TileList[rowIndex][columnIndex]).LayerCubeData[(int)TileLayer.Mid].SceneObject.localPosition.y <= buttomBorder &&((NormalBoardTile)boardData.TileList[rowIndex][columnIndex]).LayerCubeData[(int)TileLayer.Mid].SceneObject.GetComponentInChildren<tk2dSprite>()!= null)
 										    ((NormalBoardTile)boardData.TileList[rowIndex][columnIndex]).LayerCubeData[(int)TileLayer.Mid].SceneObject.GetComponentInChildren<tk2dSprite>().renderer.enabled = (true);

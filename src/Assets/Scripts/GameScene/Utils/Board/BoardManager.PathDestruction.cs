@@ -264,10 +264,10 @@ namespace GameScene.Utils.Board
                                     {
                                         if (BombSequencePool.ContainsKey(path.PositionInBoard))
                                         {
-                                            var bog = BombSequencePool[path.PositionInBoard];
+                                            var bombSequence = BombSequencePool[path.PositionInBoard];
                                             if(!isCombineBomb)
                                             SFXManager.inst.PlayStreakFX(STREAK_FX_TYPE.COLORBOMB, tfBomb.position.x, tfBomb.position.y, 0.4f);
-                                            foreach (var item in bog.TileList)
+                                            foreach (var item in bombSequence.TileList)
                                             {
                                                 if (item is NormalBoardTile && !PathList.Contains(item) && !isCombineBomb)
                                                 {
@@ -338,11 +338,11 @@ namespace GameScene.Utils.Board
                 List<GenericBoardTileData> tileRadiantNormalList =
                     TileDrawRadiantList.Except(PathList).ToList();
                 int totalScore = 0;
-                foreach (var itdtData in tileRadiantNormalList)
+                foreach (var radiantTile in tileRadiantNormalList)
                 {
-                    if (!(itdtData is NormalBoardTile)) continue;
+                    if (!(radiantTile is NormalBoardTile)) continue;
                     totalScore = 0;
-                    var tile = (NormalBoardTile) itdtData;
+                    var tile = (NormalBoardTile) radiantTile;
                     var tfTileBomb = tile.TileSceneObject.transform;
                     int fruitOrder = (int) tile.LayerCubeData[1].Type;
                     foreach (TileLayer tileLayerType in System.Enum.GetValues(typeof(TileLayer)))
@@ -533,9 +533,9 @@ namespace GameScene.Utils.Board
                             {
                                 if (BombSequencePool.ContainsKey(tile.PositionInBoard))
                                 {
-                                    var bog = BombSequencePool[tile.PositionInBoard];
+                                    var bombSequence = BombSequencePool[tile.PositionInBoard];
                                     SFXManager.inst.PlayStreakFX(STREAK_FX_TYPE.COLORBOMB, tfTileBomb.position.x, tfTileBomb.position.y, 0.4f);
-                                    foreach (var item in bog.TileList)
+                                    foreach (var item in bombSequence.TileList)
                                     {
                                         if (item is NormalBoardTile && !PathList.Contains(item))
                                         {

@@ -258,9 +258,9 @@ namespace GameScene.Utils.Board
 
                             if (cube != null && cube.SceneObject != null)
                             {
-                                Transition tans = cube.SceneObject.GetComponent<Transition>();
+                                Transition transition = cube.SceneObject.GetComponent<Transition>();
 
-                                if (AnimationDriver.IsMoving(tans))
+                                if (AnimationDriver.IsMoving(transition))
                                 {
                                     return true;
                                 }

@@ -141,9 +141,9 @@ namespace GameScene.Utils.Board
 									else if (hintResult.Count == 2)
 									{
 										bool canAdd = true;
-										foreach (NormalBoardTile tineHint in hintResult)
+										foreach (NormalBoardTile hintTile in hintResult)
 										{
-											if (tineHint.LayerCubeData[0] != null)
+											if (hintTile.LayerCubeData[0] != null)
 											{
 												canAdd = false;
 											}

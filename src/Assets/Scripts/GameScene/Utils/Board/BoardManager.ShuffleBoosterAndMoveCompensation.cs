@@ -146,9 +146,9 @@ namespace GameScene.Utils.Board
                                             else if (hintResult.Count == 2)
                                             {
                                                 bool canAdd = true;
-                                                foreach (NormalBoardTile tineHint in hintResult)
+                                                foreach (NormalBoardTile hintTile in hintResult)
                                                 {
-                                                    if (tineHint.LayerCubeData[(int)ETile_GL.HIGH] != null)
+                                                    if (hintTile.LayerCubeData[(int)ETile_GL.HIGH] != null)
                                                     {
                                                         canAdd = false;
                                                     }
