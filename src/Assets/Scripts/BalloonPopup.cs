@@ -114,8 +114,7 @@ public class BalloonPopupManager : Button {
 	}
 	
 	new public bool TheProcessInput (bool pressed, bool hold, bool released, Ray ray) {
-		bool result = ProcessInput(pressed, hold, released, ray);
-		return result;
+		return ProcessInput(pressed, hold, released, ray);
 	}
 	
 	public void ClickAction () {

@@ -1282,8 +1282,7 @@ public class ServerUserManager : MonoBehaviour
 								 if (result.Success)
 								 {
 									 Debug.Log("onBackendGetMessages ::" + result.Body);
-									 ServerMessages sm = JsonReader.Deserialize<ServerMessages>(result.Body);
-									 serverMessages = sm;
+									 serverMessages = JsonReader.Deserialize<ServerMessages>(result.Body);
 									 if (successCallback != null)
 									 {
 										 successCallback(string.Empty);

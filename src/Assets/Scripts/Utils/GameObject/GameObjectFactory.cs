@@ -19,13 +19,11 @@ namespace GameScene.Utils.GameObject
                 case "portalin":
                     List<String> items = symbol.Split('-').ToList<String>();
                     int pairId = Convert.ToInt32(items[1]);
-                    PortalIn pIn = new PortalIn(symbol, pairId);                    
-                    return pIn;
+                    return new PortalIn(symbol, pairId);
                 case "portalout":
                     List<String> items1 = symbol.Split('-').ToList<String>();
                     int pairId1 = Convert.ToInt32(items1[1]);                    
-                    PortalOut pOut = new PortalOut(symbol, pairId1);                    
-                    return pOut;
+                    return new PortalOut(symbol, pairId1);
                 default:
                     break;
             }
@@ -38,16 +36,14 @@ namespace GameScene.Utils.GameObject
             char ch = items[1].ToCharArray()[0];
             int teleportId = Convert.ToInt32(items[1].Replace(ch.ToString(), String.Empty));
                         
-            Teleport tele = new Teleport(symbol, ch, teleportId);            
-            return tele;            
+            return new Teleport(symbol, ch, teleportId);
         }
 
         public static GenericMineFactory CreateMineFactoryObjectFromName(string typeName, string symbol)
         {
             List<String> items = symbol.Split('-').ToList<String>();
             int id = Convert.ToInt32(items[1]);
-            MineFactory mineFactory = new MineFactory(symbol, id);
-            return mineFactory;
+            return new MineFactory(symbol, id);
         }
     }
 }

@@ -120,8 +120,7 @@ namespace GameScene.Utils.GameObject
         {
             if (PortalPairIdAtColumn.ContainsKey(posX))
             {
-                int portalId = PortalPairIdAtColumn[posX];
-                return portalId;
+                return PortalPairIdAtColumn[posX];
             }
             return -1;
         }

@@ -36,8 +36,7 @@ public class GiftManager : MonoBehaviour {
 	public void Load() {
 		string xmlText = XML.LoadUserXML("UserGift.xml");
 		if (xmlText != string.Empty){
-			UserGiftData userGiftData = XML.DeserializeObject(xmlText,"UserGiftData") as UserGiftData;
-			UserGiftData = userGiftData;
+			UserGiftData = XML.DeserializeObject(xmlText,"UserGiftData") as UserGiftData;
 		} else {
 			UserGiftData = new UserGiftData();
 			UserGiftData.GiftData = new List<GiftData>();

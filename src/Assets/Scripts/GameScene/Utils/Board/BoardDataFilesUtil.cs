@@ -170,8 +170,7 @@ namespace GameScene.Utils.Board
                 {
                     BoardData.CubeChance cubeChance = new BoardData.CubeChance();
                     CubeType cubeType = (CubeType)i;
-                    var symbolStr = BoardSymbolUtil.GetSymbolFromObjectname(cubeType.ToString());
-                    cubeChance.Symbol = symbolStr;
+                    cubeChance.Symbol = BoardSymbolUtil.GetSymbolFromObjectname(cubeType.ToString());
                     cubeChance.Type = i;
                     cubeChance.GenerateChance = 1;
                     cubeChanceList.Add(cubeChance);
@@ -206,8 +205,7 @@ namespace GameScene.Utils.Board
                 {
                     BoardData.CubeChance cubeChance = new BoardData.CubeChance();
                     CubeType cubeType = (CubeType)i;
-                    var symbolStr = BoardSymbolUtil.GetSymbolFromObjectname(cubeType.ToString());
-                    cubeChance.Symbol = symbolStr;
+                    cubeChance.Symbol = BoardSymbolUtil.GetSymbolFromObjectname(cubeType.ToString());
                     cubeChance.Type = i;
                     cubeChance.GenerateChance = 14;
                     cubeChanceList.Add(cubeChance);

@@ -63,8 +63,7 @@ namespace GameScene.Utils.Board
                                     }
                                     else if (boardData.TileList[ii][boardPosX] as EmpthyBlockBoardTile != null)
                                     {
-                                        var upperTile = boardData.TileList[ii][boardPosX] as EmpthyBlockBoardTile;
-                                        upperBlocker = upperTile;
+                                        upperBlocker = boardData.TileList[ii][boardPosX] as EmpthyBlockBoardTile;
                                     }
                                 }
                             }
@@ -149,15 +148,13 @@ namespace GameScene.Utils.Board
                             }
                             else if (boardData.TileList[boardPosY][boardPosX - 1] as EmpthyBlockBoardTile != null)
                             {
-                                var leftTile = boardData.TileList[boardPosY][boardPosX - 1] as EmpthyBlockBoardTile;
-                                leftBlocker = leftTile;
+                                leftBlocker = boardData.TileList[boardPosY][boardPosX - 1] as EmpthyBlockBoardTile;
                             }
                             else if (boardData.TileList[boardPosY][boardPosX - 1] as EmpthyBoardTile != null && boardPosY > 0)
                             {
                                 if (boardData.TileList[boardPosY - 1][boardPosX - 1] as NormalBoardTile != null && boardData.TileList[boardPosY - 1][boardPosX - 1].LayerCubeData[0] != null && boardData.TileList[boardPosY - 1][boardPosX - 1].LayerCubeData[1] != null)
                                 {
-                                    var empthyBoardTile = boardData.TileList[boardPosY - 1][boardPosX - 1];
-                                    leftBlocker = empthyBoardTile;
+                                    leftBlocker = boardData.TileList[boardPosY - 1][boardPosX - 1];
                                 }
                             }
                         }
@@ -215,15 +212,13 @@ namespace GameScene.Utils.Board
                             }
                             else if (boardData.TileList[boardPosY][boardPosX + 1] as EmpthyBlockBoardTile != null)
                             {
-                                var rightTile = boardData.TileList[boardPosY][boardPosX + 1] as EmpthyBlockBoardTile;
-                                rightBlocker = rightTile;
+                                rightBlocker = boardData.TileList[boardPosY][boardPosX + 1] as EmpthyBlockBoardTile;
                             }
                             else if (boardData.TileList[boardPosY][boardPosX + 1] as EmpthyBoardTile != null && boardPosY > 0)
                             {
                                 if (boardData.TileList[boardPosY - 1][boardPosX + 1] as NormalBoardTile != null && boardData.TileList[boardPosY - 1][boardPosX + 1].LayerCubeData[0] != null && boardData.TileList[boardPosY - 1][boardPosX + 1].LayerCubeData[1] != null)
                                 {
-                                    var empthyBoardTile = boardData.TileList[boardPosY - 1][boardPosX + 1];
-                                    rightBlocker = empthyBoardTile;
+                                    rightBlocker = boardData.TileList[boardPosY - 1][boardPosX + 1];
                                 }
                             }
                         }
