@@ -202,7 +202,7 @@ namespace GameScene.Utils.Board
                                                                 if (tile.LayerCubeData[(int)layer].Type == CubeType.ColorBomb && newSurroundBombSequenceList.Count > 0)
                                                                 {
                                                                     var cubeColorBom = newSurroundBombSequenceList[newSurroundBombSequenceList.Count - 1];
-                                                                    if (cubeColorBom.TileList.FirstOrDefault(t0 => t0.LayerCubeData[1] != null) != null)
+                                                                    if (cubeColorBom.TileList.FirstOrDefault(t0 => t0.LayerCubeData[(int)TileLayer.Mid] != null) != null)
                                                                     {
                                                                         SFXManager.inst.PlayStreakFX(STREAK_FX_TYPE.COLOR_BOMB, t.position.x, t.position.y, MAXRESET_COUNT);
                                                                     }
@@ -225,7 +225,7 @@ namespace GameScene.Utils.Board
                                                                 if (newSurroundBombSequenceList.Count > 0)
                                                                 {
                                                                     var cubeColorBom = newSurroundBombSequenceList[newSurroundBombSequenceList.Count - 1];
-                                                                    if (cubeColorBom.TileList.FirstOrDefault(t0 => t0.LayerCubeData[1] != null) != null)
+                                                                    if (cubeColorBom.TileList.FirstOrDefault(t0 => t0.LayerCubeData[(int)TileLayer.Mid] != null) != null)
                                                                     {
                                                                         SFXManager.inst.PlayStreakFX(STREAK_FX_TYPE.COLOR_BOMB, t.position.x, t.position.y, MAXRESET_COUNT);
                                                                     }
@@ -507,7 +507,7 @@ namespace GameScene.Utils.Board
                                                             if (tile.LayerCubeData[(int)layer].Type == CubeType.ColorBomb && newSurroundBombSequenceList.Count > 0)
                                                             {
                                                                 var cubeColorBom = newSurroundBombSequenceList[newSurroundBombSequenceList.Count - 1];
-                                                                if (cubeColorBom.TileList.FirstOrDefault(t0 => t0.LayerCubeData[1] != null) != null)
+                                                                if (cubeColorBom.TileList.FirstOrDefault(t0 => t0.LayerCubeData[(int)TileLayer.Mid] != null) != null)
                                                                 {
                                                                     SFXManager.inst.PlayStreakFX(STREAK_FX_TYPE.COLOR_BOMB, t.position.x, t.position.y, MAXRESET_COUNT);
                                                                 }
@@ -530,7 +530,7 @@ namespace GameScene.Utils.Board
                                                             if (newSurroundBombSequenceList.Count > 0)
                                                             {
                                                                 var cubeColorBom = newSurroundBombSequenceList[newSurroundBombSequenceList.Count - 1];
-                                                                if (cubeColorBom.TileList.FirstOrDefault(t0 => t0.LayerCubeData[1] != null) != null)
+                                                                if (cubeColorBom.TileList.FirstOrDefault(t0 => t0.LayerCubeData[(int)TileLayer.Mid] != null) != null)
                                                                 {
                                                                     SFXManager.inst.PlayStreakFX(STREAK_FX_TYPE.COLOR_BOMB, t.position.x, t.position.y, MAXRESET_COUNT);
                                                                 }

@@ -407,11 +407,11 @@ namespace GameScene.Utils.Board
                             {
                                 YRandom = cubeDropPointDictionary[XRandom];
                                 selectedTile = boardData.TileList[YRandom][XRandom];
-                                if(selectedTile.LayerCubeData[0] == null)
+                                if(selectedTile.LayerCubeData[(int)TileLayer.Top] == null)
                                 {
-                                    if(selectedTile.LayerCubeData[1] != null)
+                                    if(selectedTile.LayerCubeData[(int)TileLayer.Mid] != null)
                                     {
-                                        if(selectedTile.LayerCubeData[1].Type <= CubeType.Mango)
+                                        if(selectedTile.LayerCubeData[(int)TileLayer.Mid].Type <= CubeType.Mango)
                                             break;
                                     }
                                     else
@@ -422,8 +422,8 @@ namespace GameScene.Utils.Board
                     }
                     if(hasDropTile)
                     {
-                        if(selectedTile.LayerCubeData[1] != null)
-                            CubeManager.inst.DeSpawnCube(selectedTile.LayerCubeData[1]);
+                        if(selectedTile.LayerCubeData[(int)TileLayer.Mid] != null)
+                            CubeManager.inst.DeSpawnCube(selectedTile.LayerCubeData[(int)TileLayer.Mid]);
                     
                         CubeManager.inst.SpawnCubeInTile(CubeType.BeachBall,selectedTile);
                         currentObjective++;
@@ -439,7 +439,7 @@ namespace GameScene.Utils.Board
                 if(cubeDropPointDictionary.ContainsKey(x) && cubeDropPointDictionary[x] != -1)
                 {
                     GenericBoardTileData tile = boardData.TileList[cubeDropPointDictionary[x]][x];
-                    if(tile.LayerCubeData[0] == null && (tile.LayerCubeData[1] == null || tile.LayerCubeData[1].Type <= CubeType.Mango))
+                    if(tile.LayerCubeData[(int)TileLayer.Top] == null && (tile.LayerCubeData[(int)TileLayer.Mid] == null || tile.LayerCubeData[(int)TileLayer.Mid].Type <= CubeType.Mango))
                         return true;
                 }
             }
@@ -507,7 +507,7 @@ namespace GameScene.Utils.Board
 							if(!_slideAvaliableAtColumn.ContainsKey(currentTile.PositionInBoard))
                             	_slideAvaliableAtColumn.Add(currentTile.PositionInBoard,true);
 							
-							GenericCube cubeOnTop = currentTile.LayerCubeData[1];
+							GenericCube cubeOnTop = currentTile.LayerCubeData[(int)TileLayer.Mid];
                             
 							if(cubeOnTop != null && cubeOnTop.Type == CubeType.BeachBall && currentTile.PortalData == null && boardData.TileList[rowIndex][columnIndex] is ObjectiveBoardTile)
 							{
@@ -517,14 +517,14 @@ namespace GameScene.Utils.Board
 								                                                           currentTile.PositionInScene.z+5);
 								AnimationDriver.SetupMovingSprite(transition,tilePosition,0.5f,MathUtils.EaseInSine);
 								StartCoroutine(ReachButtomObject(cubeOnTop,cubeOnTop.Type.ToString().ToLowerInvariant()));
-								currentTile.LayerCubeData[1] = null;
+								currentTile.LayerCubeData[(int)TileLayer.Mid] = null;
 								isUpdateHintLastMove = false;
                                 isDelayBeachBallDrop = true;
 								currentBeachballCount = 0;
                                 currentHintCount = 0;
 							}
 							
-							if (currentTile.LayerCubeData[1] == null && !isDelayAfterDestroyPathLine)
+							if (currentTile.LayerCubeData[(int)TileLayer.Mid] == null && !isDelayAfterDestroyPathLine)
 							{
                                 tilePosition = currentTile.PositionInScene;
                                 NormalBoardTile upperTile = (NormalBoardTile)FindUpperTile((int)currentTile.PositionInBoard.x, (int)currentTile.PositionInBoard.y);
@@ -532,45 +532,45 @@ namespace GameScene.Utils.Board
                                 {
                                     float distance = upperTile.PositionInScene.y - currentTile.PositionInScene.y;
                                     float time = PhysicsUtil.GetTimeFromDistance(distance);
-                                    if (upperTile.LayerCubeData[1] != null && upperTile.LayerCubeData[1].SceneObject != null && upperTile.LayerCubeData[1].OutputMessageList.Count == 0)
+                                    if (upperTile.LayerCubeData[(int)TileLayer.Mid] != null && upperTile.LayerCubeData[(int)TileLayer.Mid].SceneObject != null && upperTile.LayerCubeData[(int)TileLayer.Mid].OutputMessageList.Count == 0)
                                     {
-                                        Transition transition = upperTile.LayerCubeData[1].SceneObject.gameObject.GetComponent<Transition>();
+                                        Transition transition = upperTile.LayerCubeData[(int)TileLayer.Mid].SceneObject.gameObject.GetComponent<Transition>();
                                         if (!AnimationDriver.IsMoving(transition))
                                         {
                                             tilePosition += new Vector3(0, 0, 50);
                                             AnimationDriver.SetupMovingSprite(transition, tilePosition, time, Mathf.Lerp);
-                                            cubeAnimList.Add(upperTile.LayerCubeData[1]);
-                                            upperTile.LayerCubeData[1].SetBoardPosition(columnIndex, rowIndex);
-                                            ((NormalBoardTile)boardData.TileList[rowIndex][columnIndex]).LayerCubeData[(int)TileLayer.Mid] = upperTile.LayerCubeData[1];
-                                            ((NormalBoardTile)boardData.TileList[rowIndex][columnIndex]).LayerCubeData[1].SetBoardPosition(columnIndex, rowIndex);
+                                            cubeAnimList.Add(upperTile.LayerCubeData[(int)TileLayer.Mid]);
+                                            upperTile.LayerCubeData[(int)TileLayer.Mid].SetBoardPosition(columnIndex, rowIndex);
+                                            ((NormalBoardTile)boardData.TileList[rowIndex][columnIndex]).LayerCubeData[(int)TileLayer.Mid] = upperTile.LayerCubeData[(int)TileLayer.Mid];
+                                            ((NormalBoardTile)boardData.TileList[rowIndex][columnIndex]).LayerCubeData[(int)TileLayer.Mid].SetBoardPosition(columnIndex, rowIndex);
                                             upperTile.LayerCubeData[(int)TileLayer.Mid] = null;
                                             isUpdateHintLastMove = false;
 
                                             //add range status
-                                            GenericCube cub = boardData.TileList[rowIndex][columnIndex].LayerCubeData[1];
+                                            GenericCube cub = boardData.TileList[rowIndex][columnIndex].LayerCubeData[(int)TileLayer.Mid];
                                             AddMoveMentRangeStatus(cub, currentTile.PositionInBoard.x, upperTile.PositionInBoard.x, currentTile.PositionInBoard.y, upperTile.PositionInBoard.y, false);
                                         }
                                     }
                                 }
                                 else
                                 {
-                                    currentTile.LayerCubeData[1] = null;
+                                    currentTile.LayerCubeData[(int)TileLayer.Mid] = null;
                                 }
 							}
 							else
 							{
 							    Vector2 destination = (new Vector2(columnIndex, rowIndex));
-							    if(currentTile.LayerCubeData[1]!= null&&currentTile.LayerCubeData[1].SceneObject!=null)
+							    if(currentTile.LayerCubeData[(int)TileLayer.Mid]!= null&&currentTile.LayerCubeData[(int)TileLayer.Mid].SceneObject!=null)
 							    {
-							        Transition transition = currentTile.LayerCubeData[1].SceneObject.gameObject.GetComponent<Transition>();
+							        Transition transition = currentTile.LayerCubeData[(int)TileLayer.Mid].SceneObject.gameObject.GetComponent<Transition>();
 							        if(AnimationDriver.IsMoving(transition))
 							        {
-							            UpdateSlideDictionaryStatus(currentTile.LayerCubeData[1], false);   
+							            UpdateSlideDictionaryStatus(currentTile.LayerCubeData[(int)TileLayer.Mid], false);   
 							        }
 							        else
 							        {
-							            UpdateSlideDictionaryStatus(currentTile.LayerCubeData[1], true); 
-							            RemoveSlideDictionaryStatus(currentTile.LayerCubeData[1]);
+							            UpdateSlideDictionaryStatus(currentTile.LayerCubeData[(int)TileLayer.Mid], true); 
+							            RemoveSlideDictionaryStatus(currentTile.LayerCubeData[(int)TileLayer.Mid]);
 							        }
 							    }
 
@@ -669,7 +669,7 @@ namespace GameScene.Utils.Board
 								    if(((NormalBoardTile)boardData.TileList[rowIndex][columnIndex]).PortalData is PortalIn)
 								    {			
 									    if(((NormalBoardTile)boardData.TileList[rowIndex][columnIndex]).LayerCubeData[(int)TileLayer.Mid] != null
-										    &&((NormalBoardTile)boardData.TileList[rowIndex][columnIndex]).LayerCubeData[0] == null)
+										    &&((NormalBoardTile)boardData.TileList[rowIndex][columnIndex]).LayerCubeData[(int)TileLayer.Top] == null)
 									    {
 									
 										    CubeConfig config = CubeManager.inst.cubeConfigList[((NormalBoardTile)boardData.TileList[rowIndex][columnIndex]).LayerCubeData[(int)TileLayer.Mid].Type];
@@ -759,10 +759,10 @@ namespace GameScene.Utils.Board
 							    }
 							}
 
-							if(((NormalBoardTile)boardData.TileList[rowIndex][columnIndex]).LayerCubeData[2] != null)
+							if(((NormalBoardTile)boardData.TileList[rowIndex][columnIndex]).LayerCubeData[(int)TileLayer.Bottom] != null)
 							{
 								//Jelly Logic replacement
-								if(((NormalBoardTile)boardData.TileList[rowIndex][columnIndex]).LayerCubeData[2].Type == CubeType.DoubleGel || ((NormalBoardTile)boardData.TileList[rowIndex][columnIndex]).LayerCubeData[2].Type == CubeType.Gel)
+								if(((NormalBoardTile)boardData.TileList[rowIndex][columnIndex]).LayerCubeData[(int)TileLayer.Bottom].Type == CubeType.DoubleGel || ((NormalBoardTile)boardData.TileList[rowIndex][columnIndex]).LayerCubeData[(int)TileLayer.Bottom].Type == CubeType.Gel)
 								{
 									numOfCollectableCubes++;
 								}	
@@ -867,9 +867,9 @@ namespace GameScene.Utils.Board
 
             foreach (NormalBoardTile tile in selectedList)
             {
-                if (tile.LayerCubeData[1] != null)
+                if (tile.LayerCubeData[(int)TileLayer.Mid] != null)
                 {
-                    CubeManager.inst.SetAnimState(ANIM_STATE.HINT, tile.LayerCubeData[1]);
+                    CubeManager.inst.SetAnimState(ANIM_STATE.HINT, tile.LayerCubeData[(int)TileLayer.Mid]);
                 }
             }
             isAlreadyShowHint = true;
@@ -881,7 +881,7 @@ namespace GameScene.Utils.Board
             List<NormalBoardTile> selectedList = shownHintList != null ? shownHintList : hintList[0];
             foreach (NormalBoardTile tile in selectedList)
             {
-                CubeManager.inst.SetAnimState(ANIM_STATE.IDLE, tile.LayerCubeData[1]);
+                CubeManager.inst.SetAnimState(ANIM_STATE.IDLE, tile.LayerCubeData[(int)TileLayer.Mid]);
             }
         }
 	}

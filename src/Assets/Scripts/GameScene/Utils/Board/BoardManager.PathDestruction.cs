@@ -41,10 +41,10 @@ namespace GameScene.Utils.Board
             {
                 CubeType type1 = ChangingCubeTypeList.ContainsKey(PathList[0].PositionInBoard)
                     ? ChangingCubeTypeList[PathList[0].PositionInBoard]
-                    : PathList[0].LayerCubeData[1].Type;
+                    : PathList[0].LayerCubeData[(int)TileLayer.Mid].Type;
                 CubeType type2 = ChangingCubeTypeList.ContainsKey(PathList[1].PositionInBoard)
                     ? ChangingCubeTypeList[PathList[1].PositionInBoard]
-                    : PathList[1].LayerCubeData[1].Type;
+                    : PathList[1].LayerCubeData[(int)TileLayer.Mid].Type;
                 if (type1 >= CubeType.AppleHBomb && type1 <= CubeType.MangoVBomb)
                 {
                     if (type2 >= CubeType.AppleHBomb && type2 <= CubeType.MangoVBomb)
@@ -66,10 +66,10 @@ namespace GameScene.Utils.Board
                                 NormalBoardTile splitedTile =
                                     (NormalBoardTile)boardData.TileList[(int)ctData.Key.y][(int)ctData.Key.x];
 
-                                splitedTile.LayerCubeData[1].Type = ctData.Value;
+                                splitedTile.LayerCubeData[(int)TileLayer.Mid].Type = ctData.Value;
                                 CheckBombCubeSequence(splitedTile, -1);
 
-                                CubeManager.inst.DeSpawnCube(splitedTile.LayerCubeData[1]);
+                                CubeManager.inst.DeSpawnCube(splitedTile.LayerCubeData[(int)TileLayer.Mid]);
                                 CubeManager.inst.SpawnCubeInTile(ctData.Value, splitedTile);
                             }
 
@@ -129,10 +129,10 @@ namespace GameScene.Utils.Board
                                     NormalBoardTile splitedTile =
                                         (NormalBoardTile)boardData.TileList[(int)ctData.Key.y][(int)ctData.Key.x];
 
-                                    splitedTile.LayerCubeData[1].Type = ctData.Value;
+                                    splitedTile.LayerCubeData[(int)TileLayer.Mid].Type = ctData.Value;
                                     CheckBombCubeSequence(splitedTile, -1);
 
-                                    CubeManager.inst.DeSpawnCube(splitedTile.LayerCubeData[1]);
+                                    CubeManager.inst.DeSpawnCube(splitedTile.LayerCubeData[(int)TileLayer.Mid]);
                                     CubeManager.inst.SpawnCubeInTile(ctData.Value, splitedTile);
                                 }
 
@@ -213,7 +213,7 @@ namespace GameScene.Utils.Board
                     var path = itData;
                     if (!(path is NormalBoardTile)) continue;
                     var tfBomb = path.TileSceneObject.transform;
-                    int fruitInBombCube = (int) ((NormalBoardTile) path).LayerCubeData[1].Type;
+                    int fruitInBombCube = (int) ((NormalBoardTile) path).LayerCubeData[(int)TileLayer.Mid].Type;
                     foreach (TileLayer tileLayerType in System.Enum.GetValues(typeof(TileLayer)))
                     {
                         var layerCube = path.LayerCubeData[(int) tileLayerType];
@@ -322,7 +322,7 @@ namespace GameScene.Utils.Board
                 }
 
                 int cubeTypeIndex = PathList.Count - 1;
-                while (PathList[cubeTypeIndex].LayerCubeData[1].Type > CubeType.Mango)
+                while (PathList[cubeTypeIndex].LayerCubeData[(int)TileLayer.Mid].Type > CubeType.Mango)
                 {
                     cubeTypeIndex--;
                     if (cubeTypeIndex <= 0) break;
@@ -344,7 +344,7 @@ namespace GameScene.Utils.Board
                     totalScore = 0;
                     var tile = (NormalBoardTile) radiantTile;
                     var tfTileBomb = tile.TileSceneObject.transform;
-                    int fruitOrder = (int) tile.LayerCubeData[1].Type;
+                    int fruitOrder = (int) tile.LayerCubeData[(int)TileLayer.Mid].Type;
                     foreach (TileLayer tileLayerType in System.Enum.GetValues(typeof(TileLayer)))
                     {
                         var layerCube = tile.LayerCubeData[(int) tileLayerType];
@@ -352,16 +352,16 @@ namespace GameScene.Utils.Board
                             continue;
                         if (tileLayerType == TileLayer.Mid)
                         {
-                            if (tile.LayerCubeData[1].Type == CubeType.Chocolate)
+                            if (tile.LayerCubeData[(int)TileLayer.Mid].Type == CubeType.Chocolate)
                             {
                                 isSpawnChocolateNextTurn = false;
                                 chocolateMakerCount = 1;
                             }
-                            if (tile.LayerCubeData[1].Type >= CubeType.CrackedIceMaker && tile.LayerCubeData[1].Type <= CubeType.IceMaker)
+                            if (tile.LayerCubeData[(int)TileLayer.Mid].Type >= CubeType.CrackedIceMaker && tile.LayerCubeData[(int)TileLayer.Mid].Type <= CubeType.IceMaker)
                             {
                                 SFXManager.inst.PlaySpriteFX(SPRITE_FX_TYPE.SWORD_HIT, tfTileBomb.position.x,
                                     tfTileBomb.position.y);
-                                if (tile.LayerCubeData[1].Type == CubeType.CrackedIceMaker)
+                                if (tile.LayerCubeData[(int)TileLayer.Mid].Type == CubeType.CrackedIceMaker)
                                 {
                                     SFXManager.inst.PlayIceBreak(ICE_FX_TYPE.COVERED_CAGE, tfTileBomb.position.x, tfTileBomb.position.y);
                                     AudioManager.inst.PlayBoardSfx(BOARD_SFX.FLAKE_CRACK);
@@ -372,7 +372,7 @@ namespace GameScene.Utils.Board
                                     tfTileBomb.position.y);
 
                             CubeConfig cubeProperView =
-                                CubeManager.inst.cubeConfigList[tile.LayerCubeData[1].Type];
+                                CubeManager.inst.cubeConfigList[tile.LayerCubeData[(int)TileLayer.Mid].Type];
                             totalScore += cubeProperView.CombineScore;
                             layerCube.Destroy();
                         }
@@ -413,14 +413,14 @@ namespace GameScene.Utils.Board
                     Vector2 direc = PathList[PathList.Count - 2].PositionInBoard -
                                     PathList[PathList.Count - 1].PositionInBoard;
                     Vector2 pos = PathList[PathList.Count - 1].PositionInBoard;
-                    var cube = boardData.TileList[(int) pos.y][(int) pos.x].LayerCubeData[1];
-                    string type = PathList[PathList.Count - 1].LayerCubeData[1].Type.ToString();
-                    if (PathList[PathList.Count - 1].LayerCubeData[1].Type >= CubeType.AppleTimeBomb &&
-                        PathList[PathList.Count - 1].LayerCubeData[1].Type <= CubeType.MangoSurroundBomb)
+                    var cube = boardData.TileList[(int) pos.y][(int) pos.x].LayerCubeData[(int)TileLayer.Mid];
+                    string type = PathList[PathList.Count - 1].LayerCubeData[(int)TileLayer.Mid].Type.ToString();
+                    if (PathList[PathList.Count - 1].LayerCubeData[(int)TileLayer.Mid].Type >= CubeType.AppleTimeBomb &&
+                        PathList[PathList.Count - 1].LayerCubeData[(int)TileLayer.Mid].Type <= CubeType.MangoSurroundBomb)
                     {
                         type =
                             CubeManager.ChangeBombTypeToNormal(
-                                PathList[PathList.Count - 1].LayerCubeData[1].Type)
+                                PathList[PathList.Count - 1].LayerCubeData[(int)TileLayer.Mid].Type)
                                 .ToString();
                     }
 
