@@ -179,13 +179,11 @@ public class PopupManager : MessageHandler
         string popupName = popupPrefab[(int)type].name;
         if (_popupSpawnStatus.ContainsKey(popupName))
         {
-            {
-                Transform shadow = Instantiate(popupShadowPrefab, pos, Quaternion.identity) as Transform;
-                shadow.parent = SceneManager.inst.currentScene.transform; 
-                if(masking) shadow.gameObject.layer = 8;
-                shadows.Add(shadow.gameObject);
-                shadowPopups.Add(ForceSpawnPopup(type, param, callback), shadow.gameObject);
-            }
+            Transform shadow = Instantiate(popupShadowPrefab, pos, Quaternion.identity) as Transform;
+            shadow.parent = SceneManager.inst.currentScene.transform; 
+            if(masking) shadow.gameObject.layer = 8;
+            shadows.Add(shadow.gameObject);
+            shadowPopups.Add(ForceSpawnPopup(type, param, callback), shadow.gameObject);
         }
         else
         {
