@@ -820,7 +820,7 @@ public class Transition : MonoBehaviour
 
     public void JumpToFinish()
     {
-        while (isActive)
+        while (isActive && nodes != null && nodes.Count > 0)
         {
             timer += 10.0f;
             Update();
