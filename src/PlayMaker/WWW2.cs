@@ -3,11 +3,13 @@ using System;
 using System.Collections;
 using System.IO;
 using System.Net;
+using System.Threading;
 
 public class WWW2 : IWWW2 {
 	HttpWebRequest request;
 	byte[] payload;
 	Action<IWWW2> callback;
+	Timer timer;
 
 	public WWW2(string url, int timeout) : this(url, null, null, IWWW2_HttpMethod.AUTO, null) {
 		if (request != null ) request.Timeout = timeout;
@@ -89,6 +91,7 @@ public class WWW2 : IWWW2 {
 	
 	public virtual void Execute(Action<IWWW2> callback = null) {
 		this.callback = callback;
+		timer = new Timer(state => { if (!IsDone) request.Abort(); }, null, request.Timeout, Timeout.Infinite);
 		try {
 
             if (request.ContentLength > 0)
