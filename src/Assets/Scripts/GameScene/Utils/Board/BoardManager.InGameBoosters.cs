@@ -117,7 +117,7 @@ namespace GameScene.Utils.Board
 			List<Vector2> posList = new List<Vector2>();
 			UnityEngine.Random.seed = DateTime.Now.Second;
 
-			for(int i=0; i<2; i++)
+			for(int i=0; i<2 && i<CountFreeFruitTiles(); i++)
 			{
 				Vector2 tmppos = new Vector2();
 				tmppos.x = UnityEngine.Random.Range(0,9);
@@ -165,6 +165,7 @@ namespace GameScene.Utils.Board
 
 		private IEnumerator ReplaceColorBombBooster()
 		{
+			if(CountFreeFruitTiles() == 0) yield break;
 			UnityEngine.Random.seed = DateTime.Now.Second;
 			int x = UnityEngine.Random.Range(0,9);
 			int y = UnityEngine.Random.Range(0,9);
@@ -193,6 +194,20 @@ namespace GameScene.Utils.Board
 			CubeManager.inst.SetAnimState(ANIM_STATE.TRANSFROMCUBE_BOMB, tile.LayerCubeData[1]);
 		}
 		
+		private int CountFreeFruitTiles()
+		{
+			int count = 0;
+			foreach(List<GenericBoardTileData> row in boardData.TileList)
+			{
+				foreach(GenericBoardTileData tile in row)
+				{
+					if(tile is NormalBoardTile && tile.LayerCubeData[1] != null && tile.LayerCubeData[0] == null && tile.LayerCubeData[1].Type <= CubeType.Mango)
+						count++;
+				}
+			}
+			return count;
+		}
+
 		private IEnumerator InitializeObstacleDestroyer()
 		{
 			if(boardData != null)
