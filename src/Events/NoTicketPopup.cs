@@ -294,7 +294,7 @@ using MilenorUtility = NestCode.Utility;
             }
             DateTime watchedDate = DateTime.FromFileTime(Main.inst.userInfo.watchedVideoDate);
 
-            if (DateTime.Today - watchedDate > new TimeSpan(24, 0, 0))
+            if (DateTime.Today - watchedDate >= new TimeSpan(24, 0, 0))
             {
                 return true;
             }

@@ -104,6 +104,10 @@ namespace Game.Tests
 			string saved = PurchaseTests.Saved(dir);
 			Assert.Contains("<ticket>2</ticket>", saved);
 			Assert.Contains("<videosWatched>2</videosWatched>", saved);
+			// the next day, the popup offers the video again
+			saved = Regex.Replace(saved, "<watchedVideoDate>\\d+</watchedVideoDate>", "<watchedVideoDate>" + DateTime.Today.AddDays(-1).ToFileTime() + "</watchedVideoDate>");
+			File.WriteAllText(Path.Combine(dir, "guest", "UserInfo.xml"), StringCipher.Encrypt(saved, "STORAGE_KEY_PLACEHOLDER"));
+			Assert.Contains("VDOgroup/ButtonVDO/Anim/Text2: WATCH A VIDEO", PlayerRun.Run(PlayerRun.Play + more + "screen\nquit\n", dir));
 		}
 
 		// at the locked gate (levels 1 to 3 won, chapter 1's gate open), the video adds a passport: the next one costs more
